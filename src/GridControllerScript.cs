@@ -297,7 +297,7 @@ public class GridControllerScript : MonoBehaviour
 			int numAnts = 0;
 			int numBallsMoving = GetNumberOfBalls(BallScript.EState.Moving, out numAnts);
 			// Launches at most one ball per launchInterval until numBalls have gone out. numAnts
-			// counts only moving balls of type Ball and caps them at maxActiveBalls.
+			// counts only moving balls of type Ant and caps them at maxActiveBalls.
 			if(ballsLaunched < numBalls)
 			{
 				if(launchTime <= 0f)
@@ -484,10 +484,10 @@ public class GridControllerScript : MonoBehaviour
 		List<GameObject> balls = entityPools[(int)GridEntityScript.EType.Ball].GetAllActiveObjectsList();
 		ObjectPoolScript[] pools = new ObjectPoolScript[]
 		{
-			entityPools[(int)GridEntityScript.EType.MagneticTile],
-			entityPools[(int)GridEntityScript.EType.ExplosiveMagneticTile],
+			entityPools[(int)GridEntityScript.EType.MagnetTile],
+			entityPools[(int)GridEntityScript.EType.FanTile],
 		};
-		// Paddle gravity is applied once per magnetic pool, so each ball receives it twice per
+		// Paddle gravity is applied once per pool above, so each ball receives it twice per
 		// FixedUpdate.
 		foreach(ObjectPoolScript pool in pools)
 		{
@@ -504,7 +504,7 @@ public class GridControllerScript : MonoBehaviour
 						pickupSource.ApplyForce(ball.rBody);
 					}
 				}
-				if(paddleSource && ball.state == BallScript.EState.Moving && ball.type == GridEntityScript.EType.Ball && ball.leftStartZone)
+				if(paddleSource && ball.state == BallScript.EState.Moving && ball.type == BallScript.EBall.Ant && ball.leftStartZone)
 				{
 					paddleSource.ApplyForce(ball.rBody);
 				}
@@ -663,11 +663,11 @@ public class GridControllerScript : MonoBehaviour
 		{
 			BallScript ball = obj.GetComponent<BallScript>();
 			// The returned count includes every ball type in the given state. numAnts holds only
-			// type Ball.
+			// type Ant.
 			if(ball.state == state)
 			{
 				++numMoving;
-				if(ball.type == GridEntityScript.EType.Ball)
+				if(ball.type == BallScript.EBall.Ant)
 				{
 					++numAnts;
 				}
@@ -924,7 +924,7 @@ public class GridControllerScript : MonoBehaviour
 			{
 				curEntityTypeWeight[entityIndex] = 0;
 			}
-			if(entityIndex == (int)GridEntityScript.EType.SeedBomb)
+			if(entityIndex == (int)GridEntityScript.EType.SeedBombTile)
 			{
 				IntVector2 bombPos;
 				if(GetPositionForSeedBomb(out bombPos))

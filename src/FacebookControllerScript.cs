@@ -1,0 +1,33 @@
+using UnityEngine;
+
+// Facebook app invites: usable once ConfigCommonScript holds an app id and an invite link.
+public class FacebookControllerScript : MonoBehaviour
+{
+	public static FacebookControllerScript instance { get; private set; }
+
+	void Awake()
+	{
+		if (instance != null && instance != this)
+		{
+			Destroy(this);
+			return;
+		}
+		instance = this;
+	}
+
+	public bool IsInitialised()
+	{
+		ConfigCommonScript config = ConfigCommonScript.instance;
+		return config != null && !string.IsNullOrEmpty(config.facebookAppID) && !string.IsNullOrEmpty(config.facebookInviteLink);
+	}
+
+	public void FacebookAppInvite()
+	{
+		if (!IsInitialised())
+		{
+			return;
+		}
+		Application.OpenURL(ConfigCommonScript.instance.facebookInviteLink);
+		FlurryControllerScript.instance.LogEvent("FacebookInvite");
+	}
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+
+// The shop panel: tells whether any item not yet owned is affordable with the tokens, and leaves
+// back to the state it was opened from.
+public class ShopPanelScript : PanelScript
+{
+	public static ShopPanelScript instance { get; private set; }
+
+	void Awake()
+	{
+		if(instance != null)
+		{
+			Destroy(gameObject);
+			return;
+		}
+
+		instance = this;
+	}
+
+	public bool CanIAffordToBuySomething()
+	{
+		ConfigCommonScript config = ConfigCommonScript.instance;
+		int tokens = SaveDataScript.instance.GetTokens();
+		for(int i = 0; i < config.ids.Length && i < config.prices.Length; i++)
+		{
+			if(!SaveDataScript.instance.GetShopPurchaseItem(config.ids[i]) && config.prices[i] <= tokens)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public void OnExitShopPress()
+	{
+		if(GetPanelState() != EState.Open)
+		{
+			return;
+		}
+
+		SFXControllerScript.instance.PlaySound(ESound.Click);
+		GameControllerScript.instance.PopState();
+	}
+}
