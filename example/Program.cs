@@ -13,7 +13,7 @@ public static class Program
 		Directory.CreateDirectory(dataPath);
 		Console.WriteLine("data: " + dataPath);
 
-		int frames = Game.Boot(dataPath);
+		int frames = Game.Boot(dataPath, int.Parse(Environment.GetEnvironmentVariable("SEED") ?? "1"));
 		if (frames < 0)
 		{
 			Console.WriteLine("boot: the title screen did not open");
@@ -22,7 +22,9 @@ public static class Program
 		}
 		Console.WriteLine("boot: title screen open after " + frames + " frames (" + Time.unscaledTime.ToString("0.00") + " s)");
 		Report();
-		return 0;
+		bool played = Play.Run();
+		Report();
+		return played ? 0 : 1;
 	}
 
 	// What the game shows: loaded scenes, panels, the grid, score and tokens.

@@ -11,6 +11,8 @@ public static class Game
 	// Ad system written into ConfigCommonScript's inspector field (Editor: no ad service, videos
 	// reward at once).
 	public static AdControllerScript.EAdSystem adSystem = AdControllerScript.EAdSystem.Editor;
+	// Skillz mode written into ConfigCommonScript's inspector field (tests set Exclusive).
+	public static ConfigCommonScript.ESkillzSupport skillzSupport = ConfigCommonScript.ESkillzSupport.None;
 
 	// Forgets everything, registers the scenes and loads scene 0, then runs frames until the title
 	// screen's panel is open with the game scene loaded. Returns the frames run, or -1.
@@ -183,7 +185,7 @@ public static class Scenes
 
 		ConfigCommonScript config = Make("ConfigCommon", null, Vector3.zero).AddComponent<ConfigCommonScript>();
 		config.skillzGameID = 1234;
-		config.skillzSupport = ConfigCommonScript.ESkillzSupport.None;
+		config.skillzSupport = Game.skillzSupport;
 		config.skillzDelegatePrefab = skillzDelegate;
 		config.defaultBannerOnFirstPlay = false;
 		config.dramemexButtonOverride = Sprite("DramemexButton");
@@ -355,8 +357,6 @@ public static class Scenes
 		itemPrefab.AddComponent<UIButton>();
 		GameItemScript item = itemPrefab.AddComponent<GameItemScript>();
 		item.banner = banner;
-		item.installedMarker = SpriteWidget("InstalledMarker", itemPrefab.transform, new Vector3(420, 80, 0), "UI_tick").gameObject;
-		item.retryTime = 30f;
 
 		DramemexGamesPanelScript games = Panel<DramemexGamesPanelScript>("DramemexGamesPanel", ui);
 		games.mainBar = Bar("MainBar", games.transform, Vector3.zero, UIBarSliderScript.ESide.Right);
@@ -489,13 +489,18 @@ public static class Scenes
 		paddle.moveSpeed = 1f;
 		GravitySourceScript paddleGravity = paddleObj.AddComponent<GravitySourceScript>();
 		SetGravity(paddleGravity, 4f, 3f);
+		// The ants' rules steer and pull them back to the paddle: a trigger over its cell, floor to
+		// ceiling, takes them in.
+		Box(paddleObj, new Vector3(1, 2, 1), true);
+		paddleObj.AddComponent<BottomWallScript>();
 
 		// Launch arrow: the arrow itself and the trajectory past its maximum length.
 		GameObject arrowObj = Make("LaunchArrow", gridObj.transform, Vector3.zero);
 		LaunchArrowScript arrow = arrowObj.AddComponent<LaunchArrowScript>();
 		arrow.arrow = Model("Arrow", arrowObj.transform, Mat("Arrow")).gameObject;
 		arrow.trajectory = Model("Trajectory", arrowObj.transform, Mat("Trajectory")).gameObject;
-		arrow.maxLaunchAngle = 70;
+		// The paddle is in the middle with tiles coming from both ends: aim all round.
+		arrow.maxLaunchAngle = 180;
 		arrow.lengthSpeed = 15;
 		arrow.rotSpeed = 10;
 		arrow.maxArrowLength = 5;

@@ -12,20 +12,13 @@ public class DownloadManagerScript : MonoBehaviour
 	// the program.
 	public static string serverAddress = new System.Uri(System.AppContext.BaseDirectory + "Config/").AbsoluteUri;
 
-	public bool debugOutput;
-
 	private List<DownloadItem> downloadQueue = new List<DownloadItem>();
-	private DownloadItem itemBeingDownloaded;
+	private bool downloading;
 
 	public static DownloadManagerScript instance { get; private set; }
 
 	void Awake()
 	{
-		if (instance != null && instance != this)
-		{
-			Destroy(this);
-			return;
-		}
 		instance = this;
 	}
 
@@ -33,24 +26,18 @@ public class DownloadManagerScript : MonoBehaviour
 	{
 		foreach (DownloadItem item in downloadQueue)
 		{
-			if (item.timeTillNextRetry > 0)
-			{
-				item.timeTillNextRetry -= Time.unscaledDeltaTime;
-			}
+			item.timeTillNextRetry -= Time.unscaledDeltaTime;
 		}
 
-		if (itemBeingDownloaded == null)
+		DownloadItem next = downloadQueue.Find(item => item.timeTillNextRetry <= 0);
+		if (!downloading && next != null)
 		{
-			DownloadItem next = downloadQueue.Find(item => item.timeTillNextRetry <= 0);
-			if (next != null)
-			{
-				StartCoroutine(DownloadRoutine(next));
-			}
+			StartCoroutine(DownloadRoutine(next));
 		}
 	}
 
 	// Queues a file; a request for a file already queued joins its callback.
-	public void Download(string file, DownloadCallback callback, bool bypassHTTPCache = false, float retryTime = 30.0f)
+	public void Download(string file, DownloadCallback callback, bool bypassHTTPCache, float retryTime)
 	{
 		DownloadItem existing = downloadQueue.Find(item => item.file == file);
 		if (existing != null)
@@ -67,14 +54,9 @@ public class DownloadManagerScript : MonoBehaviour
 		downloadQueue.Add(newItem);
 	}
 
-	public bool IsQueued(string file)
-	{
-		return downloadQueue.Exists(item => item.file == file);
-	}
-
 	private IEnumerator DownloadRoutine(DownloadItem item)
 	{
-		itemBeingDownloaded = item;
+		downloading = true;
 
 		string url = serverAddress + item.file;
 		// A changing query makes HTTP caches fetch the file afresh.
@@ -89,33 +71,16 @@ public class DownloadManagerScript : MonoBehaviour
 		bool success = string.IsNullOrEmpty(www.error);
 		if (success)
 		{
-			try
-			{
-				Directory.CreateDirectory(Application.temporaryCachePath);
-				File.WriteAllBytes(Path.Combine(Application.temporaryCachePath, item.file), www.bytes);
-			}
-			catch (IOException)
-			{
-				success = false;
-			}
-		}
-		www.Dispose();
-
-		if (Debug.isDebugBuild && debugOutput)
-		{
-			Debug.Log("DownloadManagerScript: " + (success ? "Downloaded: " : "Failed to download: ") + url);
-		}
-
-		// A failed item stays queued and is tried again once retryTime has passed.
-		if (success)
-		{
+			Directory.CreateDirectory(Application.temporaryCachePath);
+			File.WriteAllBytes(Path.Combine(Application.temporaryCachePath, item.file), www.bytes);
 			downloadQueue.Remove(item);
 		}
 		else
 		{
+			// A failed item stays queued and is tried again once retryTime has passed.
 			item.timeTillNextRetry = item.retryTime;
 		}
-		itemBeingDownloaded = null;
+		downloading = false;
 
 		if (item.callback != null)
 		{

@@ -9,7 +9,7 @@ using Prime31;
 // ConfigCommonScript's defaults before a config has arrived or when a key is absent.
 public class DramemexConfigControllerScript : MonoBehaviour
 {
-	public string configFile = "dramemexconfig.json";
+	private const string configFile = "dramemexconfig.json";
 	public float retryTime = 30.0f;
 	// A config file older than this (since it was last downloaded) is out of date.
 	public float maxConfigAgeHours = 24.0f * 7.0f;
@@ -24,11 +24,6 @@ public class DramemexConfigControllerScript : MonoBehaviour
 
 	void Awake()
 	{
-		if (instance != null && instance != this)
-		{
-			Destroy(this);
-			return;
-		}
 		instance = this;
 
 		ConfigCommonScript config = ConfigCommonScript.instance;
@@ -65,43 +60,36 @@ public class DramemexConfigControllerScript : MonoBehaviour
 	{
 		DateTime lastModified;
 		WWW www = BackgroundLoadManagerScript.instance.GetFileData(file, out lastModified);
-		if (!success || www == null)
+		if (www == null)
 		{
 			return;
 		}
 
-		Dictionary<string, object> config = null;
-		try
-		{
-			config = JsonExtensions.dictionaryFromJson(System.Text.Encoding.UTF8.GetString(www.bytes));
-		}
-		catch
-		{
-			config = null;
-		}
+		string json = www.text;
 		// Unloaded once read, so the next download is loaded afresh.
 		BackgroundLoadManagerScript.instance.UnloadFile(file);
 
-		object productsObj = null;
-		if (config == null || !config.TryGetValue("products", out productsObj) || !(productsObj is Dictionary<string, object>))
+		// An unreadable file keeps what was there before (the defaults, or an earlier config).
+		Dictionary<string, object> config = null;
+		try
 		{
-			if (Debug.isDebugBuild)
-			{
-				Debug.Log("DramemexConfigControllerScript: unreadable config " + file);
-			}
+			config = json.dictionaryFromJson();
+		}
+		catch (Exception)
+		{
+		}
+		if (config == null || !(config.GetValueOrDefault("products") is Dictionary<string, object>))
+		{
+			Debug.Log("DramemexConfigControllerScript: unreadable config " + file);
 			return;
 		}
-
-		products = (Dictionary<string, object>)productsObj;
+		products = (Dictionary<string, object>)config["products"];
 		object own;
 		products.TryGetValue(appID, out own);
 		ownProduct = own as Dictionary<string, object>;
 		configLastModified = lastModified;
 
-		if (ReceptivControllerScript.instance)
-		{
-			ReceptivControllerScript.instance.NewConfigLoaded();
-		}
+		ReceptivControllerScript.instance.NewConfigLoaded();
 		if (DramemexGamesPanelScript.instance)
 		{
 			DramemexGamesPanelScript.instance.PopulateGames(products);
@@ -212,7 +200,8 @@ public class DramemexConfigControllerScript : MonoBehaviour
 		return products != null && (DateTime.Now - configLastModified).TotalHours < maxConfigAgeHours;
 	}
 
-	// Marks each other product "installed" when the device can launch its Android package.
+	// Marks each other product "installed" when the device can launch its Android package (read back
+	// through GetAllProducts).
 	public void CheckForInstalled()
 	{
 		if (products == null || Application.platform != RuntimePlatform.Android)
@@ -239,7 +228,6 @@ public class DramemexConfigControllerScript : MonoBehaviour
 		string link = GetSetting(product, "link", string.Empty);
 		if (link.Length > 0)
 		{
-			FlurryControllerScript.instance.LogEventWithParameters("LaunchDramemexGame", "Game", GetSetting(product, "name", link));
 			Application.OpenURL(link);
 		}
 	}

@@ -6,34 +6,20 @@ using System.Collections.Generic;
 public class GameItemScript : MonoBehaviour
 {
 	public UI2DSprite banner;
-	// Optional: shown when CheckForInstalled found the product on the device.
-	public GameObject installedMarker;
-	public float retryTime = 30.0f;
 
-	public Dictionary<string, object> product { get; private set; }
-
-	private string bannerFile;
+	private Dictionary<string, object> product;
 
 	public void Setup(Dictionary<string, object> product)
 	{
 		this.product = product;
-		bannerFile = System.Convert.ToString(product["bannerimage"]);
-		DownloadManagerScript.instance.Download(bannerFile, OnBannerDownloaded, false, retryTime);
-	}
-
-	void Update()
-	{
-		if (installedMarker != null && product != null)
-		{
-			object installed;
-			installedMarker.SetActive(product.TryGetValue("installed", out installed) && installed is bool && (bool)installed);
-		}
+		DownloadManagerScript.instance.Download(System.Convert.ToString(product["bannerimage"]), OnBannerDownloaded, false, 30.0f);
 	}
 
 	void OnBannerDownloaded(string file, bool success)
 	{
-		// A failed download still shows a copy cached earlier, if there is one.
-		if (this && file == bannerFile && (success || banner.sprite2D == null))
+		// A failed download still shows a copy cached earlier, if there is one. A destroyed item
+		// (the panel repopulated) does nothing.
+		if (this && (success || banner.sprite2D == null))
 		{
 			BackgroundLoadManagerScript.instance.LoadFile(file, OnBannerLoaded);
 		}
@@ -43,12 +29,10 @@ public class GameItemScript : MonoBehaviour
 	{
 		System.DateTime lastModified;
 		WWW www = BackgroundLoadManagerScript.instance.GetFileData(file, out lastModified);
-		if (this && success && www != null)
+		if (this && www != null)
 		{
 			Texture2D texture = www.texture;
-			texture.name = file;
 			banner.sprite2D = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-			banner.sprite2D.name = file;
 			// Unloaded once shown, so a later download is loaded afresh.
 			BackgroundLoadManagerScript.instance.UnloadFile(file);
 		}

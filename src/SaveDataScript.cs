@@ -82,7 +82,7 @@ public class SaveDataScript : MonoBehaviour
 		cloudDictionary.Clear();
 
 		// remove the shapshot from the cloud
-		if( SocialControllerScript.instance.authenticated == true )
+		if( SocialControllerScript.instance && SocialControllerScript.instance.authenticated == true )
 		{
 			// The cloud copy is deleted first, so the save below uploads the empty dictionary.
 			PlayGameServices.deleteSnapshot( snapshotName );
@@ -141,7 +141,7 @@ public class SaveDataScript : MonoBehaviour
 		PlayerPrefs.Save();
 		
 		// save to cloud
-		if( SocialControllerScript.instance.authenticated == true )
+		if( SocialControllerScript.instance && SocialControllerScript.instance.authenticated == true )
 		{
 			string json = null;
 			try

@@ -17,13 +17,14 @@ public class ShopPanelScript : PanelScript
 		instance = this;
 	}
 
+	// The default item is the player's from the start, so it never counts as something to buy.
 	public bool CanIAffordToBuySomething()
 	{
 		ConfigCommonScript config = ConfigCommonScript.instance;
 		int tokens = SaveDataScript.instance.GetTokens();
 		for(int i = 0; i < config.ids.Length && i < config.prices.Length; i++)
 		{
-			if(!SaveDataScript.instance.GetShopPurchaseItem(config.ids[i]) && config.prices[i] <= tokens)
+			if(config.ids[i] != config.defaultItem && !SaveDataScript.instance.GetShopPurchaseItem(config.ids[i]) && config.prices[i] <= tokens)
 			{
 				return true;
 			}

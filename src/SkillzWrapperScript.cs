@@ -2,7 +2,8 @@ using UnityEngine;
 using SkillzSDK;
 
 // Skillz tournaments (put on the Skillz delegate prefab): Launch opens the Skillz portal, a match
-// beginning starts a game, and skillzActive holds while the Skillz session runs.
+// beginning starts a game, its score is reported once the game is back on the title screen, and
+// skillzActive holds while the Skillz session runs.
 public class SkillzWrapperScript : MonoBehaviour
 {
 	public static SkillzWrapperScript instance { get; private set; }
@@ -11,6 +12,9 @@ public class SkillzWrapperScript : MonoBehaviour
 	{
 		get { return Api.IsSessionActive; }
 	}
+
+	// The running match's game score, -1 when no match game is being watched.
+	private int matchScore = -1;
 
 	void Awake()
 	{
@@ -32,6 +36,23 @@ public class SkillzWrapperScript : MonoBehaviour
 		Api.OnMatchWillBegin -= OnMatchWillBegin;
 	}
 
+	void Update()
+	{
+		if (matchScore < 0 || !Api.IsMatchInProgress)
+		{
+			return;
+		}
+		if (GameControllerScript.instance.GetState() != EGameState.Title)
+		{
+			matchScore = GameSceneScript.instance.Score();
+		}
+		else
+		{
+			Api.ReportScore(matchScore);
+			matchScore = -1;
+		}
+	}
+
 	public void Launch()
 	{
 		FlurryControllerScript.instance.LogEvent("LaunchSkillz");
@@ -45,5 +66,6 @@ public class SkillzWrapperScript : MonoBehaviour
 			Debug.Log("SkillzWrapperScript: match began: " + match.Name);
 		}
 		GameControllerScript.instance.StartGame();
+		matchScore = 0;
 	}
 }

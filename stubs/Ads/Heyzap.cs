@@ -81,7 +81,7 @@ public class AdStandInSlot
 	public bool available;
 	public bool fetching;
 	public bool showing;
-	public int fetchCount;
+	public int fetchCount;    // fetch requests received (one runs at a time)
 	public int showCount;
 
 	public AdStandInSlot() { AdStandIn.slots.Add(this); }
@@ -96,10 +96,10 @@ public class AdStandInSlot
 	internal void Fetch(Action<bool> done)
 	{
 		AdStandIn.Touch();
+		fetchCount++;
 		if (fetching) return;
 		if (available) { AdStandIn.After(0f, () => done(true)); return; }
 		fetching = true;
-		fetchCount++;
 		AdStandIn.After(AdStandIn.hostFetchSeconds, () =>
 		{
 			fetching = false;

@@ -1,7 +1,8 @@
 // Stand-in for the MediaBrix (Receptiv) ad service: a plain stand-in, no ads are fetched from anywhere and
 // nothing is shown. Initialize answers OnStarted on the next frame; Load answers OnAdReady (or
 // OnAdUnavailable when host.fetchFails) after AdStandIn.hostFetchSeconds; Show answers OnAdShown at once,
-// then OnAdRewardConfirmation (not when host.closeEarly) and OnAdClosed after AdStandIn.hostAdSeconds.
+// OnAdRewardConfirmation at three quarters of AdStandIn.hostAdSeconds (not when host.closeEarly) and
+// OnAdClosed at its end.
 using UnityEngine;
 
 // What the service tells its listener.
@@ -70,11 +71,13 @@ public class MediabrixPlugin : MonoBehaviour
 	public static void Show(string zone)
 	{
 		if (listener == null) return;
-		if (readyZone != zone || !host.Show(() => listener.OnAdShown(zone), early =>
+		// The reward is confirmed when the video ends, while its end card is still up.
+		bool early = host.closeEarly;
+		if (readyZone != zone || !host.Show(() =>
 		{
-			if (!early) listener.OnAdRewardConfirmation(zone);
-			listener.OnAdClosed(zone);
-		}))
+			listener.OnAdShown(zone);
+			if (!early) AdStandIn.After(AdStandIn.hostAdSeconds * 0.75f, () => listener.OnAdRewardConfirmation(zone));
+		}, e => listener.OnAdClosed(zone)))
 		{
 			listener.OnAdUnavailable(zone);
 		}

@@ -25,6 +25,9 @@ namespace UnityEngine
 		bool playing, paused;
 		float startTime, pausedAt, oneShotEnd = -1f;
 		int startFrame = -1;
+		// Host side: the last clip PlayOneShot played and its volume scale.
+		public AudioClip lastOneShot { get; private set; }
+		public float lastOneShotVolume { get; private set; }
 
 		float Duration(AudioClip c) { return c ? c.length / Mathf.Max(Mathf.Abs(pitch), 0.01f) : 0f; }
 		float Now { get { return paused ? pausedAt : Time.unscaledTime; } }
@@ -56,6 +59,8 @@ namespace UnityEngine
 		{
 			if (!CanPlay || !c) return;
 			oneShotEnd = Mathf.Max(oneShotEnd, Time.unscaledTime + Duration(c));
+			lastOneShot = c;
+			lastOneShotVolume = volumeScale;
 			startFrame = Time.frameCount;
 		}
 		public void Stop() { playing = paused = false; oneShotEnd = -1f; startFrame = -1; }
@@ -117,6 +122,8 @@ namespace UnityEngine
 		Param[] param = new Param[0];
 		Transition[] transitions = new Transition[0];
 		StateMachineBehaviour[] behaviours = new StateMachineBehaviour[0];
+		// The state each behaviour sits on; null: on the state machine (every state, and its enter).
+		string[] behaviourStates = new string[0];
 		string[] stateNames = new string[0];
 		float[] stateLengths = new float[0];
 		string state;
@@ -133,7 +140,8 @@ namespace UnityEngine
 		}
 
 		// Host side: declare a parameter, a state's length in seconds, an instant transition from any
-		// state taken when the parameter equals value (a trigger when set; it is then consumed), a behaviour.
+		// state taken when the parameter equals value (a trigger when set; it is then consumed), a behaviour
+		// on one state (or on the state machine when stateName is null).
 		public void AddParameter(string name, AnimatorControllerParameterType type) { Index(name, type); }
 		public void AddState(string name, float length)
 		{
@@ -144,7 +152,12 @@ namespace UnityEngine
 		{
 			transitions = Append(transitions, new Transition { to = toState, parameter = parameter, value = value });
 		}
-		public void AddBehaviour(StateMachineBehaviour b) { behaviours = Append(behaviours, b); }
+		public void AddBehaviour(StateMachineBehaviour b, string stateName = null)
+		{
+			behaviours = Append(behaviours, b);
+			behaviourStates = Append(behaviourStates, stateName);
+		}
+		bool On(int i, string s) { return behaviourStates[i] == null || behaviourStates[i] == s; }
 		// A copy made by Instantiate gets its own behaviours, as each Unity animator has.
 		protected internal override void OnCloned(Component original) { behaviours = System.Array.ConvertAll(behaviours, b => Instantiate(b)); }
 		public T GetBehaviour<T>() where T : StateMachineBehaviour { return System.Array.Find(behaviours, b => b is T) as T; }
@@ -221,15 +234,15 @@ namespace UnityEngine
 			if (!fresh)
 			{
 				AnimatorStateInfo old = Info(state);
-				foreach (StateMachineBehaviour b in behaviours) b.OnStateExit(this, old, 0);
+				for (int i = 0; i < behaviours.Length; i++) if (On(i, state)) behaviours[i].OnStateExit(this, old, 0);
 			}
 			state = stateName;
 			stateTime = Mathf.Max(0f, normalizedTime) * Info(state).length;
 			AnimatorStateInfo info = Info(state);
-			foreach (StateMachineBehaviour b in behaviours)
+			for (int i = 0; i < behaviours.Length; i++)
 			{
-				if (fresh) b.OnStateMachineEnter(this, StringToHash("Base Layer"));
-				b.OnStateEnter(this, info, 0);
+				if (fresh && behaviourStates[i] == null) behaviours[i].OnStateMachineEnter(this, StringToHash("Base Layer"));
+				if (On(i, state)) behaviours[i].OnStateEnter(this, info, 0);
 			}
 		}
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f)
@@ -244,10 +257,12 @@ namespace UnityEngine
 			}
 		}
 
-		// Takes any transition whose condition holds, advances the state's time and updates the behaviours.
+		// Enters the default state, takes any transition whose condition holds, advances the state's time and updates the behaviours.
 		internal void HostUpdate(float dt)
 		{
 			if (!isInitialized) return;
+			// The first frame enters the default state: the first one added.
+			if (state == null && stateNames.Length > 0) Play(stateNames[0]);
 			foreach (Transition t in transitions)
 			{
 				int i = System.Array.FindIndex(param, q => q.name == t.parameter);
@@ -259,7 +274,7 @@ namespace UnityEngine
 			if (state == null) return;
 			stateTime += dt * speed;
 			AnimatorStateInfo info = Info(state);
-			foreach (StateMachineBehaviour b in behaviours) b.OnStateUpdate(this, info, 0);
+			for (int i = 0; i < behaviours.Length; i++) if (On(i, state)) behaviours[i].OnStateUpdate(this, info, 0);
 		}
 	}
 

@@ -208,6 +208,8 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+		// Bodies meeting slower than this along the normal do not bounce: they stay in contact.
+		public static float bounceThreshold = 2f;
 		// Distance at which resting spheres still count as touching.
 		const float ContactOffset = 0.001f;
 		static bool[,] ignored = new bool[32, 32];
@@ -223,6 +225,7 @@ namespace UnityEngine
 			AudioListener.pause = false;
 			AudioListener.volume = 1f;
 			gravity = new Vector3(0f, -9.81f, 0f);
+			bounceThreshold = 2f;
 			ignored = new bool[32, 32];
 			touching.Clear();
 		}
@@ -342,7 +345,8 @@ namespace UnityEngine
 			return depth > -ContactOffset;
 		}
 
-		// Pushes the sphere's body out and reflects the approaching part of the velocity (elastic, no friction);
+		// Pushes the sphere's body out and reflects the approaching part of the velocity (elastic, no friction;
+		// below bounceThreshold against a still collider it is only stopped, so a rolling ball keeps its contact);
 		// against another moving sphere both share the push and exchange momentum along the normal.
 		static void Resolve(Rigidbody a, Rigidbody b, Vector3 n, float depth)
 		{
@@ -354,7 +358,7 @@ namespace UnityEngine
 			}
 			float va = Vector3.Dot(a.velocity, n), vb = b ? Vector3.Dot(b.velocity, n) : 0f;
 			if (va - vb >= 0f) return;
-			if (!b) { a.velocity -= 2f * va * n; return; }
+			if (!b) { a.velocity -= (va > -bounceThreshold ? 1f : 2f) * va * n; return; }
 			float na = (va * (ma - mb) + 2f * mb * vb) / (ma + mb), nb = (vb * (mb - ma) + 2f * ma * va) / (ma + mb);
 			a.velocity += (na - va) * n;
 			b.velocity += (nb - vb) * n;

@@ -486,7 +486,8 @@ namespace UnityEngine
 		public T Call<T>(string methodName, params object[] args) { return Result<T>(Record(methodName, args)); }
 		public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
 		public T CallStatic<T>(string methodName, params object[] args) { return Result<T>(Record(methodName, args)); }
-		public T Get<T>(string fieldName) { string t = className + "." + fieldName; Host.androidCalls.Add(t); return Result<T>(t); }
+		// A string field answers its own qualified name (e.g. "android.content.Intent.ACTION_SEND").
+		public T Get<T>(string fieldName) { string t = className + "." + fieldName; Host.androidCalls.Add(t); return typeof(T) == typeof(string) ? (T)(object)t : Result<T>(t); }
 		public void Set<T>(string fieldName, T value) { Host.androidCalls.Add(className + "." + fieldName + " = " + Args(new object[] { value })); }
 		public T GetStatic<T>(string fieldName) { return Get<T>(fieldName); }
 		public void SetStatic<T>(string fieldName, T value) { Set(fieldName, value); }

@@ -1,0 +1,374 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Issue 4: the game flow through the objects example/Scenes.cs builds, pressed as their buttons are.
+public class FlowTests
+{
+	static GameControllerScript gc { get { return GameControllerScript.instance; } }
+	static GameSceneScript scene { get { return GameSceneScript.instance; } }
+	static SaveDataScript save { get { return SaveDataScript.instance; } }
+	static int price { get { return DramemexConfigControllerScript.instance.TokensForContinue(); } }
+
+	static void Boot(AdControllerScript.EAdSystem ads = AdControllerScript.EAdSystem.Editor)
+	{
+		Game.adSystem = ads;
+		DownloadManagerScript.serverAddress = new Uri(AppContext.BaseDirectory + "Config/").AbsoluteUri;
+		try
+		{
+			Assert.True(Game.Boot(BootTests.NewDataPath()) > 0);
+			// Ended games post no scores to the sample config's server (none runs here).
+			OwnProduct().Remove("influenceurl");
+		}
+		finally
+		{
+			Game.adSystem = AdControllerScript.EAdSystem.Editor;
+		}
+	}
+
+	// This game's entry in the remote config.
+	static Dictionary<string, object> OwnProduct()
+	{
+		DramemexConfigControllerScript remote = DramemexConfigControllerScript.instance;
+		return (Dictionary<string, object>)remote.GetAllProducts()[remote.appID];
+	}
+
+	// A tap on the button object of that name (NGUI sends OnClick, its onClick calls the handler).
+	static void Press(string button)
+	{
+		GameObject.Find(button).SendMessage("OnClick");
+	}
+
+	static bool RunUntil(Func<bool> done, float seconds = 10)
+	{
+		for (int frame = (int)(seconds * 60); frame > 0 && !done(); frame--)
+		{
+			Host.RunFrame();
+		}
+		return done();
+	}
+
+	static bool IsOpen(PanelScript panel)
+	{
+		return panel.GetPanelState() == PanelScript.EState.Open;
+	}
+
+	static bool TitleBack()
+	{
+		return gc.GetState() == EGameState.Title && IsOpen(gc.titlescreenPanel);
+	}
+
+	// From the open title screen: the start button, any tutorial pressed away, play under way.
+	static void StartPlaying()
+	{
+		Press("StartGameButton");
+		Assert.Equal(EGameState.Ingame, gc.GetState());
+		if (gc.IsTutorialDisplayed())
+		{
+			Press("Tutorial");
+		}
+		Assert.True(RunUntil(() => scene.GetState() == GameSceneBaseScript.EState.Normal));
+	}
+
+	// Loses through the game's own path (what the grid calls when a tile reaches the paddle), then
+	// waits for the continue offer to open or the title screen to come back.
+	static void Lose()
+	{
+		scene.SetGameOver();
+		Assert.True(RunUntil(() => IsOpen(gc.continuePanel) || TitleBack()));
+	}
+
+	[Fact]
+	public void PlaysFromTitleThroughTokenContinueBackToTitleWithBestScore()
+	{
+		Boot();
+		Assert.Equal(EGameState.Title, gc.GetState());
+		save.SetActiveItem("shopitem3");
+		Press("StartGameButton");
+		Assert.Equal(GameSceneBaseScript.EState.Start, scene.GetState());
+		Assert.Equal(GameSceneScript.EShopItem.Item3, scene.currentItem);
+		Assert.True(gc.IsTutorialDisplayed());
+		Host.RunSeconds(1);
+		Assert.Equal(GameSceneBaseScript.EState.Start, scene.GetState());
+		Assert.False(gc.IsGameInteractive());
+		Press("Tutorial");
+		Assert.True(RunUntil(() => scene.Score() > 0));
+		Assert.True(gc.IsGameInteractive());
+		Assert.NotEqual(GridControllerScript.EState.IntroIdle, scene.gridController.GetState());
+
+		// A token pickup's award: saved and shown with its popup and text.
+		gc.AwardTokens(price, "BONUS", true);
+		ValueAndChangeDisplayScript tokens = gc.globalPanelScript.tokensDisplay;
+		Assert.Equal(price.ToString(), tokens.valueLabel.text);
+		Assert.Equal("+" + price, tokens.changeLabel.text);
+		Assert.Equal("BONUS", tokens.changeInfoLabel.text);
+		Assert.Equal(UIBarSliderScript.EState.Onscreen, tokens.changeObject.GetState());
+		Host.RunFrame();
+		Assert.Contains("Tokens\t" + price, System.IO.File.ReadAllText(Host.dataPath + "/playerprefs.txt"));
+
+		Lose();
+		Assert.Equal(EGameState.Continue, gc.GetState());
+		Assert.True(GameObject.Find("TokenButton").activeSelf);
+		Assert.Equal(price.ToString(), gc.continuePanel.tokenPriceLabel.text);
+		Press("TokenButton");
+		Assert.Equal(0, save.GetTokens());
+		Assert.Equal(EGameState.Ingame, gc.GetState());
+		Assert.True(gc.IsContinue());
+		Assert.True(RunUntil(() => scene.GetState() == GameSceneBaseScript.EState.Normal));
+		Assert.Equal("-" + price, tokens.changeLabel.text);
+		Assert.Equal(1f, Time.timeScale);
+
+		int score = scene.Score();
+		Assert.True(score > 0);
+		Lose();
+		Assert.Equal(EGameState.Title, gc.GetState());
+		Assert.Equal(score, save.GetScore());
+		Assert.True(RunUntil(() => scene.gridController.GetState() == GridControllerScript.EState.IntroIdle));
+		Assert.Equal(GameSceneBaseScript.EState.Intro, scene.GetState());
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Empty(Host.exceptions);
+	}
+
+	[Fact]
+	public void ContinueOfferedOncePerGameAndAgainAfterEachHundredthRow()
+	{
+		Boot();
+		// Rows start at 99 from the next game on (the grid's reset at the title screen).
+		scene.gridController.startTileHealth = 99;
+		StartPlaying();
+		Lose();
+		Press("VideoButton");
+		Assert.Equal(EGameState.Ingame, gc.GetState());
+		Assert.True(RunUntil(() => scene.GetState() == GameSceneBaseScript.EState.Normal));
+		Lose();
+		Assert.True(TitleBack());
+
+		StartPlaying();
+		Lose();
+		Assert.Equal(EGameState.Continue, gc.GetState());
+		Press("VideoButton");
+		Assert.True(RunUntil(() => scene.gridController.GetState() == GridControllerScript.EState.Launch && gc.IsGameInteractive()));
+		// One round's swipe; the next row is the 100th, and the grid's rule gives the continue back.
+		Assert.Equal(100, scene.gridController.newTileHealth);
+		Host.SetMousePosition(new Vector3(540, 960, 0));
+		Host.SetMouseButton(0, true);
+		Host.RunFrame();
+		for (int i = 1; i <= 10; i++)
+		{
+			Host.SetMousePosition(new Vector3(540 + 10 * i, 960 - 30 * i, 0));
+			Host.RunFrame();
+		}
+		// The cursor shows where the touch started.
+		Assert.True(gc.globalPanelScript.cursor.activeSelf);
+		Vector3 start = gc.nguiCamera.ScreenToWorldPoint(new Vector3(540, 960, 0));
+		Assert.True((gc.globalPanelScript.cursor.transform.position - start).magnitude < 0.01f);
+		Host.SetMouseButton(0, false);
+		Assert.True(RunUntil(() => scene.gridController.newTileHealth == 101, 30));
+		Lose();
+		Assert.Equal(EGameState.Continue, gc.GetState());
+	}
+
+	[Fact]
+	public void TokenPriceAndShortBalanceSendsToShop()
+	{
+		Boot();
+		gc.AwardTokens(price - 1, "", true);
+		StartPlaying();
+		Lose();
+		Assert.Equal(EGameState.Continue, gc.GetState());
+		Assert.False(gc.continuePanel.tokenButton.activeSelf);
+		gc.continuePanel.OnTokenPress();
+		Assert.Equal(EGameState.Shop, gc.GetState());
+		Assert.Equal(price - 1, save.GetTokens());
+		Assert.True(RunUntil(() => IsOpen(gc.shopPanel)));
+
+		// Tokens bought in the shop, and back to the offer, which now takes them.
+		gc.AwardTokens(1, "", true);
+		Press("ExitShopButton");
+		Assert.Equal(EGameState.Continue, gc.GetState());
+		Assert.True(RunUntil(() => IsOpen(gc.continuePanel)));
+		Assert.True(gc.continuePanel.tokenButton.activeSelf);
+		Press("TokenButton");
+		Assert.Equal(0, save.GetTokens());
+		Assert.Equal(EGameState.Ingame, gc.GetState());
+	}
+
+	[Fact]
+	public void NoAdsPlayersContinueWithoutVideoElseNoOfferWithoutOptions()
+	{
+		Boot(AdControllerScript.EAdSystem.None);
+		save.SetScore(1000);
+		StartPlaying();
+		Lose();
+		Assert.True(TitleBack());
+		Assert.Equal(1000, save.GetScore());
+
+		save.SetNoAds(true);
+		StartPlaying();
+		Lose();
+		Assert.Equal(EGameState.Continue, gc.GetState());
+		Assert.True(gc.continuePanel.videoButton.activeSelf);
+		Assert.Equal("UI_button_play", gc.continuePanel.videoButtonIcon.spriteName);
+		Press("VideoButton");
+		Assert.Equal(EGameState.Ingame, gc.GetState());
+		Assert.True(gc.IsContinue());
+	}
+
+	[Fact]
+	public void InterstitialOnceEveryAdIntervalGames()
+	{
+		Boot(AdControllerScript.EAdSystem.Heyzap);
+		int interval = DramemexConfigControllerScript.instance.AdInterval();
+		for (int game = 1; game <= interval + 1; game++)
+		{
+			StartPlaying();
+			Lose();
+			if (gc.GetState() == EGameState.Continue)
+			{
+				Press("EndGameButton");
+			}
+			Assert.True(RunUntil(() => TitleBack() && !AdControllerScript.instance.IsDisplayingFullscreenAd()));
+			Assert.Equal(game < interval ? 0 : 1, Heyzap.HZInterstitialAd.host.showCount);
+		}
+	}
+
+	[Fact]
+	public void PressesIgnoredWhilePanelNotOpen()
+	{
+		Boot();
+		gc.AwardTokens(price, "", true);
+		Press("StartGameButton");
+		Assert.Equal(PanelScript.EState.Closing, gc.titlescreenPanel.GetPanelState());
+		Press("ShopButton");
+		Assert.Equal(EGameState.Ingame, gc.GetState());
+		Press("Tutorial");
+		Assert.True(RunUntil(() => scene.GetState() == GameSceneBaseScript.EState.Normal));
+
+		scene.SetGameOver();
+		Assert.True(RunUntil(() => gc.GetState() == EGameState.Continue));
+		Assert.NotEqual(PanelScript.EState.Open, gc.continuePanel.GetPanelState());
+		Press("TokenButton");
+		Press("EndGameButton");
+		Assert.Equal(price, save.GetTokens());
+		Assert.Equal(EGameState.Continue, gc.GetState());
+		Assert.True(RunUntil(() => IsOpen(gc.continuePanel)));
+		Press("EndGameButton");
+		Assert.Equal(EGameState.Title, gc.GetState());
+		// The title's bars slide on in their order.
+		Host.RunFrame();
+		Assert.Equal(UIBarSliderScript.EState.MovingOnscreen, gc.titlescreenPanel.titleBar.GetState());
+		Assert.Equal(UIBarSliderScript.EState.Offscreen, gc.titlescreenPanel.optionsBar.GetState());
+		Press("ShopButton");
+		Assert.Equal(EGameState.Title, gc.GetState());
+	}
+
+	[Fact]
+	public void StateStackAndPause()
+	{
+		Boot();
+		gc.PushState(EGameState.Pause);
+		gc.PopState();
+		Assert.Equal(EGameState.Title, gc.GetState());
+		Assert.True(IsOpen(gc.titlescreenPanel));
+
+		StartPlaying();
+		Press("PauseButton");
+		Assert.True(gc.IsPaused());
+		Assert.Equal(0f, Time.timeScale);
+		Assert.False(gc.IsGameInteractive());
+		gc.SetTimeScale(0.5f);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.True(RunUntil(() => IsOpen(gc.pausePanel)));
+		Press("ResumeButton");
+		Assert.Equal(EGameState.Ingame, gc.GetState());
+		Assert.Equal(0.5f, Time.timeScale);
+		gc.SetTimeScale(1);
+		Assert.True(RunUntil(() => gc.pausePanel.GetPanelState() == PanelScript.EState.Closed));
+
+		// Quit from the pause ends the game with no continue.
+		Press("PauseButton");
+		Press("QuitButton");
+		Assert.True(RunUntil(TitleBack));
+
+		ConfigCommonScript.instance.enablePauseFunction = false;
+		StartPlaying();
+		Press("PauseButton");
+		Assert.False(gc.IsPaused());
+		Assert.Equal(EGameState.Ingame, gc.GetState());
+	}
+
+	[Fact]
+	public void TitleSoundRateLeaderboardAndFacebook()
+	{
+		Boot();
+		AudioSource music = MusicControllerScript.instance.GetComponent<AudioSource>();
+		Assert.True(music.isPlaying);
+		Assert.Equal("IngameMusic", music.clip.name);
+		Assert.Equal(0.5f, music.volume);
+		Press("SoundButton");
+		Assert.False(save.MusicEnabled());
+		Assert.False(save.SFXEnabled());
+		Assert.False(music.isPlaying);
+		Host.RunFrame();
+		Assert.Equal("UI_button_sound", gc.titlescreenPanel.soundButton.normalSprite);
+		Press("SoundButton");
+		Assert.True(save.MusicEnabled() && save.SFXEnabled() && music.isPlaying);
+
+		Press("RateButton");
+		Assert.Contains(ConfigCommonScript.instance.androidShareLink, Host.openedURLs);
+		Press("LeaderboardButton");
+		Assert.Contains("leaderboard:" + ConfigCommonScript.instance.androidLeaderboardName, Prime31.PlayGameServices.hostShown);
+		gc.titlescreenPanel.OnFacebookInvite();
+		Assert.Contains(ConfigCommonScript.instance.facebookInviteLink, Host.openedURLs);
+	}
+
+	[Fact]
+	public void TitleShopGooglePlayAndChristmasCountdown()
+	{
+		Boot();
+		// The shop alert: only an affordable item not owned (the default item is had from the start).
+		GameObject alert = gc.titlescreenPanel.shopButtonAlert;
+		Assert.False(alert.activeSelf);
+		gc.AwardTokens(100, "", true);
+		Host.RunFrame();
+		Assert.True(alert.activeSelf);
+		save.SetShopPurchaseItem("shopitem2", true);
+		Host.RunFrame();
+		Assert.False(alert.activeSelf);
+
+		Press("ShopButton");
+		Assert.Equal(EGameState.Shop, gc.GetState());
+		Assert.True(RunUntil(() => IsOpen(gc.shopPanel) && gc.titlescreenPanel.GetPanelState() == PanelScript.EState.Closed));
+		Press("ExitShopButton");
+		Assert.True(RunUntil(TitleBack));
+
+		// Signed in: sign-out only once confirmed.
+		SocialControllerScript social = SocialControllerScript.instance;
+		Assert.True(social.authenticated);
+		Press("GooglePlayButton");
+		Assert.True(RunUntil(() => AlertPanelScript.instance.state == AlertPanelScript.EState.On));
+		Press("CrossButton");
+		Assert.True(social.authenticated);
+		Assert.True(RunUntil(() => AlertPanelScript.instance.state == AlertPanelScript.EState.Off));
+		Press("GooglePlayButton");
+		Assert.True(RunUntil(() => AlertPanelScript.instance.state == AlertPanelScript.EState.On));
+		Press("TickButton");
+		Assert.False(social.authenticated);
+		Assert.False(save.AutoSignInGooglePlay());
+		Assert.True(RunUntil(() => AlertPanelScript.instance.state == AlertPanelScript.EState.Off));
+		Press("GooglePlayButton");
+		Assert.True(RunUntil(() => social.authenticated));
+
+		// The countdown shows where the remote config allows it, in its last 24 days.
+		GameObject countdown = gc.titlescreenPanel.timeTillChristmasDisplay;
+		Assert.False(countdown.activeSelf);
+		OwnProduct()["christmascountdown"] = true;
+		Host.RunFrame();
+		DateTime now = DateTime.Now;
+		DateTime christmas = new DateTime(now.Year, 12, 25);
+		TimeSpan left = (now > christmas ? christmas.AddYears(1) : christmas) - now;
+		Assert.Equal(left.Days < 24, countdown.activeSelf);
+		Assert.StartsWith(left.Days + " days\n", countdown.GetComponentInChildren<UILabel>().text);
+	}
+}
