@@ -13,6 +13,8 @@ public static class Play
 	// Last frame's board: each tile's health, each pickup (ball or token) as 0.
 	static Dictionary<GameObject, int> board = new Dictionary<GameObject, int>();
 	static List<string> events = new List<string>();
+	// Each entity's cell once a round's new row is on, to tell the drop.
+	static Dictionary<GridEntityScript, IntVector2> cells = new Dictionary<GridEntityScript, IntVector2>();
 	// Break effects and seeds out last frame.
 	static HashSet<GameObject> live = new HashSet<GameObject>();
 
@@ -63,10 +65,15 @@ public static class Play
 			if (GameSceneScript.instance.IsGameOver())
 			{
 				Console.WriteLine("game over: a tile reached the cells around the paddle (" + Near() + "), score " + GameSceneScript.instance.Score());
+				cells.Clear();
 				return true;
 			}
 			Until(() => false, 2);
-			Console.WriteLine("round " + ++round + ": row health " + grid.newTileHealth + ", tiles " + Count(true) + ", pickups " + Count(false)
+			int moved = 0;
+			foreach (KeyValuePair<GridEntityScript, IntVector2> cell in cells)
+				if (cell.Key.gameObject.activeSelf && Math.Abs(cell.Key.gridCell.x - cell.Value.x) + Math.Abs(cell.Key.gridCell.y - cell.Value.y) == 1) moved++;
+			if (cells.Count > 0) Console.WriteLine("  drop: " + moved + " of " + cells.Count + " moved one cell toward the paddle");
+			Console.WriteLine("round " + ++round + ": next row health " + grid.newTileHealth + ", tiles " + Count(true) + ", pickups " + Count(false)
 				+ ", balls " + grid.paddle.textDisplay.text + ", score " + GameSceneScript.instance.Score() + ", tokens " + tokens);
 			Swipe(Aim());
 			float start = Time.time;
@@ -77,6 +84,20 @@ public static class Play
 			Console.WriteLine("  " + hits + " hits, " + effects + " break effects" + (events.Count > 0 ? ", " + string.Join(", ", events) : "")
 				+ "; no ball moving after " + (Time.time - start).ToString("0.0") + " s");
 			events.Clear();
+			cells.Clear();
+			int top = 0, bottom = 0;
+			foreach (ObjectPoolScript pool in grid.entityPools)
+				foreach (GameObject obj in pool.GetAllActiveObjectsList())
+				{
+					GridEntityScript e = obj.GetComponent<GridEntityScript>();
+					BallScript ball = obj.GetComponent<BallScript>();
+					if (ball && ball.state != BallScript.EState.Pickup) continue;
+					cells[e] = e.gridCell;
+					if (e.gridCell.y == grid.grid.numCells.y - 1) top++;
+					else if (e.gridCell.y == 0) bottom++;
+				}
+			if (grid.GetState() == GridControllerScript.EState.CreateTiles)
+				Console.WriteLine("  new row of health " + (grid.newTileHealth - 1) + " hops on: " + top + " onto the top row, " + bottom + " onto the bottom row");
 		}
 	}
 

@@ -1,5 +1,6 @@
 // The start: boots the game as a player does (scene 0, then what the game loads itself) and prints
-// what it shows. Usage: dotnet run --project example [dataPath]
+// what it shows; then plays a game through a continue back to the title screen (Play.cs).
+// Usage: dotnet run --project example [dataPath]
 using System;
 using System.IO;
 using UnityEngine;
@@ -13,7 +14,7 @@ public static class Program
 		Directory.CreateDirectory(dataPath);
 		Console.WriteLine("data: " + dataPath);
 
-		int frames = Game.Boot(dataPath, int.Parse(Environment.GetEnvironmentVariable("SEED") ?? "1"));
+		int frames = Game.Boot(dataPath);
 		if (frames < 0)
 		{
 			Console.WriteLine("boot: the title screen did not open");

@@ -114,6 +114,7 @@ public class ComponentTests
 		SaveDataScript.instance.SetTokens(10);
 		display.SetValue(10);   // the silent start; the panel then follows the saved count
 		Host.RunFrame();
+		Time.timeScale = 0.25f;   // slowed play does not stretch the popup's time
 		Assert.Equal(("10", S.Offscreen), (display.valueLabel.text, display.changeObject.GetState()));
 		GameControllerScript.instance.AwardTokens(-3, "SPENT", false);
 		Assert.Equal("7 -3 SPENT", display.valueLabel.text + " " + display.changeLabel.text + " " + display.changeInfoLabel.text);
@@ -183,7 +184,7 @@ public class ComponentTests
 			}
 			scaled = Go("Scaled");
 			var s = scaled.AddComponent<ScaleAnimatorScript>();
-			(s.durations, s.scales, s.playOnAwake) = (new[] { 0.5f }, new[] { Vector3.one * 3f }, true);
+			(s.durations, s.scales, s.playOnAwake, s.loop) = (new[] { 0.5f }, new[] { Vector3.one * 3f }, true, true);
 			texR = Go("Tex").AddComponent<MeshRenderer>();
 			texR.sharedMaterial = new Material();
 			var t = texR.gameObject.AddComponent<TextueAnimatorScript>();
@@ -202,6 +203,8 @@ public class ComponentTests
 		Assert.True(Quaternion.Angle(Quaternion.Euler(0f, 24f, 0f) * Quaternion.Euler(0f, 0f, 30f), spun.transform.rotation) < 0.1f);
 		Host.RunSeconds(1f);
 		Assert.Equal(Color.white, text.color);
+		Assert.InRange(scaled.transform.localScale.x, 1.5f, 2.5f);   // each loop grows from the start again
+		scaled.GetComponent<ScaleAnimatorScript>().Stop();
 		Near(Vector3.one, scaled.transform.localScale);
 	}
 
