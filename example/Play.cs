@@ -18,7 +18,7 @@ public static class Play
 	// Break effects and seeds out last frame.
 	static HashSet<GameObject> live = new HashSet<GameObject>();
 
-	// Start, the tutorial, a game to its end, a continue, play to the end again, the title screen.
+	// Start, the tutorial, a game to its end, a continue paid in tokens, play to the end again, the title screen.
 	public static bool Run()
 	{
 		gc = GameControllerScript.instance;
@@ -36,17 +36,8 @@ public static class Play
 		Console.WriteLine("continue offered: " + tokens + " tokens earned, a continue costs " + price + "; press the token button");
 		gc.continuePanel.OnTokenPress();
 		Until(() => false, 2);
-		if (gc.GetState() == EGameState.Shop)
-		{
-			// Too few tokens: the game sends the player to the shop. Back out, and take the video.
-			Console.WriteLine("too few tokens: the shop opens; leave it, then press the video button");
-			Until(() => gc.shopPanel.GetPanelState() == PanelScript.EState.Open, 300);
-			gc.shopPanel.OnExitShopPress();
-			if (!Until(() => gc.continuePanel.GetPanelState() == PanelScript.EState.Open, 300)) return Fail("continue offer not back");
-			gc.continuePanel.OnVideoPress();
-			Until(() => false, 2);
-		}
-		Console.WriteLine("continued: tokens " + SaveDataScript.instance.GetTokens() + ", game " + gc.GetState() + ", grid " + grid.GetState()
+		if (gc.GetState() != EGameState.Ingame) return Fail("no continue for tokens");
+		Console.WriteLine("paid " + price + " tokens and continued: tokens left " + SaveDataScript.instance.GetTokens() + ", game " + gc.GetState() + ", grid " + grid.GetState()
 			+ ", tiles " + Count(true) + " left after clearing around the paddle");
 		if (!PlayToEnd()) return false;
 

@@ -564,10 +564,10 @@ public static class Scenes
 		gridController.tokensFor100 = 20;
 		// Per type, in EType order: Ball, Token, Normal, Spinner, Pyramid, Cylinder, Magnet, Fan,
 		// Diamond, SeedBomb.
-		gridController.entityTypeAvailableFrom = new int[] { 1, 3, 1, 8, 12, 16, 25, 30, 40, 20 };
+		gridController.entityTypeAvailableFrom = new int[] { 1, 2, 1, 8, 12, 16, 25, 30, 40, 20 };
 		gridController.easyEntityTypePerRowMin = new int[] { 1, 0, 1, 0, 0, 0, 0, 0, 0, 0 };
 		gridController.easyEntityTypePerRowMax = new int[] { 1, 1, 6, 2, 2, 2, 1, 1, 1, 1 };
-		gridController.easyEntityTypeWeight = new float[] { 0f, 0.15f, 1f, 0.3f, 0.3f, 0.3f, 0.1f, 0.1f, 0.1f, 0.1f };
+		gridController.easyEntityTypeWeight = new float[] { 0f, 0.6f, 1f, 0.3f, 0.3f, 0.3f, 0.1f, 0.1f, 0.1f, 0.1f };
 		gridController.easyNumberOfEntitiesPerRowWeights = new float[] { 0f, 0f, 0.3f, 0.4f, 0.2f, 0.1f };
 		gridController.easySpawnDirectionWeights = new float[] { 0.4f, 0.4f, 0.2f };
 		gridController.hardEntityTypePerRowMin = new int[] { 1, 0, 1, 0, 0, 0, 0, 0, 0, 0 };

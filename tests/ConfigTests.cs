@@ -92,7 +92,7 @@ public class ConfigTests
 		{
 			Boot("http://127.0.0.1:" + port + "/");
 			Assert.True(RunUntil(Filled));
-			Assert.Equal(15, DramemexConfigControllerScript.instance.TokensForContinue());
+			Assert.Equal(5, DramemexConfigControllerScript.instance.TokensForContinue());
 			lock (requests)
 			{
 				Assert.Contains(requests, r => r.StartsWith("/dramemexconfig.json?t="));
@@ -131,10 +131,10 @@ public class ConfigTests
 	{
 		Boot(sampleUrl);
 		Assert.True(RunUntil(() => DramemexConfigControllerScript.instance.GetAllProducts() != null));
-		SaveDataScript.instance.SetTokens(15);
+		SaveDataScript.instance.SetTokens(5);
 		ContinuePanelScript continuePanel = GameControllerScript.instance.continuePanel;
 		continuePanel.Open();
-		Assert.Equal("15", continuePanel.tokenPriceLabel.text);
+		Assert.Equal("5", continuePanel.tokenPriceLabel.text);
 		Assert.True(continuePanel.tokenButton.activeSelf);
 		Assert.Equal("NICE ONE!", continuePanel.titleText.text);
 		Assert.Equal("KEEP YOUR SCORE?", continuePanel.subtitleText.text);
@@ -195,7 +195,7 @@ public class ConfigTests
 		Assert.Null(config.GetAllProducts());
 		Host.RunSeconds(12);
 		Assert.True(RunUntil(Filled));
-		Assert.Equal(15, config.TokensForContinue());
+		Assert.Equal(5, config.TokensForContinue());
 	}
 
 	// BackgroundLoadManagerScript: one load at a time in queue order; a duplicate request joins the
