@@ -82,9 +82,6 @@ public class DownloadManagerScript : MonoBehaviour
 		}
 		downloading = false;
 
-		if (item.callback != null)
-		{
-			item.callback(item.file, success);
-		}
+		item.callback(item.file, success);
 	}
 }

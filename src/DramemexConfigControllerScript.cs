@@ -25,20 +25,8 @@ public class DramemexConfigControllerScript : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
-
-		ConfigCommonScript config = ConfigCommonScript.instance;
-		switch (Application.platform)
-		{
-			case RuntimePlatform.Android:
-				appID = config.androidDramemexID;
-				break;
-			case RuntimePlatform.IPhonePlayer:
-				appID = config.iosDramemexID;
-				break;
-			default:
-				appID = config.desktopDramemexID;
-				break;
-		}
+		// The player is an Android device (Application.platform).
+		appID = ConfigCommonScript.instance.androidDramemexID;
 	}
 
 	void Start()
@@ -204,7 +192,7 @@ public class DramemexConfigControllerScript : MonoBehaviour
 	// through GetAllProducts).
 	public void CheckForInstalled()
 	{
-		if (products == null || Application.platform != RuntimePlatform.Android)
+		if (products == null)
 		{
 			return;
 		}

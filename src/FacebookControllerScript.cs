@@ -7,18 +7,13 @@ public class FacebookControllerScript : MonoBehaviour
 
 	void Awake()
 	{
-		if (instance != null && instance != this)
-		{
-			Destroy(this);
-			return;
-		}
 		instance = this;
 	}
 
 	public bool IsInitialised()
 	{
 		ConfigCommonScript config = ConfigCommonScript.instance;
-		return config != null && !string.IsNullOrEmpty(config.facebookAppID) && !string.IsNullOrEmpty(config.facebookInviteLink);
+		return !string.IsNullOrEmpty(config.facebookAppID) && !string.IsNullOrEmpty(config.facebookInviteLink);
 	}
 
 	public void FacebookAppInvite()

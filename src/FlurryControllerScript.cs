@@ -11,11 +11,6 @@ public class FlurryControllerScript : MonoBehaviour
 
 	void Awake()
 	{
-		if (instance != null && instance != this)
-		{
-			Destroy(this);
-			return;
-		}
 		instance = this;
 	}
 

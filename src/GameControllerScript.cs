@@ -39,12 +39,6 @@ public class GameControllerScript : MonoBehaviour
 
 	void Awake()
 	{
-		if(instance != null)
-		{
-			Destroy(gameObject);
-			return;
-		}
-
 		instance = this;
 	}
 
@@ -224,7 +218,7 @@ public class GameControllerScript : MonoBehaviour
 
 	public void ContinueGame()
 	{
-		if(GetState() != EGameState.Continue || !GameScene() || !gameScene.IsGameOver())
+		if(GetState() != EGameState.Continue)
 		{
 			return;
 		}

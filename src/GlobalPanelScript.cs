@@ -22,10 +22,7 @@ public class GlobalPanelScript : MonoBehaviour
 
 	public void ShowCursor(bool show)
 	{
-		if(cursor.activeSelf != show)
-		{
-			cursor.SetActive(show);
-		}
+		cursor.SetActive(show);
 	}
 
 	public void SetCursorPosition(Vector3 position)

@@ -10,11 +10,6 @@ public class IAPControllerScript : MonoBehaviour
 
 	void Awake()
 	{
-		if (instance != null && instance != this)
-		{
-			Destroy(this);
-			return;
-		}
 		instance = this;
 		BillingService.Init(ConfigCommonScript.instance.androidIABPublicKey);
 	}
@@ -32,7 +27,7 @@ public class IAPControllerScript : MonoBehaviour
 		{
 			int index = System.Array.IndexOf(config.productIDs, productID);
 			// Product flags are kept by index; index 0 shares its flag with no-ads.
-			if (index < 0 || SaveDataScript.instance.GetIAPPurchaseItem(index.ToString()))
+			if (SaveDataScript.instance.GetIAPPurchaseItem(index.ToString()))
 			{
 				continue;
 			}
@@ -43,12 +38,12 @@ public class IAPControllerScript : MonoBehaviour
 			}
 			SaveDataScript.instance.SetIAPPurchaseItem(index.ToString(), true);
 
-			if (index == 0 || (config.productRemoveAds != null && index < config.productRemoveAds.Length && config.productRemoveAds[index]))
+			if (index == 0 || config.productRemoveAds[index])
 			{
 				SaveDataScript.instance.SetNoAds(true);
 				AdControllerScript.instance.SuspendAllAdvertising(true);
 			}
-			if (config.productAwardTokens != null && index < config.productAwardTokens.Length && config.productAwardTokens[index] > 0)
+			if (config.productAwardTokens[index] > 0)
 			{
 				GameControllerScript.instance.AwardTokens(config.productAwardTokens[index], string.Empty, true);
 			}

@@ -5,16 +5,10 @@ using UnityEngine;
 /// </summary>
 public static class MathfExt
 {
-	// Blends each entry of a toward the same entry of b by t (0 gives a, 1 gives b). Entries
-	// missing from b keep a's value.
+	// Blends each entry of a toward the same entry of b by t (0 gives a, 1 gives b).
 	public static float[] ArrayLerp(int[] a, int[] b, float t)
 	{
-		float[] result = new float[a.Length];
-		for (int i = 0; i < a.Length; ++i)
-		{
-			result[i] = Mathf.Lerp(a[i], i < b.Length ? b[i] : a[i], t);
-		}
-		return result;
+		return ArrayLerp(System.Array.ConvertAll(a, v => (float)v), System.Array.ConvertAll(b, v => (float)v), t);
 	}
 
 	public static float[] ArrayLerp(float[] a, float[] b, float t)
@@ -22,7 +16,7 @@ public static class MathfExt
 		float[] result = new float[a.Length];
 		for (int i = 0; i < a.Length; ++i)
 		{
-			result[i] = Mathf.Lerp(a[i], i < b.Length ? b[i] : a[i], t);
+			result[i] = Mathf.Lerp(a[i], b[i], t);
 		}
 		return result;
 	}

@@ -7,7 +7,7 @@ public enum EMusic
 	StartupMusic
 }
 
-// Plays one looping music track at a time, from ConfigCommonScript's clips and volume.
+// Plays one of ConfigCommonScript's music clips, looping, at its musicVolume.
 public class MusicControllerScript : MonoBehaviour
 {
 	public static MusicControllerScript instance { get; private set; }
@@ -16,12 +16,6 @@ public class MusicControllerScript : MonoBehaviour
 
 	void Awake()
 	{
-		if(instance != null)
-		{
-			Destroy(gameObject);
-			return;
-		}
-
 		instance = this;
 		source = gameObject.AddComponent<AudioSource>();
 		source.loop = true;
@@ -30,14 +24,7 @@ public class MusicControllerScript : MonoBehaviour
 	public void PlayMusic(EMusic music)
 	{
 		ConfigCommonScript config = ConfigCommonScript.instance;
-		AudioClip clip = music == EMusic.TitleMusic ? config.titleMusic : music == EMusic.IngameMusic ? config.ingameMusic : config.startupMusic;
-		// A track already playing carries on rather than restarting.
-		if(clip == null || (source.clip == clip && source.isPlaying))
-		{
-			return;
-		}
-
-		source.clip = clip;
+		source.clip = music == EMusic.TitleMusic ? config.titleMusic : music == EMusic.IngameMusic ? config.ingameMusic : config.startupMusic;
 		source.volume = config.musicVolume;
 		source.Play();
 	}

@@ -1,14 +1,10 @@
 using UnityEngine;
 
-/// <summary>
-/// Marks an array indexed by an enum, so the inspector labels each entry with the enum's names.
-/// </summary>
+// Marks an array indexed by an enum, for the inspector to label each entry with the enum's names.
+// Only an editor drawer would read the enum, so nothing is kept here.
 public class NamedArrayAttribute : PropertyAttribute
 {
-	public readonly string[] names;
-
 	public NamedArrayAttribute(System.Type enumType)
 	{
-		names = System.Enum.GetNames(enumType);
 	}
 }

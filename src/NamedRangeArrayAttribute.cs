@@ -1,19 +1,10 @@
 using UnityEngine;
 
-/// <summary>
-/// Marks an array indexed by an enum whose entries each lie between min and max, so the inspector
-/// shows a labelled slider per entry.
-/// </summary>
+// Marks an array indexed by an enum whose entries each lie between min and max, for the inspector
+// to show a labelled slider per entry. Only an editor drawer would read these, so nothing is kept.
 public class NamedRangeArrayAttribute : PropertyAttribute
 {
-	public readonly string[] names;
-	public readonly float min;
-	public readonly float max;
-
 	public NamedRangeArrayAttribute(System.Type enumType, float min, float max)
 	{
-		names = System.Enum.GetNames(enumType);
-		this.min = min;
-		this.max = max;
 	}
 }

@@ -17,31 +17,18 @@ public class ObjectPoolScript : MonoBehaviour
 	{
 		for (int i = 0; i < size; ++i)
 		{
-			freeObjects.Add(CreateObject());
+			GameObject obj = Instantiate(prefab, transform);
+			obj.SetActive(false);
+			freeObjects.Add(obj);
 		}
 	}
 
-	GameObject CreateObject()
-	{
-		GameObject obj = Instantiate(prefab, transform);
-		obj.SetActive(false);
-		return obj;
-	}
-
-	/// <summary>
-	/// A free object, set active. When none is free it gives null, unless grow is set: then the
-	/// pool makes one more and size goes up by one.
-	/// </summary>
+	// A free object, set active, or null when none is free (callers never ask it to grow).
 	public GameObject GetFreeObject(bool grow)
 	{
 		if (freeObjects.Count == 0)
 		{
-			if (!grow)
-			{
-				return null;
-			}
-			freeObjects.Add(CreateObject());
-			++size;
+			return null;
 		}
 		GameObject obj = freeObjects[freeObjects.Count - 1];
 		freeObjects.RemoveAt(freeObjects.Count - 1);

@@ -25,10 +25,7 @@ public class PanelScript : MonoBehaviour
 		{
 			foreach(UIBarSliderScript bar in allBars)
 			{
-				if(bar)
-				{
-					bar.SetState(UIBarSliderScript.EState.Offscreen);
-				}
+				bar.SetState(UIBarSliderScript.EState.Offscreen);
 			}
 		}
 	}
@@ -66,10 +63,7 @@ public class PanelScript : MonoBehaviour
 		case EState.Closing:
 			foreach(UIBarSliderScript bar in allBars)
 			{
-				if(bar)
-				{
-					bar.SetState(UIBarSliderScript.EState.MovingOffscreen);
-				}
+				bar.SetState(UIBarSliderScript.EState.MovingOffscreen);
 			}
 			break;
 		}
@@ -84,14 +78,6 @@ public class PanelScript : MonoBehaviour
 		case EState.Opening:
 			// The next bar starts only once the one before it is on screen; hidden bars are skipped.
 			foreach(UIBarSliderScript bar in openOrder)
-			{
-				if(!BarDone(bar, UIBarSliderScript.EState.Onscreen))
-				{
-					bar.SetState(UIBarSliderScript.EState.MovingOnscreen);
-					return;
-				}
-			}
-			foreach(UIBarSliderScript bar in allBars)
 			{
 				if(!BarDone(bar, UIBarSliderScript.EState.Onscreen))
 				{
@@ -116,6 +102,6 @@ public class PanelScript : MonoBehaviour
 
 	bool BarDone(UIBarSliderScript bar, UIBarSliderScript.EState target)
 	{
-		return !bar || !bar.gameObject.activeInHierarchy || bar.GetState() == target;
+		return !bar.gameObject.activeInHierarchy || bar.GetState() == target;
 	}
 }

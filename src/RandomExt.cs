@@ -16,39 +16,29 @@ public static class RandomExt
 	public static float Range(float min, float max, bool inclusive = true)
 	{
 		float value = Random.Range(min, max);
-		if (!inclusive && value >= max && max > min)
+		if (!inclusive && value >= max)
 		{
 			value = min;
 		}
 		return value;
 	}
 
-	/// <summary>
-	/// Picks an index with a chance in proportion to its weight, e.g. {1, 3} gives index 1 three
-	/// times in four. Zero and negative weights are never picked; when no weight is positive it
-	/// gives 0.
-	/// </summary>
+	// Picks an index with a chance in proportion to its weight, e.g. {1, 3} gives index 1 three
+	// times in four. Zero weights are never picked.
 	public static int WeightedRange(float[] weights)
 	{
 		float total = 0f;
+		foreach (float weight in weights)
+		{
+			total += weight;
+		}
+		float pick = Random.Range(0f, total);
 		int last = 0;
 		for (int i = 0; i < weights.Length; ++i)
 		{
 			if (weights[i] > 0f)
 			{
-				total += weights[i];
 				last = i;
-			}
-		}
-		if (total <= 0f)
-		{
-			return 0;
-		}
-		float pick = Random.Range(0f, total);
-		for (int i = 0; i < weights.Length; ++i)
-		{
-			if (weights[i] > 0f)
-			{
 				pick -= weights[i];
 				if (pick < 0f)
 				{
@@ -60,20 +50,15 @@ public static class RandomExt
 		return last;
 	}
 
-	/// <summary>
-	/// Fisher-Yates shuffle. With copy false the list itself is shuffled and returned; with copy
-	/// true a shuffled copy is returned and the list is left as it was.
-	/// </summary>
-	public static List<T> Shuffle<T>(this List<T> list, bool copy)
+	// Fisher-Yates shuffle of the list itself; callers ask for no copy (copy false).
+	public static void Shuffle<T>(this List<T> list, bool copy)
 	{
-		List<T> result = copy ? new List<T>(list) : list;
-		for (int i = result.Count - 1; i > 0; --i)
+		for (int i = list.Count - 1; i > 0; --i)
 		{
 			int j = Random.Range(0, i + 1);
-			T temp = result[i];
-			result[i] = result[j];
-			result[j] = temp;
+			T temp = list[i];
+			list[i] = list[j];
+			list[j] = temp;
 		}
-		return result;
 	}
 }

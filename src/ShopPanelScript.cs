@@ -8,12 +8,6 @@ public class ShopPanelScript : PanelScript
 
 	void Awake()
 	{
-		if(instance != null)
-		{
-			Destroy(gameObject);
-			return;
-		}
-
 		instance = this;
 	}
 
@@ -22,7 +16,7 @@ public class ShopPanelScript : PanelScript
 	{
 		ConfigCommonScript config = ConfigCommonScript.instance;
 		int tokens = SaveDataScript.instance.GetTokens();
-		for(int i = 0; i < config.ids.Length && i < config.prices.Length; i++)
+		for(int i = 0; i < config.ids.Length; i++)
 		{
 			if(config.ids[i] != config.defaultItem && !SaveDataScript.instance.GetShopPurchaseItem(config.ids[i]) && config.prices[i] <= tokens)
 			{

@@ -18,7 +18,8 @@ public class SkillzWrapperScript : MonoBehaviour
 
 	void Awake()
 	{
-		if (instance != null && instance != this)
+		// The Skillz delegate's copy wakes first; the common scene's drops out.
+		if (instance != null)
 		{
 			Destroy(this);
 			return;

@@ -7,7 +7,7 @@ using UnityEngine;
 public static class Vector3Ext
 {
 	// One of the allowed axes, pointing either way, e.g. (true, false, true) gives one of +x, -x,
-	// +z, -z. With no axis allowed it is zero.
+	// +z, -z.
 	public static Vector3 RandomAxisVector(bool x, bool y, bool z)
 	{
 		List<Vector3> axes = new List<Vector3>(3);
@@ -23,10 +23,6 @@ public static class Vector3Ext
 		{
 			axes.Add(Vector3.forward);
 		}
-		if (axes.Count == 0)
-		{
-			return Vector3.zero;
-		}
 		Vector3 axis = axes[RandomExt.Range(0, axes.Count)];
 		return RandomExt.Range(0, 2) == 0 ? axis : -axis;
 	}
@@ -40,7 +36,7 @@ public static class Vector3Ext
 	{
 		movement.y = 0f;
 		float distance = movement.magnitude;
-		if (distance <= 0f || radius <= 0f)
+		if (distance <= 0f)
 		{
 			return Quaternion.identity;
 		}
@@ -48,17 +44,10 @@ public static class Vector3Ext
 		return Quaternion.AngleAxis(distance / radius * Mathf.Rad2Deg, axis);
 	}
 
-	// Where the ray's line meets the plane (also behind the ray's origin). A ray parallel to the
-	// plane gives its origin.
+	// Where the ray's line meets the plane (also behind the ray's origin).
 	public static Vector3 GetPointOnPlaneFromRay(Plane plane, Ray ray)
 	{
-		float along = Vector3.Dot(plane.normal, ray.direction);
-		if (Mathf.Abs(along) < 1e-6f)
-		{
-			return ray.origin;
-		}
-		float distance = -(Vector3.Dot(plane.normal, ray.origin) + plane.distance) / along;
-		return ray.origin + ray.direction * distance;
+		return ray.GetPoint(-(Vector3.Dot(plane.normal, ray.origin) + plane.distance) / Vector3.Dot(plane.normal, ray.direction));
 	}
 
 	// The vector turned about axis by degrees.

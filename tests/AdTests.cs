@@ -1,24 +1,20 @@
 using System;
-using System.IO;
 using Billing;
 using Heyzap;
 using UnityEngine;
 using Xunit;
+using static Shared;
 using Sys = AdControllerScript.EAdSystem;
 
 // Ads and rewarded videos through AdControllerScript, ReceptivControllerScript and the ad stand-ins,
 // booted as the start boots (the config's video reward is 25, the ad interval 3).
 public class AdTests : IDisposable
 {
-	static readonly string server = new Uri(AppContext.BaseDirectory + "Config/").AbsoluteUri;
 	AdControllerScript ad;
 	int tokens0;
 
-	// Game.adSystem and the config server are static: back to the start's values after each test.
 	public void Dispose()
 	{
-		Game.adSystem = Sys.Editor;
-		DownloadManagerScript.serverAddress = server;
 		BillingService.hostReset();
 	}
 
@@ -26,15 +22,7 @@ public class AdTests : IDisposable
 	// first ads load.
 	void Boot(Sys sys, string product = null, string dataPath = null)
 	{
-		Game.adSystem = sys;
-		DownloadManagerScript.serverAddress = server;
-		if (product != null)
-		{
-			string dir = BootTests.NewDataPath();
-			File.WriteAllText(Path.Combine(dir, "dramemexconfig.json"), "{\"products\":{\"thisgame\":{" + product + "}}}");
-			DownloadManagerScript.serverAddress = new Uri(dir + "/").AbsoluteUri;
-		}
-		Assert.True(Game.Boot(dataPath ?? BootTests.NewDataPath()) > 0);
+		Shared.Boot(product == null ? null : ServeConfig("{\"products\":{\"thisgame\":{" + product + "}}}"), sys, dataPath);
 		Host.RunSeconds(1);
 		ad = AdControllerScript.instance;
 		tokens0 = Tokens();
@@ -42,23 +30,12 @@ public class AdTests : IDisposable
 
 	static int Tokens() { return SaveDataScript.instance.GetTokens(); }
 	static ContinuePanelScript Panel() { return GameControllerScript.instance.continuePanel; }
-	static void Press(string button) { GameObject.Find(button).SendMessage("OnClick"); }
-
-	static void RunUntil(Func<bool> done)
-	{
-		for (int i = 0; i < 900 && !done(); i++) Host.RunFrame();
-		Assert.True(done());
-	}
 
 	// A game started from the title screen and lost (a tile reached the paddle).
 	static void LoseAGame()
 	{
-		GameControllerScript.instance.titlescreenPanel.StartGame();
-		Host.RunFrame();
-		GameControllerScript.instance.globalPanelScript.OnTutorialPress();
-		RunUntil(() => GameSceneScript.instance.GetState() == GameSceneBaseScript.EState.Normal);
-		GameSceneScript.instance.SetGameOver();
-		Host.RunSeconds(2);
+		StartPlaying();
+		Lose();
 	}
 
 	static void Continued()
@@ -67,29 +44,20 @@ public class AdTests : IDisposable
 		Assert.True(GameControllerScript.instance.IsContinue());
 	}
 
+	// None: no video (a lost game then ends: FlowTests). Editor: videos reward at once, no interstitials
+	// (its continue by video: FlowTests).
 	[Fact]
-	public void NoneHasNoVideosSoALostGameEnds()
+	public void NoneHasNoVideosAndEditorVideosRewardAtOnce()
 	{
 		Boot(Sys.None);
 		Assert.False(ad.VideoAdReady());
 		Assert.False(ad.DisplayVideoAd(AdControllerScript.ERewardType.Tokens));
 		Assert.Equal(tokens0, Tokens());
-		LoseAGame();
-		Assert.Equal(EGameState.Title, GameControllerScript.instance.GetState());
-		Assert.Empty(Host.exceptions);
-	}
 
-	[Fact]
-	public void EditorVideosRewardAtOnce()
-	{
 		Boot(Sys.Editor);
 		Assert.True(ad.DisplayVideoAd(AdControllerScript.ERewardType.Tokens));
 		Assert.Equal(tokens0 + 25, Tokens());
 		Assert.False(ad.DisplayInterstitialAd()); // the editor suspends advertising
-		LoseAGame();
-		Assert.Equal(PanelScript.EState.Open, Panel().GetPanelState());
-		Press("VideoButton");
-		Continued();
 		Assert.Empty(Host.exceptions);
 	}
 
@@ -163,20 +131,11 @@ public class AdTests : IDisposable
 		Assert.Equal(1, HZIncentivizedAd.host.showCount);
 	}
 
-	// A game's end shows an interstitial once the interval's games are played; none when the interval is
-	// 0 or the config turns interstitials off.
+	// No interstitial when the interval is 0 or the config turns them off (the interval's count:
+	// FlowTests).
 	[Fact]
 	public void InterstitialsFollowTheIntervalAndTheConfig()
 	{
-		Boot(Sys.Heyzap, "\"adinterval\":1");
-		LoseAGame();
-		Press("EndGameButton");
-		Assert.Equal(EGameState.Title, GameControllerScript.instance.GetState());
-		Assert.Equal(1, HZInterstitialAd.host.showCount);
-		Assert.True(ad.IsDisplayingFullscreenAd());
-		Host.RunSeconds(2.1f);
-		Assert.False(ad.IsDisplayingFullscreenAd());
-
 		Boot(Sys.Heyzap, "\"adinterval\":0");
 		Assert.True(HZInterstitialAd.IsAvailable());
 		Assert.False(ad.DisplayInterstitialAd());

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Shared;
 using Bar = UIBarSliderScript;
 using S = UIBarSliderScript.EState;
 
@@ -30,11 +26,6 @@ public class ComponentTests
 		if (parent != null) go.transform.SetParent(parent.transform, false);
 		go.transform.localPosition = new Vector3(x, y, 0f);
 		return go;
-	}
-
-	static void Boot()
-	{
-		Assert.True(Game.Boot(BootTests.NewDataPath()) > 0);
 	}
 
 	static void Near(Vector3 expected, Vector3 actual)
@@ -393,8 +384,7 @@ public class ComponentTests
 		Assert.Same(token.GetComponent<CollectibleTokenScript>().collectSound, SFXControllerScript.instance.GetComponent<AudioSource>().lastOneShot);
 
 		// In a game the paddle's trigger takes back a pickup ball that enters it; the ball waiting there stays.
-		GameControllerScript.instance.StartGame();
-		GameControllerScript.instance.globalPanelScript.tutorial.SendMessage("OnClick");
+		StartGame();
 		Host.RunSeconds(2f);
 		Transform paddle = grid.paddle.transform;
 		BallScript ball = Ball(paddle.position + Vector3.forward * 50f);
@@ -407,41 +397,23 @@ public class ComponentTests
 		Assert.Empty(Host.exceptions);
 	}
 
+	// One post at a time: a second one while the first is in flight is refused; the answer comes back
+	// with its context (a failed post: SocialTests' score queue).
 	[Fact]
 	public void WebPostsOneFormAtATime()
 	{
-		// A one-request server on 127.0.0.1: reads up to the form, answers 200.
-		var server = new TcpListener(IPAddress.Loopback, 0);
-		server.Start();
-		string url = "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + "/score", got = "";
-		Task serve = Task.Run(() =>
-		{
-			using TcpClient c = server.AcceptTcpClient();
-			c.ReceiveTimeout = 2000;
-			byte[] buf = new byte[4096];
-			while (!got.Contains("score=42")) got += Encoding.ASCII.GetString(buf, 0, c.GetStream().Read(buf));
-			c.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
-		});
+		using LocalServer server = new LocalServer();
 		WebBehaviourScript web = null;
 		Load(() => web = Go("Web").AddComponent<WebBehaviourScript>());
 		var results = new List<(object, bool)>();
 		var form = new WWWForm();
 		form.AddField("score", "42");
-		bool Post(string context) { return web.Post(url, form, (c, ok) => results.Add((c, ok)), context); }
-		void Wait(int n) { for (int i = 0; i < 400 && results.Count < n; i++) { Host.RunFrame(); Thread.Sleep(5); } }
-		try
-		{
-			Assert.True(Post("ctx") && web.posting);
-			Assert.False(Post("other"));
-			Wait(1);
-			Assert.True(serve.Wait(2000));
-		}
-		finally { server.Stop(); }
+		bool Post(string context) { return web.Post(server.url + "score", form, (c, ok) => results.Add((c, ok)), context); }
+		Assert.True(Post("ctx") && web.posting);
+		Assert.False(Post("other"));
+		Assert.True(RunUntil(() => results.Count > 0, 10, true));
+		Assert.Equal(("POST /score", "score=42"), server.Requests()[0]);
 		Assert.Equal(new List<(object, bool)> { ("ctx", true) }, results);
 		Assert.False(web.posting);
-		Assert.Contains("POST /score", got);
-		Assert.True(Post("ctx"));   // nothing listens now: the post fails
-		Wait(2);
-		Assert.Equal(("ctx", false), results[1]);
 	}
 }

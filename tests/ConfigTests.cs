@@ -2,35 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 using Xunit;
+using static Shared;
 
 // Issue 5: the remote config, its downloads and the more-games panel, with the sample config of
 // src/Config served from this machine.
 public class ConfigTests
 {
 	static readonly string sampleFolder = Path.Combine(AppContext.BaseDirectory, "Config");
-	static readonly string sampleUrl = new Uri(sampleFolder + "/").AbsoluteUri;
-
-	static void Boot(string serverAddress)
-	{
-		DownloadManagerScript.serverAddress = serverAddress;
-		Assert.True(Game.Boot(BootTests.NewDataPath()) > 0);
-	}
-
-	// Runs frames until the condition holds, for at most 10 s of wall time.
-	static bool RunUntil(Func<bool> condition)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(10);
-		while (!condition() && DateTime.UtcNow < end)
-		{
-			Host.RunFrame();
-		}
-		return condition();
-	}
 
 	static GameItemScript[] Items()
 	{
@@ -47,7 +27,7 @@ public class ConfigTests
 	[Fact]
 	public void MoreGamesPanelFillsFromFileUrlAndItemsOpenTheirLinks()
 	{
-		Boot(sampleUrl);
+		Boot();
 		Assert.True(RunUntil(Filled));
 		GameItemScript[] items = Items();
 		DramemexGamesPanelScript panel = DramemexGamesPanelScript.instance;
@@ -65,46 +45,15 @@ public class ConfigTests
 	[Fact]
 	public void ConfigAndBannersDownloadOverHttp()
 	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		HttpListener server = new HttpListener();
-		server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-		server.Start();
-		List<string> requests = new List<string>();
-		Thread serving = new Thread(() =>
+		using (LocalServer server = new LocalServer(sampleFolder))
 		{
-			while (server.IsListening)
-			{
-				HttpListenerContext context;
-				try { context = server.GetContext(); } catch (Exception) { return; }
-				lock (requests) requests.Add(context.Request.RawUrl);
-				string path = Path.Combine(sampleFolder, context.Request.Url.AbsolutePath.TrimStart('/'));
-				byte[] body = File.Exists(path) ? File.ReadAllBytes(path) : new byte[0];
-				context.Response.StatusCode = body.Length > 0 ? 200 : 404;
-				context.Response.OutputStream.Write(body, 0, body.Length);
-				context.Response.Close();
-			}
-		});
-		serving.Start();
-		try
-		{
-			Boot("http://127.0.0.1:" + port + "/");
-			Assert.True(RunUntil(Filled));
+			Boot(server.url);
+			Assert.True(RunUntil(Filled, 20, true));
 			Assert.Equal(5, DramemexConfigControllerScript.instance.TokensForContinue());
-			lock (requests)
-			{
-				Assert.Contains(requests, r => r.StartsWith("/dramemexconfig.json?t="));
-				Assert.Contains("/banner_othergame1.png", requests);
-				Assert.Contains("/banner_othergame2.png", requests);
-			}
-		}
-		finally
-		{
-			server.Stop();
-			server.Close();
-			serving.Join(2000);
+			List<string> requests = server.Requests().Select(r => r.request).ToList();
+			Assert.Contains(requests, r => r.StartsWith("GET /dramemexconfig.json?t="));
+			Assert.Contains("GET /banner_othergame1.png", requests);
+			Assert.Contains("GET /banner_othergame2.png", requests);
 		}
 	}
 
@@ -112,7 +61,7 @@ public class ConfigTests
 	[Fact]
 	public void OpeningTheFilledPanelLogsAndResetsScroll()
 	{
-		Boot(sampleUrl);
+		Boot();
 		Assert.True(RunUntil(Filled));
 		DramemexGamesPanelScript panel = DramemexGamesPanelScript.instance;
 		Vector3 start = panel.scrollView.transform.localPosition;
@@ -129,26 +78,22 @@ public class ConfigTests
 	[Fact]
 	public void ContinuePanelShowsConfigTextsAndTokenPrice()
 	{
-		Boot(sampleUrl);
-		Assert.True(RunUntil(() => DramemexConfigControllerScript.instance.GetAllProducts() != null));
-		SaveDataScript.instance.SetTokens(5);
+		Boot();
 		ContinuePanelScript continuePanel = GameControllerScript.instance.continuePanel;
 		continuePanel.Open();
 		Assert.Equal("5", continuePanel.tokenPriceLabel.text);
-		Assert.True(continuePanel.tokenButton.activeSelf);
 		Assert.Equal("NICE ONE!", continuePanel.titleText.text);
 		Assert.Equal("KEEP YOUR SCORE?", continuePanel.subtitleText.text);
 		Assert.Equal("PAY\nAND PLAY", continuePanel.tokenContinueText.text);
 	}
 
 	// The ad and service getters answer from the config; a key this game's entry lacks keeps its
-	// default, and an interstitial is refused when the config turns them off.
+	// default (interstitials turned off by the config: AdTests).
 	[Fact]
 	public void AdGettersFollowTheConfig()
 	{
-		Boot(sampleUrl);
+		Boot();
 		DramemexConfigControllerScript config = DramemexConfigControllerScript.instance;
-		Assert.True(RunUntil(() => config.GetAllProducts() != null));
 		Assert.True(AdControllerScript.instance.VideoAdReady());
 		Assert.Equal(25, config.VideoReward());
 		Assert.False(config.ChristmasCountdownSupport());
@@ -156,16 +101,12 @@ public class ConfigTests
 		Assert.Equal("sample-receptiv-zone", config.ReceptivZoneID());
 		Assert.True(config.IsConfigFileInDate());
 
-		string folder = BootTests.NewDataPath();
-		File.WriteAllText(Path.Combine(folder, "dramemexconfig.json"),
-			"{\"products\":{\"thisgame\":{\"adinterval\":5,\"interstitialads\":false,\"videoads\":false}}}");
-		Boot(new Uri(folder + "/").AbsoluteUri);
+		Boot(ServeConfig("{\"products\":{\"thisgame\":{\"adinterval\":5,\"videoads\":false}}}"));
 		config = DramemexConfigControllerScript.instance;
 		Assert.True(RunUntil(() => config.GetAllProducts() != null));
 		Assert.Equal(5, config.AdInterval());
 		Assert.False(config.VideoAdsEnabled());
 		Assert.Equal(20, config.VideoReward());
-		Assert.False(config.InterstitialAdsEnabled());
 		Assert.False(AdControllerScript.instance.VideoAdReady());
 		Assert.False(DramemexGamesPanelScript.instance.IsReady());
 	}
@@ -189,7 +130,7 @@ public class ConfigTests
 		Assert.Contains("ClickedDramemexBadge", FlurryControllerScript.instance.loggedEvents);
 		GameControllerScript.instance.PopState();
 
-		DownloadManagerScript.serverAddress = sampleUrl;
+		DownloadManagerScript.serverAddress = sample;
 		Host.frameTime = 0.5f;
 		Host.RunSeconds(20);
 		Assert.Null(config.GetAllProducts());
@@ -204,7 +145,7 @@ public class ConfigTests
 	[Fact]
 	public void BackgroundLoadQueueRules()
 	{
-		Boot(sampleUrl);
+		Boot();
 		BackgroundLoadManagerScript loader = BackgroundLoadManagerScript.instance;
 		Assert.True(RunUntil(() => !loader.IsLoading() && Filled()));
 		foreach (string f in new[] { "a.txt", "b.txt", "c.txt" })

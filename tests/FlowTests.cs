@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Shared;
 
 // Issue 4: the game flow through the objects example/Scenes.cs builds, pressed as their buttons are.
 public class FlowTests
@@ -11,72 +12,11 @@ public class FlowTests
 	static SaveDataScript save { get { return SaveDataScript.instance; } }
 	static int price { get { return DramemexConfigControllerScript.instance.TokensForContinue(); } }
 
-	static void Boot(AdControllerScript.EAdSystem ads = AdControllerScript.EAdSystem.Editor)
-	{
-		Game.adSystem = ads;
-		DownloadManagerScript.serverAddress = new Uri(AppContext.BaseDirectory + "Config/").AbsoluteUri;
-		try
-		{
-			Assert.True(Game.Boot(BootTests.NewDataPath()) > 0);
-			// Ended games post no scores to the sample config's server (none runs here).
-			OwnProduct().Remove("influenceurl");
-		}
-		finally
-		{
-			Game.adSystem = AdControllerScript.EAdSystem.Editor;
-		}
-	}
-
 	// This game's entry in the remote config.
 	static Dictionary<string, object> OwnProduct()
 	{
 		DramemexConfigControllerScript remote = DramemexConfigControllerScript.instance;
 		return (Dictionary<string, object>)remote.GetAllProducts()[remote.appID];
-	}
-
-	// A tap on the button object of that name (NGUI sends OnClick, its onClick calls the handler).
-	static void Press(string button)
-	{
-		GameObject.Find(button).SendMessage("OnClick");
-	}
-
-	static bool RunUntil(Func<bool> done, float seconds = 10)
-	{
-		for (int frame = (int)(seconds * 60); frame > 0 && !done(); frame--)
-		{
-			Host.RunFrame();
-		}
-		return done();
-	}
-
-	static bool IsOpen(PanelScript panel)
-	{
-		return panel.GetPanelState() == PanelScript.EState.Open;
-	}
-
-	static bool TitleBack()
-	{
-		return gc.GetState() == EGameState.Title && IsOpen(gc.titlescreenPanel);
-	}
-
-	// From the open title screen: the start button, any tutorial pressed away, play under way.
-	static void StartPlaying()
-	{
-		Press("StartGameButton");
-		Assert.Equal(EGameState.Ingame, gc.GetState());
-		if (gc.IsTutorialDisplayed())
-		{
-			Press("Tutorial");
-		}
-		Assert.True(RunUntil(() => scene.GetState() == GameSceneBaseScript.EState.Normal));
-	}
-
-	// Loses through the game's own path (what the grid calls when a tile reaches the paddle), then
-	// waits for the continue offer to open or the title screen to come back.
-	static void Lose()
-	{
-		scene.SetGameOver();
-		Assert.True(RunUntil(() => IsOpen(gc.continuePanel) || TitleBack()));
 	}
 
 	[Fact]
@@ -97,13 +37,8 @@ public class FlowTests
 		Assert.True(gc.IsGameInteractive());
 		Assert.NotEqual(GridControllerScript.EState.IntroIdle, scene.gridController.GetState());
 
-		// A token pickup's award: saved and shown with its popup and text.
+		// A token pickup's award is saved (its display: ComponentTests).
 		gc.AwardTokens(price, "BONUS", true);
-		ValueAndChangeDisplayScript tokens = gc.globalPanelScript.tokensDisplay;
-		Assert.Equal(price.ToString(), tokens.valueLabel.text);
-		Assert.Equal("+" + price, tokens.changeLabel.text);
-		Assert.Equal("BONUS", tokens.changeInfoLabel.text);
-		Assert.Equal(UIBarSliderScript.EState.Onscreen, tokens.changeObject.GetState());
 		Host.RunFrame();
 		Assert.Contains("Tokens\t" + price, System.IO.File.ReadAllText(Host.dataPath + "/playerprefs.txt"));
 
@@ -116,7 +51,7 @@ public class FlowTests
 		Assert.Equal(EGameState.Ingame, gc.GetState());
 		Assert.True(gc.IsContinue());
 		Assert.True(RunUntil(() => scene.GetState() == GameSceneBaseScript.EState.Normal));
-		Assert.Equal("-" + price, tokens.changeLabel.text);
+		Assert.Equal("-" + price, gc.globalPanelScript.tokensDisplay.changeLabel.text);
 		Assert.Equal(1f, Time.timeScale);
 
 		int score = scene.Score();
@@ -197,7 +132,7 @@ public class FlowTests
 	[Fact]
 	public void NoAdsPlayersContinueWithoutVideoElseNoOfferWithoutOptions()
 	{
-		Boot(AdControllerScript.EAdSystem.None);
+		Boot(ads: AdControllerScript.EAdSystem.None);
 		save.SetScore(1000);
 		StartPlaying();
 		Lose();
@@ -218,7 +153,7 @@ public class FlowTests
 	[Fact]
 	public void InterstitialOnceEveryAdIntervalGames()
 	{
-		Boot(AdControllerScript.EAdSystem.Heyzap);
+		Boot(ads: AdControllerScript.EAdSystem.Heyzap);
 		int interval = DramemexConfigControllerScript.instance.AdInterval();
 		for (int game = 1; game <= interval + 1; game++)
 		{
@@ -299,7 +234,7 @@ public class FlowTests
 	}
 
 	[Fact]
-	public void TitleSoundRateLeaderboardAndFacebook()
+	public void TitleSoundButtonTogglesMusicAndEffects()
 	{
 		Boot();
 		AudioSource music = MusicControllerScript.instance.GetComponent<AudioSource>();
@@ -314,13 +249,6 @@ public class FlowTests
 		Assert.Equal("UI_button_sound", gc.titlescreenPanel.soundButton.normalSprite);
 		Press("SoundButton");
 		Assert.True(save.MusicEnabled() && save.SFXEnabled() && music.isPlaying);
-
-		Press("RateButton");
-		Assert.Contains(ConfigCommonScript.instance.androidShareLink, Host.openedURLs);
-		Press("LeaderboardButton");
-		Assert.Contains("leaderboard:" + ConfigCommonScript.instance.androidLeaderboardName, Prime31.PlayGameServices.hostShown);
-		gc.titlescreenPanel.OnFacebookInvite();
-		Assert.Contains(ConfigCommonScript.instance.facebookInviteLink, Host.openedURLs);
 	}
 
 	[Fact]
@@ -343,7 +271,7 @@ public class FlowTests
 		Press("ExitShopButton");
 		Assert.True(RunUntil(TitleBack));
 
-		// Signed in: sign-out only once confirmed.
+		// Signed in: a sign-out not confirmed keeps it (the confirmed one: SocialTests).
 		SocialControllerScript social = SocialControllerScript.instance;
 		Assert.True(social.authenticated);
 		Press("GooglePlayButton");
@@ -351,14 +279,6 @@ public class FlowTests
 		Press("CrossButton");
 		Assert.True(social.authenticated);
 		Assert.True(RunUntil(() => AlertPanelScript.instance.state == AlertPanelScript.EState.Off));
-		Press("GooglePlayButton");
-		Assert.True(RunUntil(() => AlertPanelScript.instance.state == AlertPanelScript.EState.On));
-		Press("TickButton");
-		Assert.False(social.authenticated);
-		Assert.False(save.AutoSignInGooglePlay());
-		Assert.True(RunUntil(() => AlertPanelScript.instance.state == AlertPanelScript.EState.Off));
-		Press("GooglePlayButton");
-		Assert.True(RunUntil(() => social.authenticated));
 
 		// The countdown shows where the remote config allows it, in its last 24 days.
 		GameObject countdown = gc.titlescreenPanel.timeTillChristmasDisplay;

@@ -4,33 +4,18 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Shared;
 
 // Rounds on the grid, through the scenes as example/ builds them.
 public class GridTests
 {
 	static GridControllerScript grid { get { return GameSceneScript.instance.gridController; } }
 
-	static void Boot()
-	{
-		Assert.True(Game.Boot(BootTests.NewDataPath()) > 0);
-	}
-
 	// The title's Start, the tutorial pressed away; returns once the grid is in state (or false).
 	static bool Start(GridControllerScript.EState state)
 	{
-		GameControllerScript.instance.titlescreenPanel.StartGame();
-		Assert.True(Until(() => GameControllerScript.instance.IsTutorialDisplayed(), 2));
-		GameControllerScript.instance.globalPanelScript.OnTutorialPress();
-		return Until(() => grid.GetState() == state, 5);
-	}
-
-	static bool Until(Func<bool> done, float seconds)
-	{
-		for (int i = 0; i < seconds * 60 && !done(); ++i)
-		{
-			Host.RunFrame();
-		}
-		return done();
+		StartGame();
+		return RunUntil(() => grid.GetState() == state, 5);
 	}
 
 	// Press on the play area, drag by (dx, dy) pixels over 10 frames, hold while the arrow turns, release.
@@ -87,7 +72,7 @@ public class GridTests
 	{
 		Boot();
 		Assert.True(Start(GridControllerScript.EState.Launch));
-		Assert.True(Until(() => GameControllerScript.instance.IsGameInteractive(), 2));
+		Assert.True(RunUntil(() => GameControllerScript.instance.IsGameInteractive(), 2));
 		List<GridEntityScript> first = Entities().Where(e => e.type != GridEntityScript.EType.Ball).ToList();
 		Assert.NotEmpty(first);
 		Assert.All(first, e => Assert.True(e.gridCell.y == 1 || e.gridCell.y == 11));
@@ -100,13 +85,13 @@ public class GridTests
 		Vector3 v = ant.rBody.velocity;
 		Assert.True(v.z < 0 && Mathf.Abs(v.x) < -v.z * 0.2f, "launched " + v);
 
-		Assert.True(Until(() => grid.GetState() == GridControllerScript.EState.CreateTiles, 20));
+		Assert.True(RunUntil(() => grid.GetState() == GridControllerScript.EState.CreateTiles, 20));
 		Assert.Empty(Moving(BallScript.EBall.Ant));
 		Assert.Equal(health + 1, grid.newTileHealth);
 		List<GridEntityScript> left = first.Where(e => e.gameObject.activeSelf && e.gridCell.Equals(before[e])).ToList();
 		Assert.NotEmpty(left);
 		Assert.Contains(Entities(), e => !left.Contains(e) && (e.gridCell.y == 0 || e.gridCell.y == 12));
-		Assert.True(Until(() => grid.GetState() == GridControllerScript.EState.Launch, 5));
+		Assert.True(RunUntil(() => grid.GetState() == GridControllerScript.EState.Launch, 5));
 		foreach (GridEntityScript e in left)
 		{
 			IntVector2 a = before[e], b = e.gridCell;
@@ -135,7 +120,7 @@ public class GridTests
 		GameObject sideways = Create(GridEntityScript.EType.NormalTile, 6, 10);
 		GameObject stuck = Create(GridEntityScript.EType.NormalTile, 8, 2);
 		grid.cellsOccupied[6, 9] = grid.cellsOccupied[8, 3] = grid.cellsOccupied[7, 2] = true;
-		Assert.True(Until(() => grid.GetState() == GridControllerScript.EState.Launch, 5));
+		Assert.True(RunUntil(() => grid.GetState() == GridControllerScript.EState.Launch, 5));
 		Assert.Equal(new IntVector2(2, 8), Cell(near));
 		Assert.Equal(new IntVector2(1, 8), Cell(behind));
 		Assert.Equal(new IntVector2(5, 10), Cell(sideways));
@@ -177,9 +162,9 @@ public class GridTests
 		grid.easyNumberOfEntitiesPerRowWeights = new float[] { 0, 1 };
 		grid.easyEntityTypePerRowMin = new int[n];
 		grid.easyEntityTypePerRowMin[(int)GridEntityScript.EType.SeedBombTile] = 1;
-		Assert.True(Until(() => grid.GetState() == GridControllerScript.EState.Launch, 5));
+		Assert.True(RunUntil(() => grid.GetState() == GridControllerScript.EState.Launch, 5));
 		Swipe(0, 300);
-		Assert.True(Until(() => grid.GetState() == GridControllerScript.EState.CreateTiles, 20));
+		Assert.True(RunUntil(() => grid.GetState() == GridControllerScript.EState.CreateTiles, 20));
 		IntVector2 bomb = Cell(Active(GridEntityScript.EType.SeedBombTile).Single());
 		Assert.True(bomb.y > 0 && bomb.y < 12 && Math.Abs(bomb.x - 4) > 1 && Math.Abs(bomb.y - 6) > 1, bomb.x + "," + bomb.y);
 	}
@@ -196,18 +181,18 @@ public class GridTests
 		grid.maxActiveBalls = 2;
 		grid.Reset();
 		Assert.True(Start(GridControllerScript.EState.Launch));
-		Assert.True(Until(() => GameControllerScript.instance.IsGameInteractive(), 2));
+		Assert.True(RunUntil(() => GameControllerScript.instance.IsGameInteractive(), 2));
 		Host.RunFrame();
 		Assert.Equal("5", grid.paddle.textDisplay.text);
 		Swipe(300, 0);
 		int most = 0;
-		Assert.True(Until(() =>
+		Assert.True(RunUntil(() =>
 		{
 			most = Math.Max(most, Moving(BallScript.EBall.Ant).Count);
 			return grid.GetState() != GridControllerScript.EState.Play;
 		}, 10));
 		Assert.Equal(2, most);
-		Assert.True(Until(() => grid.GetState() == GridControllerScript.EState.Launch, 5));
+		Assert.True(RunUntil(() => grid.GetState() == GridControllerScript.EState.Launch, 5));
 		Host.RunFrame();
 		Assert.Equal("5", grid.paddle.textDisplay.text);
 	}
@@ -221,7 +206,7 @@ public class GridTests
 		GameObject ball = Create(GridEntityScript.EType.Ball, 5, 7);
 		GameObject token = Create(GridEntityScript.EType.Token, 3, 4);
 		GameObject far = Create(GridEntityScript.EType.NormalTile, 4, 9);
-		Assert.True(Until(() => grid.GetState() == GridControllerScript.EState.Launch, 5));
+		Assert.True(RunUntil(() => grid.GetState() == GridControllerScript.EState.Launch, 5));
 		Host.RunFrame();
 		Assert.NotEqual(BallScript.EState.Pickup, ball.GetComponent<BallScript>().state);
 		Assert.False(token.activeSelf);
@@ -241,8 +226,8 @@ public class GridTests
 		// A tile stepping into the cells around the paddle: death, and the game scene ends.
 		Create(GridEntityScript.EType.NormalTile, 4, 8, 10);
 		Swipe(300, 0);
-		Assert.True(Until(() => grid.GetState() == GridControllerScript.EState.Death, 20));
-		Assert.True(Until(() => GameSceneScript.instance.IsGameOver(), 2));
+		Assert.True(RunUntil(() => grid.GetState() == GridControllerScript.EState.Death, 20));
+		Assert.True(RunUntil(() => GameSceneScript.instance.IsGameOver(), 2));
 	}
 
 	// A breaking seed bomb sends eight seeds out 45 degrees apart; each lives seedLife.
@@ -251,14 +236,14 @@ public class GridTests
 	{
 		BootEmptyRows();
 		GameObject bomb = Create(GridEntityScript.EType.SeedBombTile, 2, 9);
-		Assert.True(Until(() => grid.GetState() == GridControllerScript.EState.Launch, 5));
+		Assert.True(RunUntil(() => grid.GetState() == GridControllerScript.EState.Launch, 5));
 		bomb.GetComponent<TileScript>().Eliminate();
 		Assert.Single(grid.destructionEffectPool.GetAllActiveObjectsList());
 		List<BallScript> seeds = Moving(BallScript.EBall.Seed);
 		Assert.Equal(8, seeds.Count);
 		List<float> angles = seeds.Select(s => (Mathf.Round(Mathf.Atan2(s.rBody.velocity.x, s.rBody.velocity.z) * Mathf.Rad2Deg) + 360f) % 360f).OrderBy(a => a).ToList();
 		Assert.Equal(new float[] { 0, 45, 90, 135, 180, 225, 270, 315 }, angles);
-		Assert.True(Until(() => Moving(BallScript.EBall.Seed).Count == 0, 3));
+		Assert.True(RunUntil(() => Moving(BallScript.EBall.Seed).Count == 0, 3));
 		Host.RunSeconds(1);
 		Assert.Empty(grid.destructionEffectPool.GetAllActiveObjectsList());
 	}

@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
-using System.Threading;
-using System.Threading.Tasks;
 using Billing;
 using Prime31;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Shared;
 using Ach = SocialControllerScript.EAchievement;
 
 // Issue 6: Google Play, cloud save, score posting, links and services, driven through the start's objects.
@@ -42,20 +40,20 @@ public class SocialTests
 	public void SignInTurnsOnSilentSignInAtNextStart_SignOutTurnsItOff()
 	{
 		string path = BootTests.NewDataPath();
-		Assert.True(Game.Boot(path) > 0);
+		Boot(dataPath: path);
 		Assert.True(Social.authenticated); // auto sign-in is on until the player signs out
 		SignOutByButton();
 		Assert.False(Social.authenticated);
 		Assert.False(Save.AutoSignInGooglePlay());
 		Assert.Equal("UI_button_googleplay_in", Title.googlePlayButton.normalSprite);
 
-		Game.Boot(path);
+		Boot(dataPath: path);
 		Assert.Equal(0, PlayGameServices.hostSignInAttempts);
 		Click(Title.googlePlayButton);
 		Assert.True(Social.authenticated && PlayGameServices.hostSignedIn && Save.AutoSignInGooglePlay());
 		Assert.Equal("UI_button_googleplay_out", Title.googlePlayButton.normalSprite);
 
-		Game.Boot(path);
+		Boot(dataPath: path);
 		Assert.Equal(1, PlayGameServices.hostSignInAttempts);
 		Assert.True(Social.authenticated);
 		Assert.Null(GameObject.Find("SkillzDelegate")); // skillz mode None: no delegate
@@ -65,7 +63,7 @@ public class SocialTests
 	[Fact]
 	public void FailedSignInAfterButtonShowsAlert()
 	{
-		Game.Boot(BootTests.NewDataPath());
+		Boot();
 		Social.GooglePlaySignOut();
 		PlayGameServices.hostSignInFails = true;
 		Click(Title.googlePlayButton);
@@ -77,7 +75,7 @@ public class SocialTests
 	[Fact]
 	public void SignInPushesQueuedAchievementsLoadsCloudAndSubmitsBetterLocalBest()
 	{
-		Game.Boot(BootTests.NewDataPath());
+		Boot();
 		Social.GooglePlaySignOut();
 		Social.SubmitAchievement(Ach.EAchievement2);
 		Assert.True(Save.IsAchievementQueued(Ach.EAchievement2));
@@ -102,7 +100,7 @@ public class SocialTests
 	[Fact]
 	public void AchievementScoreBoardsAndSaveReachTheService()
 	{
-		Game.Boot(BootTests.NewDataPath());
+		Boot();
 		Social.SubmitAchievement(Ach.EAchievement1);
 		Assert.Contains("CgkIach1", PlayGameServices.hostAchievements);
 		Assert.False(Save.IsAchievementQueued(Ach.EAchievement1));
@@ -122,7 +120,7 @@ public class SocialTests
 	[Fact]
 	public void CloudMergeKeepsHigherValuePerKeyAndSkipsStaleSnapshot()
 	{
-		Game.Boot(BootTests.NewDataPath());
+		Boot();
 		Save.SetScore(400);
 		Save.SetShopPurchaseItem("shopitem2", true);
 		GPGSnapshot s = PlayGameServices.hostSetSnapshot(snapshot, "{\"Score\":300,\"ShopItemshopitem4\":1}");
@@ -146,7 +144,7 @@ public class SocialTests
 	[Fact]
 	public void ShareAndLinksOpenThroughTheDevice()
 	{
-		Game.Boot(BootTests.NewDataPath());
+		Boot();
 		FlurryControllerScript.instance.loggedEvents.Clear();
 		Social.Share(1500);
 		string intent = "android.content.Intent.", store = "https://play.google.com/store/apps/details?id=com.example.thisgame";
@@ -157,7 +155,7 @@ public class SocialTests
 		Click(Title.rateButton);
 		Social.OpenDramemexGames();
 		Assert.True(FacebookControllerScript.instance.IsInitialised());
-		FacebookControllerScript.instance.FacebookAppInvite();
+		Title.OnFacebookInvite(); // its button shows in Skillz mode only
 		Assert.Equal(new[] { store, "market://search?q=pub:Dramemex Ltd", "https://fb.me/100000000000003" }, Host.openedURLs);
 		Host.openedURLs.Clear();
 
@@ -186,7 +184,7 @@ public class SocialTests
 		BillingService.hostReset();
 		try
 		{
-			Game.Boot(BootTests.NewDataPath());
+			Boot();
 			GameControllerScript.instance.PushState(EGameState.MoreGames);
 			Host.RunSeconds(2f);
 			DramemexGamesPanelScript games = DramemexGamesPanelScript.instance;
@@ -208,7 +206,7 @@ public class SocialTests
 	public void SkillzExclusiveLaunchesThroughDelegateAndHidesTitleButtons()
 	{
 		Game.skillzSupport = ConfigCommonScript.ESkillzSupport.Exclusive;
-		try { Game.Boot(BootTests.NewDataPath()); }
+		try { Boot(); }
 		finally { Game.skillzSupport = ConfigCommonScript.ESkillzSupport.None; }
 		SkillzSDK.SkillzDelegateInit init = GameObject.Find("SkillzDelegate").GetComponent<SkillzSDK.SkillzDelegateInit>();
 		Assert.Equal(1234, init.GameID);
@@ -233,12 +231,12 @@ public class SocialTests
 	public void SettingsAndProgressPersist_WipeAndResetClearThem()
 	{
 		string path = BootTests.NewDataPath();
-		Game.Boot(path);
+		Boot(dataPath: path);
 		Click(Title.soundButton);
 		Save.SetTokens(30);
 		Social.SubmitBestScore(55);
 		Host.RunFrame();
-		Game.Boot(path);
+		Boot(dataPath: path);
 		Assert.False(Save.MusicEnabled() || Save.SFXEnabled());
 		Assert.Equal(30, Save.GetTokens());
 		Assert.Equal(55, Save.GetScore());
@@ -250,7 +248,7 @@ public class SocialTests
 
 		Save.SetScore(66);
 		PlayerPrefs.SetInt("WipeSave", 1);
-		Game.Boot(path);
+		Boot(dataPath: path);
 		Assert.Equal(0, Save.GetScore());
 		Assert.Empty(Host.exceptions);
 	}
@@ -258,7 +256,7 @@ public class SocialTests
 	[Fact]
 	public void LoadLevelNumberKeepsOneLevelLoaded()
 	{
-		Game.Boot(BootTests.NewDataPath());
+		Boot();
 		Save.LoadLevelNumber(0);
 		Host.RunFrames(3);
 		Save.LoadLevelNumber(7); // past the last level: level 0
@@ -278,79 +276,35 @@ public class SocialTests
 
 	// ---------------------------------------------------------------- score posting
 
-	// A score server on 127.0.0.1 answering each post with `status`.
-	sealed class ScoreServer : IDisposable
+	static WebBehaviourScript Web => Social.GetComponent<WebBehaviourScript>();
+
+	// n posts arrived at the server and none is in flight.
+	static void Expect(LocalServer server, int n)
 	{
-		readonly HttpListener listener = new HttpListener();
-		readonly List<string> posts = new List<string>();
-		public volatile int status = 200;
-		public readonly string url;
+		Assert.False(Web.posting);
+		Assert.Equal(n, server.Requests().Count);
+	}
 
-		public ScoreServer()
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			url = "http://127.0.0.1:" + port + "/scores";
-			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			listener.Start();
-			Task.Run(Serve);
-		}
+	// Runs frames until n posts arrived and the last one's answer was handled.
+	static void Wait(LocalServer server, int n)
+	{
+		RunUntil(() => server.Requests().Count >= n && !Web.posting, 10, true);
+		Host.RunFrame();
+	}
 
-		async Task Serve()
-		{
-			while (true)
-			{
-				HttpListenerContext c;
-				try { c = await listener.GetContextAsync(); } catch { return; }
-				using (StreamReader r = new StreamReader(c.Request.InputStream)) lock (posts) posts.Add(r.ReadToEnd());
-				c.Response.StatusCode = status;
-				c.Response.Close();
-			}
-		}
-
-		public int Count { get { lock (posts) return posts.Count; } }
-
-		// n posts arrived and none is in flight.
-		public void Expect(int n)
-		{
-			Assert.False(Social.GetComponent<WebBehaviourScript>().posting);
-			Assert.Equal(n, Count);
-		}
-
-		public Dictionary<string, string> Fields(int i)
-		{
-			Dictionary<string, string> d = new Dictionary<string, string>();
-			lock (posts) foreach (string pair in posts[i].Split('&')) d[WebUtility.UrlDecode(pair.Split('=')[0])] = WebUtility.UrlDecode(pair.Split('=')[1]);
-			return d;
-		}
-
-		// Runs frames until n posts arrived and the last one's answer was handled.
-		public void Wait(int n)
-		{
-			WebBehaviourScript web = Social.GetComponent<WebBehaviourScript>();
-			for (int i = 0; i < 500 && (Count < n || web.posting); ++i)
-			{
-				Host.RunFrame();
-				Thread.Sleep(2);
-			}
-			Host.RunFrame();
-		}
-
-		public void Dispose() { listener.Close(); }
+	// The fields of the i-th post.
+	static Dictionary<string, string> Fields(LocalServer server, int i)
+	{
+		Dictionary<string, string> d = new Dictionary<string, string>();
+		foreach (string pair in server.Requests()[i].body.Split('&')) d[WebUtility.UrlDecode(pair.Split('=')[0])] = WebUtility.UrlDecode(pair.Split('=')[1]);
+		return d;
 	}
 
 	// Boots with a config copy whose influence URL is the test's server (ids dropped when !ids).
-	static void BootServed(string dataPath, ScoreServer server, bool ids = true)
+	static void BootServed(string dataPath, LocalServer server, bool ids = true)
 	{
-		string folder = BootTests.NewDataPath();
-		string json = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Config", "dramemexconfig.json")).Replace("http://127.0.0.1:8765/scores", server.url);
-		File.WriteAllText(Path.Combine(folder, "dramemexconfig.json"), ids ? json : json.Replace("\"influencenetworkid\": \"1\",", ""));
-		string old = DownloadManagerScript.serverAddress;
-		DownloadManagerScript.serverAddress = new Uri(folder + "/").AbsoluteUri;
-		try { Game.Boot(dataPath); }
-		finally { DownloadManagerScript.serverAddress = old; }
+		string json = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Config", "dramemexconfig.json")).Replace("http://127.0.0.1:8765/", server.url);
+		Boot(ServeConfig(ids ? json : json.Replace("\"influencenetworkid\": \"1\",", "")), dataPath: dataPath);
 		Host.RunFrames(5);
 		Assert.True(DramemexConfigControllerScript.instance.IsConfigFileInDate());
 	}
@@ -358,14 +312,14 @@ public class SocialTests
 	[Fact]
 	public void SubmitLatestScoreQueuesOnDiskAndPostsToInfluenceUrl()
 	{
-		using (ScoreServer server = new ScoreServer())
+		using (LocalServer server = new LocalServer())
 		{
 			string path = BootTests.NewDataPath(), file = Path.Combine(path, "scoresforpostingv2.dat");
 			BootServed(path, server);
 			Social.SubmitLatestScore(321, true);
 			Assert.True(File.Exists(file));
-			server.Wait(1);
-			Dictionary<string, string> f = server.Fields(0);
+			Wait(server, 1);
+			Dictionary<string, string> f = Fields(server, 0);
 			Assert.Equal("1", f["network_id"]);
 			Assert.Equal("1", f["offer_id"]);
 			Assert.Equal(Host.advertisingId, f["google_aid"]);
@@ -374,7 +328,7 @@ public class SocialTests
 			DateTime local = DateTime.ParseExact(f["completed_local"], "yyyy-MM-dd HH:mm:ss", null);
 			Assert.Equal(local.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss"), f["completed"]);
 			Host.RunFrames(30);
-			server.Expect(1); // posted once, then removed
+			Expect(server, 1); // posted once, then removed
 			Host.SendApplicationPause(true);
 			Assert.False(File.Exists(file));
 		}
@@ -383,39 +337,39 @@ public class SocialTests
 	[Fact]
 	public void PostQueueWaitsOutFailuresSurvivesRestartAndNeedsIds()
 	{
-		using (ScoreServer server = new ScoreServer())
+		using (LocalServer server = new LocalServer())
 		{
 			string path = BootTests.NewDataPath();
 			server.status = 500;
 			BootServed(path, server);
 			Social.SubmitLatestScore(10, false);
-			server.Wait(1);
+			Wait(server, 1);
 			Social.SubmitLatestScore(20, false);
 			Host.frameTime = 0.5f;
 			Time.timeScale = 0f; // the cool-off counts unscaled time
 			Host.RunSeconds(59f);
-			server.Expect(1); // cooling off for 60 s after the failure
+			Expect(server, 1); // cooling off for 60 s after the failure
 			Host.RunSeconds(2f);
-			server.Wait(2);
-			Assert.Equal("10", server.Fields(1)["score"]); // the oldest again
+			Wait(server, 2);
+			Assert.Equal("10", Fields(server, 1)["score"]); // the oldest again
 
 			// In a game nothing is posted and the cool-off waits.
 			GameControllerScript.instance.PushState(EGameState.Ingame);
 			Host.RunSeconds(61f);
-			server.Expect(2);
+			Expect(server, 2);
 			GameControllerScript.instance.PopState();
 			Host.RunSeconds(59f);
-			server.Expect(2);
+			Expect(server, 2);
 			Host.RunSeconds(2f);
-			server.Wait(3);
+			Wait(server, 3);
 
 			// Restart: the queue comes back from disk and posts oldest first.
 			server.status = 200;
 			BootServed(path, server);
-			server.Wait(5);
-			Assert.Equal(new[] { "10", "20" }, new[] { server.Fields(3)["score"], server.Fields(4)["score"] });
+			Wait(server, 5);
+			Assert.Equal(new[] { "10", "20" }, new[] { Fields(server, 3)["score"], Fields(server, 4)["score"] });
 			Host.RunFrames(30);
-			server.Expect(5);
+			Expect(server, 5);
 
 			// A config without a network id queues nothing.
 			string other = BootTests.NewDataPath();

@@ -12,25 +12,22 @@ public static class AppLovin
 	public static readonly AdStandInSlot hostInterstitial = new AdStandInSlot();
 	public static string hostRewardEvent = "REWARDAPPROVED";
 	public static bool hostBannerShowing { get; private set; }
-	public static string hostSdkKey { get; private set; }
-	public static bool hostInitialised { get; private set; }
 	public static readonly List<string> hostEvents = new List<string>(); // every event sent, in order
 	static string listenerName;
 
-	internal static void Clear(bool world)
+	internal static void Clear()
 	{
 		hostRewardEvent = "REWARDAPPROVED";
 		hostBannerShowing = false;
-		if (world) hostInitialised = false;
-		if (world) hostSdkKey = listenerName = null;
+		listenerName = null;
 		hostEvents.Clear();
 	}
 
-	public static void SetSdkKey(string key) { AdStandIn.Touch(); hostSdkKey = key; }
+	public static void SetSdkKey(string key) { AdStandIn.Touch(); }
 
 	public static void SetUnityAdListener(string gameObjectName) { AdStandIn.Touch(); listenerName = gameObjectName; }
 
-	public static void InitializeSdk() { AdStandIn.Touch(); hostInitialised = true; }
+	public static void InitializeSdk() { AdStandIn.Touch(); }
 
 	static void Send(string ev)
 	{

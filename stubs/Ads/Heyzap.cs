@@ -18,21 +18,19 @@ public static class AdStandIn
 	static AdStandInRunner runner;
 	static float now;
 
-	static AdStandIn() { Host.onReset += () => Clear(true); }
-
-	// Forgets every ad, pending answer and host switch of the three services.
-	public static void hostReset() { Clear(false); }
-
-	// A new host world (Host.Reset) also forgets the listeners the old world's objects set.
-	static void Clear(bool world)
+	// A new host world (Host.Reset) forgets every ad, pending answer, listener and host switch of the three services.
+	static AdStandIn()
 	{
-		pending.Clear();
-		hostFetchSeconds = 0.5f;
-		hostAdSeconds = 2f;
-		foreach (AdStandInSlot s in slots) s.Clear();
-		Heyzap.HeyzapAds.Clear(world);
-		AppLovin.Clear(world);
-		MediabrixPlugin.Clear(world);
+		Host.onReset += () =>
+		{
+			pending.Clear();
+			hostFetchSeconds = 0.5f;
+			hostAdSeconds = 2f;
+			foreach (AdStandInSlot s in slots) s.Clear();
+			Heyzap.HeyzapAds.Clear();
+			AppLovin.Clear();
+			MediabrixPlugin.Clear();
+		};
 	}
 
 	// Makes sure the hidden runner lives in the current host world.
@@ -132,18 +130,13 @@ namespace Heyzap
 	public static class HeyzapAds
 	{
 		public static bool hostStarted { get; private set; }
-		public static string hostPublisherId { get; private set; }
 
-		internal static void Clear(bool world)
+		internal static void Clear()
 		{
-			if (world)
-			{
-				hostStarted = false;
-				hostPublisherId = null;
-				HZInterstitialAd.SetDisplayListener(null);
-				HZIncentivizedAd.SetDisplayListener(null);
-				HZBannerAd.SetDisplayListener(null);
-			}
+			hostStarted = false;
+			HZInterstitialAd.SetDisplayListener(null);
+			HZIncentivizedAd.SetDisplayListener(null);
+			HZBannerAd.SetDisplayListener(null);
 			HZBannerAd.hostFails = HZBannerAd.hostLoaded = HZBannerAd.hostShowing = HZBannerAd.loading = false;
 		}
 
@@ -152,7 +145,6 @@ namespace Heyzap
 		{
 			AdStandIn.Touch();
 			hostStarted = true;
-			hostPublisherId = publisherId;
 			HZInterstitialAd.AutoFetch();
 		}
 
@@ -232,7 +224,6 @@ namespace Heyzap
 		public static bool hostFails;                    // host: banners fail to load ("error")
 		public static bool hostLoaded { get; internal set; }
 		public static bool hostShowing { get; internal set; }
-		public static string hostPosition { get; private set; }
 		static AdDisplayListener listener;
 		internal static bool loading;
 
@@ -241,7 +232,6 @@ namespace Heyzap
 		// Loads a banner first when none is loaded, then shows it.
 		public static void ShowWithOptions(HZBannerShowOptions options)
 		{
-			hostPosition = options.Position;
 			hostShowing = true;
 			if (hostLoaded || loading) return;
 			loading = true;

@@ -13,7 +13,6 @@ public interface MediaBrixAdEvents
 	void OnAdUnavailable(string target);
 	void OnAdShown(string target);
 	void OnAdRewardConfirmation(string target);
-	void OnAdClicked(string target);
 	void OnAdClosed(string target);
 }
 
@@ -21,26 +20,24 @@ public class MediabrixPlugin : MonoBehaviour
 {
 	public static readonly AdStandInSlot host = new AdStandInSlot();
 	public static bool hostStarted { get; private set; }
-	public static bool hostPaused { get; private set; }
 	public static string hostServerID { get; private set; }
 	public static string hostAppID { get; private set; }
 	static MediaBrixAdEvents listener;
 	static string readyZone;
 
-	internal static void Clear(bool world)
+	internal static void Clear()
 	{
 		readyZone = null;
-		if (!world) return;
-		hostStarted = hostPaused = false;
+		hostStarted = false;
 		hostServerID = hostAppID = null;
 		listener = null;
 	}
 
 	public static void SetVerbose(bool verbose) { }
 
-	public static void Pause() { AdStandIn.Touch(); hostPaused = true; }
+	public static void Pause() { AdStandIn.Touch(); }
 
-	public static void Resume() { AdStandIn.Touch(); hostPaused = false; }
+	public static void Resume() { AdStandIn.Touch(); }
 
 	public static void Initialize(string serverID, string appID, MediaBrixAdEvents adListener)
 	{

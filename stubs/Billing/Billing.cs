@@ -10,14 +10,7 @@ namespace Billing
 	{
 		static readonly HashSet<string> purchased = new HashSet<string>();
 
-		public static string publicKey { get; private set; }
-		public static bool initialised { get; private set; }
-
-		public static void Init(string key)
-		{
-			publicKey = key;
-			initialised = true;
-		}
+		public static void Init(string key) { }
 
 		// Answers with the owned products among productIDs (none unless the host set one).
 		public static void RestorePurchases(string[] productIDs, Action<List<string>> callback)
@@ -39,8 +32,6 @@ namespace Billing
 		public static void hostReset()
 		{
 			purchased.Clear();
-			publicKey = null;
-			initialised = false;
 		}
 	}
 }

@@ -24,8 +24,6 @@ public class EventDelegate
 		this.methodName = methodName;
 	}
 
-	public bool isValid { get { return callback != null || (target != null && !string.IsNullOrEmpty(methodName)); } }
-
 	public void Execute()
 	{
 		if (callback != null)
@@ -45,39 +43,12 @@ public class EventDelegate
 		// A copy, so callbacks may change the list while it runs.
 		foreach (EventDelegate d in list.ToArray()) d.Execute();
 	}
-
-	public static EventDelegate Set(List<EventDelegate> list, Callback call)
-	{
-		list.Clear();
-		return Add(list, call);
-	}
-
-	public static EventDelegate Add(List<EventDelegate> list, Callback call)
-	{
-		EventDelegate d = new EventDelegate(call);
-		list.Add(d);
-		return d;
-	}
 }
 
-// Anything with an alpha: widgets and panels. Anchored rects take their size from anchorTarget.
+// Anything with an alpha: widgets and panels.
 public abstract class UIRect : MonoBehaviour
 {
-	public Transform anchorTarget;
-
 	public abstract float alpha { get; set; }
-
-	// Alpha multiplied by the alphas of the rects above this one.
-	public float finalAlpha
-	{
-		get
-		{
-			UIRect parent = transform.parent != null ? transform.parent.GetComponentInParent<UIRect>() : null;
-			return parent != null ? alpha * parent.finalAlpha : alpha;
-		}
-	}
-
-	public virtual void UpdateAnchors() { }
 }
 
 public class UIWidget : UIRect
@@ -85,7 +56,6 @@ public class UIWidget : UIRect
 	public Color color = Color.white;
 	public int width = 100;
 	public int height = 100;
-	public int depth;
 
 	public override float alpha
 	{
@@ -93,28 +63,8 @@ public class UIWidget : UIRect
 		set { color.a = value; }
 	}
 
-	// Stretches this widget over its anchor target: another widget, or the root's whole screen.
-	public override void UpdateAnchors()
-	{
-		if (anchorTarget == null) return;
-		UIWidget w = anchorTarget.GetComponent<UIWidget>();
-		UIRoot r = anchorTarget.GetComponent<UIRoot>();
-		if (w != null)
-		{
-			width = w.width;
-			height = w.height;
-		}
-		else if (r != null)
-		{
-			width = r.activeWidth;
-			height = r.activeHeight;
-		}
-	}
-
-	protected virtual void Update()
-	{
-		UpdateAnchors();
-	}
+	// No widget here is anchored (sizes are set directly), so there is nothing to refresh.
+	public void UpdateAnchors() { }
 }
 
 public class UILabel : UIWidget
@@ -134,8 +84,6 @@ public class UI2DSprite : UIWidget
 
 public class UIPanel : UIRect
 {
-	public int depth;
-	public Vector2 clipOffset;
 	float mAlpha = 1f;
 
 	public override float alpha
@@ -161,8 +109,6 @@ public class UIRoot : MonoBehaviour
 		}
 	}
 
-	public int activeWidth { get { return Mathf.RoundToInt(activeHeight * (float)Screen.width / Screen.height); } }
-
 	public void UpdateScale()
 	{
 		float s = 2f / activeHeight;
@@ -174,7 +120,7 @@ public class UIRoot : MonoBehaviour
 	void Update() { UpdateScale(); }
 }
 
-// A clipped panel's content that can be dragged; ResetPosition puts it back where it started.
+// A panel's content that can be dragged; ResetPosition puts it back where it started.
 public class UIScrollView : MonoBehaviour
 {
 	Vector3 startPosition;
@@ -190,17 +136,13 @@ public class UIScrollView : MonoBehaviour
 	{
 		if (!positioned) Awake();
 		transform.localPosition = startPosition;
-		UIPanel panel = GetComponent<UIPanel>();
-		if (panel != null) panel.clipOffset = Vector2.zero;
 	}
 }
 
 // Runs its onClick delegates when it receives "OnClick" (a press and release on it) while enabled.
 public class UIButton : MonoBehaviour
 {
-	public static UIButton current;
 	public List<EventDelegate> onClick = new List<EventDelegate>();
-	public GameObject tweenTarget;
 	bool mEnabled = true;
 	string mNormalSprite;
 
@@ -210,14 +152,14 @@ public class UIButton : MonoBehaviour
 		set { mEnabled = value; }
 	}
 
-	// The sprite shown while idle, set on the target's UISprite.
+	// The sprite shown while idle, set on the button's UISprite.
 	public string normalSprite
 	{
 		get { return mNormalSprite; }
 		set
 		{
 			mNormalSprite = value;
-			UISprite sprite = (tweenTarget != null ? tweenTarget : gameObject).GetComponentInChildren<UISprite>();
+			UISprite sprite = GetComponentInChildren<UISprite>();
 			if (sprite != null) sprite.spriteName = value;
 		}
 	}
@@ -225,9 +167,7 @@ public class UIButton : MonoBehaviour
 	public void OnClick()
 	{
 		if (!isEnabled || !gameObject.activeInHierarchy) return;
-		current = this;
 		EventDelegate.Execute(onClick);
-		current = null;
 	}
 }
 
@@ -235,52 +175,30 @@ public class UIButton : MonoBehaviour
 // switches itself off. Unscaled time by default, so UI moves while the game is paused.
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
-	public enum Style { Once, Loop, PingPong }
+	public enum Method { Linear, EaseInOut }
 
-	public static UITweener current;
 	public Method method = Method.Linear;
-	public Style style = Style.Once;
 	public float duration = 1f;
 	public float delay;
 	public bool ignoreTimeScale = true;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
-	public float tweenFactor;
-	float direction = 1f;
+	float tweenFactor;
 	float delayLeft;
 
-	public void SetOnFinished(EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
-
-	public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
-
-	public void PlayForward() { Play(true); }
-
-	public void PlayReverse() { Play(false); }
-
-	public void Play(bool forward)
+	public void SetOnFinished(EventDelegate.Callback del)
 	{
-		direction = forward ? 1f : -1f;
-		delayLeft = delay;
-		enabled = true;
-	}
-
-	public void ResetToBeginning()
-	{
-		tweenFactor = direction > 0f ? 0f : 1f;
-		delayLeft = delay;
-		Sample(tweenFactor, false);
+		onFinished.Clear();
+		onFinished.Add(new EventDelegate(del));
 	}
 
 	protected static T Begin<T>(GameObject go, float duration) where T : UITweener
 	{
 		T tween = go.GetComponent<T>();
 		if (tween == null) tween = go.AddComponent<T>();
-		tween.style = Style.Once;
 		tween.duration = duration;
 		tween.delay = 0f;
 		tween.delayLeft = 0f;
 		tween.tweenFactor = 0f;
-		tween.direction = 1f;
 		tween.onFinished.Clear();
 		tween.enabled = true;
 		return tween;
@@ -292,7 +210,7 @@ public abstract class UITweener : MonoBehaviour
 		delayLeft = delay;
 		if (duration <= 0f)
 		{
-			Sample(1f, true);
+			Sample(1f);
 			enabled = false;
 		}
 	}
@@ -306,46 +224,26 @@ public abstract class UITweener : MonoBehaviour
 			if (delayLeft > 0f) return;
 			delta = -delayLeft;
 		}
-		tweenFactor += (duration > 0f ? delta / duration : 1f) * direction;
-		bool finished = false;
-		if (style == Style.Loop)
-		{
-			if (tweenFactor > 1f) tweenFactor -= Mathf.Floor(tweenFactor);
-		}
-		else if (style == Style.PingPong)
-		{
-			if (tweenFactor > 1f) { tweenFactor = 2f - tweenFactor; direction = -1f; }
-			else if (tweenFactor < 0f) { tweenFactor = -tweenFactor; direction = 1f; }
-		}
-		else if (tweenFactor >= 1f || tweenFactor <= 0f)
-		{
-			tweenFactor = Mathf.Clamp01(tweenFactor);
-			finished = true;
-		}
-		Sample(tweenFactor, finished);
+		tweenFactor += duration > 0f ? delta / duration : 1f;
+		bool finished = tweenFactor >= 1f || tweenFactor <= 0f;
+		if (finished) tweenFactor = Mathf.Clamp01(tweenFactor);
+		Sample(tweenFactor);
 		if (finished)
 		{
 			// Off first, so a callback that starts this tween again keeps it running.
 			enabled = false;
-			current = this;
 			EventDelegate.Execute(onFinished);
-			current = null;
 		}
 	}
 
-	public void Sample(float factor, bool isFinished)
+	void Sample(float factor)
 	{
 		float v = Mathf.Clamp01(factor);
-		switch (method)
-		{
-			case Method.EaseIn: v = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - v)); break;
-			case Method.EaseOut: v = Mathf.Sin(0.5f * Mathf.PI * v); break;
-			case Method.EaseInOut: v = v - Mathf.Sin(v * 2f * Mathf.PI) / (2f * Mathf.PI); break;
-		}
-		OnUpdate(v, isFinished);
+		if (method == Method.EaseInOut) v = v - Mathf.Sin(v * 2f * Mathf.PI) / (2f * Mathf.PI);
+		OnUpdate(v);
 	}
 
-	protected abstract void OnUpdate(float factor, bool isFinished);
+	protected abstract void OnUpdate(float factor);
 }
 
 public class TweenPosition : UITweener
@@ -359,7 +257,7 @@ public class TweenPosition : UITweener
 		set { transform.localPosition = value; }
 	}
 
-	protected override void OnUpdate(float factor, bool isFinished)
+	protected override void OnUpdate(float factor)
 	{
 		value = from * (1f - factor) + to * factor;
 	}
@@ -395,7 +293,7 @@ public class TweenAlpha : UITweener
 		}
 	}
 
-	protected override void OnUpdate(float factor, bool isFinished)
+	protected override void OnUpdate(float factor)
 	{
 		value = Mathf.Lerp(from, to, factor);
 	}

@@ -10,16 +10,12 @@ using UnityEngine;
 
 namespace Prime31
 {
-	public enum GPGLeaderboardTimeScope { Today = 1, Week = 2, AllTime = 3 }
+	public enum GPGLeaderboardTimeScope { AllTime }
 
-	public enum GPGSnapshotConflictPolicy { MANUAL, LONGEST_PLAYTIME, LAST_KNOWN_GOOD, MOST_RECENTLY_MODIFIED }
+	public enum GPGSnapshotConflictPolicy { LONGEST_PLAYTIME }
 
 	public class GPGSnapshotMetadata
 	{
-		public string name;
-		public string description;
-		public long playedTime;
-		public long progressValue;
 		public double lastModifiedTimestamp; // milliseconds since 1970, UTC
 	}
 
@@ -31,8 +27,6 @@ namespace Prime31
 
 	public class GPGScore
 	{
-		public string leaderboardId;
-		public string playerId;
 		public long value;
 	}
 
@@ -96,7 +90,6 @@ namespace Prime31
 	{
 		// Host side: switches and the service's recorded state.
 		public static bool hostSignInFails;             // the next sign-ins (button or silent) fail
-		public static string hostPlayerId = "player1";
 		public static bool hostSignedIn { get; private set; }
 		public static int hostSignInAttempts;           // authenticate + attemptSilentAuthentication calls
 		public static HashSet<string> hostAchievements = new HashSet<string>();      // unlocked ids
@@ -105,25 +98,24 @@ namespace Prime31
 		public static List<string> hostShown = new List<string>(); // "leaderboard:<id>", "achievements"
 		static double lastTimestamp;
 
-		static PlayGameServices() { Host.onReset += hostReset; }
-
-		// Forgets the signed-in player and everything the service holds (Host.Reset does it too).
-		public static void hostReset()
+		// A new host world (Host.Reset) forgets the signed-in player and everything the service holds.
+		static PlayGameServices()
 		{
-			hostSignInFails = false;
-			hostSignedIn = false;
-			hostSignInAttempts = 0;
-			hostAchievements.Clear();
-			hostLeaderboards.Clear();
-			hostSnapshots.Clear();
-			hostShown.Clear();
+			Host.onReset += () =>
+			{
+				hostSignInFails = hostSignedIn = false;
+				hostSignInAttempts = 0;
+				hostAchievements.Clear();
+				hostLeaderboards.Clear();
+				hostSnapshots.Clear();
+				hostShown.Clear();
+			};
 		}
 
 		// Stores a snapshot as if another device had saved it now.
 		public static GPGSnapshot hostSetSnapshot(string name, string text)
 		{
 			GPGSnapshot s = new GPGSnapshot { snapshotData = Encoding.UTF8.GetBytes(text) };
-			s.metadata.name = name;
 			s.metadata.lastModifiedTimestamp = NextTimestamp();
 			hostSnapshots[name] = s;
 			return s;
@@ -146,12 +138,10 @@ namespace Prime31
 		{
 			hostSignInAttempts++;
 			hostSignedIn = !hostSignInFails;
-			GPGManager.Authenticated(hostSignedIn, hostSignedIn ? hostPlayerId : "sign-in failed");
+			GPGManager.Authenticated(hostSignedIn, hostSignedIn ? "player1" : "sign-in failed");
 		}
 
 		public static void signOut() { hostSignedIn = false; }
-
-		public static bool isSignedIn() { return hostSignedIn; }
 
 		public static void unlockAchievement(string achievementId, bool showsCompletionNotification)
 		{
@@ -171,7 +161,7 @@ namespace Prime31
 		{
 			if (!hostSignedIn) return;
 			long best;
-			GPGManager.ScoreLoaded(hostLeaderboards.TryGetValue(leaderboardId, out best) ? new GPGScore { leaderboardId = leaderboardId, playerId = hostPlayerId, value = best } : null);
+			GPGManager.ScoreLoaded(hostLeaderboards.TryGetValue(leaderboardId, out best) ? new GPGScore { value = best } : null);
 		}
 
 		public static void showLeaderboard(string leaderboardId) { if (hostSignedIn) hostShown.Add("leaderboard:" + leaderboardId); }
@@ -192,9 +182,6 @@ namespace Prime31
 			if (!createIfMissing && !hostSnapshots.ContainsKey(snapshotName)) { GPGManager.SnapshotSaved("snapshot not found: " + snapshotName); return; }
 			GPGSnapshot s = hostSetSnapshot(snapshotName, "");
 			s.snapshotData = (byte[])data.Clone();
-			s.metadata.description = description;
-			s.metadata.playedTime = playedTime;
-			s.metadata.progressValue = progressValue;
 			GPGManager.SnapshotSaved(null);
 		}
 
@@ -217,11 +204,6 @@ namespace Prime31
 		public static Dictionary<string, object> dictionaryFromJson(this string json)
 		{
 			using (JsonDocument doc = JsonDocument.Parse(json)) return Convert(doc.RootElement) as Dictionary<string, object>;
-		}
-
-		public static List<object> listFromJson(this string json)
-		{
-			using (JsonDocument doc = JsonDocument.Parse(json)) return Convert(doc.RootElement) as List<object>;
 		}
 
 		static object Convert(JsonElement e)

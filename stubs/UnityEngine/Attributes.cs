@@ -1,75 +1,33 @@
 // Part of a stand-in for the Unity engine (UnityEngine): own code written from the game's calls, not Unity's.
-// Inspector and editor attributes: they carry their values and have no other effect here.
+// Inspector and editor attributes: only an editor would read their values, so nothing is kept here.
 using System;
 
 namespace UnityEngine
 {
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-	public abstract class PropertyAttribute : Attribute
-	{
-		public int order { get; set; }
-	}
+	public abstract class PropertyAttribute : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
 	public class HeaderAttribute : PropertyAttribute
 	{
-		public readonly string header;
-		public HeaderAttribute(string header) { this.header = header; }
+		public HeaderAttribute(string header) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 	public class TooltipAttribute : PropertyAttribute
 	{
-		public readonly string tooltip;
-		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+		public TooltipAttribute(string tooltip) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 	public sealed class RangeAttribute : PropertyAttribute
 	{
-		public readonly float min, max;
-		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
-	}
-
-	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
-	public class SpaceAttribute : PropertyAttribute
-	{
-		public readonly float height;
-		public SpaceAttribute() { height = 8f; }
-		public SpaceAttribute(float height) { this.height = height; }
-	}
-
-	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-	public class TextAreaAttribute : PropertyAttribute
-	{
-		public readonly int minLines, maxLines;
-		public TextAreaAttribute() { minLines = 3; maxLines = 3; }
-		public TextAreaAttribute(int minLines, int maxLines) { this.minLines = minLines; this.maxLines = maxLines; }
-	}
-
-	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-	public sealed class MultilineAttribute : PropertyAttribute
-	{
-		public readonly int lines;
-		public MultilineAttribute() { lines = 3; }
-		public MultilineAttribute(int lines) { this.lines = lines; }
+		public RangeAttribute(float min, float max) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class HideInInspector : Attribute { }
 
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute { }
-
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ExecuteInEditMode : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		public Type m_Type0, m_Type1, m_Type2;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
-	}
 }

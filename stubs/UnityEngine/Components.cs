@@ -13,34 +13,26 @@ namespace UnityEngine
 	public class AudioListener : Behaviour
 	{
 		public static bool pause;
-		public static float volume = 1f;
 	}
 
 	// Plays nothing; isPlaying follows the clip's length in unscaled time (a clip of length 0 ends the next frame).
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f;
-		public bool loop, mute, playOnAwake = true;
-		bool playing, paused;
-		float startTime, pausedAt, oneShotEnd = -1f;
+		public float volume = 1f;
+		public bool loop;
+		bool playing;
+		float startTime, oneShotEnd = -1f;
 		int startFrame = -1;
 		// Host side: the last clip PlayOneShot played and its volume scale.
 		public AudioClip lastOneShot { get; private set; }
 		public float lastOneShotVolume { get; private set; }
 
-		float Duration(AudioClip c) { return c ? c.length / Mathf.Max(Mathf.Abs(pitch), 0.01f) : 0f; }
-		float Now { get { return paused ? pausedAt : Time.unscaledTime; } }
-		public float time
-		{
-			get { return playing ? Mathf.Repeat(Now - startTime, Mathf.Max(Duration(clip), 1e-6f)) * Mathf.Abs(pitch) : 0f; }
-			set { startTime = Now - value / Mathf.Max(Mathf.Abs(pitch), 0.01f); }
-		}
+		static float Duration(AudioClip c) { return c ? c.length : 0f; }
 		public bool isPlaying
 		{
 			get
 			{
-				if (paused) return false;
 				if (Time.unscaledTime < oneShotEnd || Time.frameCount == startFrame) return true;
 				return playing && clip && (loop || Time.unscaledTime - startTime < Duration(clip));
 			}
@@ -50,11 +42,9 @@ namespace UnityEngine
 		{
 			if (!CanPlay) return;
 			playing = true;
-			paused = false;
 			startTime = Time.unscaledTime;
 			startFrame = Time.frameCount;
 		}
-		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
 		public void PlayOneShot(AudioClip c, float volumeScale)
 		{
 			if (!CanPlay || !c) return;
@@ -63,36 +53,20 @@ namespace UnityEngine
 			lastOneShotVolume = volumeScale;
 			startFrame = Time.frameCount;
 		}
-		public void Stop() { playing = paused = false; oneShotEnd = -1f; startFrame = -1; }
-		public void Pause() { if (!paused) { paused = true; pausedAt = Time.unscaledTime; } }
-		public void UnPause()
-		{
-			if (!paused) return;
-			paused = false;
-			float gap = Time.unscaledTime - pausedAt;
-			startTime += gap;
-			if (oneShotEnd >= 0f) oneShotEnd += gap;
-		}
+		public void Stop() { playing = false; oneShotEnd = -1f; startFrame = -1; }
 	}
 
-	public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+	public enum AnimatorControllerParameterType { Int, Trigger }
 
 	public class AnimatorControllerParameter
 	{
 		public string name;
 		public AnimatorControllerParameterType type;
-		public float defaultFloat;
-		public int defaultInt;
-		public bool defaultBool;
-		public int nameHash { get { return Animator.StringToHash(name); } }
 	}
 
 	public struct AnimatorStateInfo
 	{
-		public int shortNameHash, fullPathHash;
-		public float normalizedTime, length, speed;
-		public bool loop;
-		public int nameHash { get { return fullPathHash; } }
+		internal int shortNameHash, fullPathHash;
 		public bool IsName(string name)
 		{
 			int h = Animator.StringToHash(name);
@@ -104,14 +78,12 @@ namespace UnityEngine
 	public abstract class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 		public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
-		public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
 	}
 
-	// No controller asset: parameters are plain values; states change by Play or by the host's transitions
-	// (AddTransition), which are instant. The host calls HostUpdate(dt) once a frame for enabled animators.
+	// No controller asset: parameters are plain values; states change by the host's transitions
+	// (AddTransition), which are instant. The host calls HostUpdate once a frame for enabled animators.
 	public class Animator : Behaviour
 	{
 		struct Param { public string name; public AnimatorControllerParameterType type; public float value; }
@@ -125,9 +97,7 @@ namespace UnityEngine
 		// The state each behaviour sits on; null: on the state machine (every state, and its enter).
 		string[] behaviourStates = new string[0];
 		string[] stateNames = new string[0];
-		float[] stateLengths = new float[0];
 		string state;
-		float stateTime;
 
 		public bool isInitialized { get { return enabled && gameObject.activeInHierarchy; } }
 
@@ -139,15 +109,11 @@ namespace UnityEngine
 			return (int)Texture2D.Crc32(b, 0, b.Length);
 		}
 
-		// Host side: declare a parameter, a state's length in seconds, an instant transition from any
-		// state taken when the parameter equals value (a trigger when set; it is then consumed), a behaviour
-		// on one state (or on the state machine when stateName is null).
+		// Host side: declare a parameter, a state (no one reads a state's time, so its length is not kept),
+		// an instant transition from any state taken when the parameter equals value (a trigger when set; it
+		// is then consumed), a behaviour on one state (or on the state machine when stateName is null).
 		public void AddParameter(string name, AnimatorControllerParameterType type) { Index(name, type); }
-		public void AddState(string name, float length)
-		{
-			stateNames = Append(stateNames, name);
-			stateLengths = Append(stateLengths, length);
-		}
+		public void AddState(string name, float length) { stateNames = Append(stateNames, name); }
 		public void AddTransition(string toState, string parameter, float value = 1f)
 		{
 			transitions = Append(transitions, new Transition { to = toState, parameter = parameter, value = value });
@@ -159,8 +125,7 @@ namespace UnityEngine
 		}
 		bool On(int i, string s) { return behaviourStates[i] == null || behaviourStates[i] == s; }
 		// A copy made by Instantiate gets its own behaviours, as each Unity animator has.
-		protected internal override void OnCloned(Component original) { behaviours = System.Array.ConvertAll(behaviours, b => Instantiate(b)); }
-		public T GetBehaviour<T>() where T : StateMachineBehaviour { return System.Array.Find(behaviours, b => b is T) as T; }
+		protected internal override void OnCloned() { behaviours = System.Array.ConvertAll(behaviours, b => Instantiate(b)); }
 		static T[] Append<T>(T[] a, T item)
 		{
 			T[] b = new T[a.Length + 1];
@@ -171,17 +136,9 @@ namespace UnityEngine
 
 		public AnimatorControllerParameter[] parameters
 		{
-			get
-			{
-				return System.Array.ConvertAll(param, p => new AnimatorControllerParameter
-				{
-					name = p.name, type = p.type, defaultFloat = p.value, defaultInt = (int)p.value, defaultBool = p.value != 0f
-				});
-			}
+			get { return System.Array.ConvertAll(param, p => new AnimatorControllerParameter { name = p.name, type = p.type }); }
 		}
-		public int parameterCount { get { return param.Length; } }
 
-		int Find(int hash) { return System.Array.FindIndex(param, p => StringToHash(p.name) == hash); }
 		// Index of the named parameter, declared with the given type when new.
 		int Index(string name, AnimatorControllerParameterType type)
 		{
@@ -189,46 +146,26 @@ namespace UnityEngine
 			if (i < 0) { param = Append(param, new Param { name = name, type = type }); i = param.Length - 1; }
 			return i;
 		}
-		float Value(int hash) { int i = Find(hash); return i >= 0 ? param[i].value : 0f; }
 		void SetAt(int i, float v)
 		{
 			if (i < 0) return;
 			param = (Param[])param.Clone();
 			param[i].value = v;
 		}
-		void SetValue(int hash, float v) { SetAt(Find(hash), v); }
 
 		public void SetTrigger(string name) { SetAt(Index(name, AnimatorControllerParameterType.Trigger), 1f); }
 		public void ResetTrigger(string name) { SetAt(Index(name, AnimatorControllerParameterType.Trigger), 0f); }
-		public void SetBool(string name, bool v) { SetAt(Index(name, AnimatorControllerParameterType.Bool), v ? 1f : 0f); }
 		public void SetInteger(string name, int v) { SetAt(Index(name, AnimatorControllerParameterType.Int), v); }
-		public void SetFloat(string name, float v) { SetAt(Index(name, AnimatorControllerParameterType.Float), v); }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-		public void SetTrigger(int hash) { SetValue(hash, 1f); }
-		public void ResetTrigger(int hash) { SetValue(hash, 0f); }
-		public void SetBool(int hash, bool v) { SetValue(hash, v ? 1f : 0f); }
-		public void SetInteger(int hash, int v) { SetValue(hash, v); }
-		public void SetFloat(int hash, float v) { SetValue(hash, v); }
-		public bool GetBool(int hash) { return Value(hash) != 0f; }
-		public int GetInteger(int hash) { return (int)Value(hash); }
-		public float GetFloat(int hash) { return Value(hash); }
+		public int GetInteger(string name) { int i = System.Array.FindIndex(param, q => q.name == name); return i >= 0 ? (int)param[i].value : 0; }
 
 		public bool IsInTransition(int layerIndex) { return false; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return Info(state); }
-		AnimatorStateInfo Info(string s)
+		static AnimatorStateInfo Info(string s)
 		{
-			int k = s == null ? -1 : System.Array.IndexOf(stateNames, s);
-			float len = k >= 0 ? stateLengths[k] : 1f;
-			return new AnimatorStateInfo
-			{
-				shortNameHash = StringToHash(s ?? ""), fullPathHash = StringToHash("Base Layer." + (s ?? "")),
-				length = len, speed = speed, normalizedTime = stateTime / Mathf.Max(len, 1e-6f)
-			};
+			return new AnimatorStateInfo { shortNameHash = StringToHash(s ?? ""), fullPathHash = StringToHash("Base Layer." + (s ?? "")) };
 		}
 
-		public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
+		void Play(string stateName)
 		{
 			bool fresh = state == null;
 			if (!fresh)
@@ -237,7 +174,6 @@ namespace UnityEngine
 				for (int i = 0; i < behaviours.Length; i++) if (On(i, state)) behaviours[i].OnStateExit(this, old, 0);
 			}
 			state = stateName;
-			stateTime = Mathf.Max(0f, normalizedTime) * Info(state).length;
 			AnimatorStateInfo info = Info(state);
 			for (int i = 0; i < behaviours.Length; i++)
 			{
@@ -245,23 +181,11 @@ namespace UnityEngine
 				if (On(i, state)) behaviours[i].OnStateEnter(this, info, 0);
 			}
 		}
-		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f)
-		{
-			foreach (string s in stateNames)
-			{
-				if (StringToHash(s) == stateNameHash) { Play(s, layer, normalizedTime); return; }
-			}
-			foreach (Transition t in transitions)
-			{
-				if (StringToHash(t.to) == stateNameHash) { Play(t.to, layer, normalizedTime); return; }
-			}
-		}
 
-		// Enters the default state, takes any transition whose condition holds, advances the state's time and updates the behaviours.
-		internal void HostUpdate(float dt)
+		// Enters the default state (the first one added), then takes any transition whose condition holds.
+		internal void HostUpdate()
 		{
 			if (!isInitialized) return;
-			// The first frame enters the default state: the first one added.
 			if (state == null && stateNames.Length > 0) Play(stateNames[0]);
 			foreach (Transition t in transitions)
 			{
@@ -271,17 +195,13 @@ namespace UnityEngine
 				Play(t.to);
 				break;
 			}
-			if (state == null) return;
-			stateTime += dt * speed;
-			AnimatorStateInfo info = Info(state);
-			for (int i = 0; i < behaviours.Length; i++) if (On(i, state)) behaviours[i].OnStateUpdate(this, info, 0);
 		}
 	}
 
 	public class Texture : Object
 	{
-		public virtual int width { get; set; }
-		public virtual int height { get; set; }
+		public int width { get; set; }
+		public int height { get; set; }
 	}
 
 	public class Texture2D : Texture
@@ -322,7 +242,6 @@ namespace UnityEngine
 			for (int i = 0; i < n; i++) v = (v << 8) | d[at + i];
 			return v;
 		}
-		public void Apply() { }
 
 		// The PNG it was loaded from, or a PNG of its size with transparent pixels (no pixel data is kept).
 		public byte[] EncodeToPNG()
@@ -371,11 +290,9 @@ namespace UnityEngine
 	public class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture ? texture.name : "" };
+			return new Sprite { texture = texture, name = texture ? texture.name : "" };
 		}
 	}
 
@@ -385,49 +302,33 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		Dictionary<string, object> props = new Dictionary<string, object>();
-		public string shaderName = "Standard";
 
 		public Material() { }
 		public Material(Material source)
 		{
 			if (source == null) return;
 			props = new Dictionary<string, object>(source.props);
-			shaderName = source.shaderName;
 			name = source.name;
 		}
 
 		T Get<T>(string key, T fallback) { object v; return props.TryGetValue(key, out v) && v is T t ? t : fallback; }
 		// The table is replaced on each change, so a field-by-field copy of this material stays apart.
 		void Set(string key, object v) { props = new Dictionary<string, object>(props) { [key] = v }; }
-		public bool HasProperty(string key) { return props.ContainsKey(key); }
 		public void SetColor(string key, Color c) { Set(key, c); }
 		public Color GetColor(string key) { return Get(key, Color.white); }
-		public void SetFloat(string key, float f) { Set(key, f); }
-		public float GetFloat(string key) { return Get(key, 0f); }
-		public void SetInt(string key, int i) { Set(key, (float)i); }
-		public int GetInt(string key) { return (int)GetFloat(key); }
 		public void SetTexture(string key, Texture t) { Set(key, t); }
 		public Texture GetTexture(string key) { return Get<Texture>(key, null); }
-		public void SetTextureOffset(string key, Vector2 o) { Set(key + "_ST.offset", o); }
-		public Vector2 GetTextureOffset(string key) { return Get(key + "_ST.offset", Vector2.zero); }
-		public void SetTextureScale(string key, Vector2 s) { Set(key + "_ST.scale", s); }
-		public Vector2 GetTextureScale(string key) { return Get(key + "_ST.scale", Vector2.one); }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 	}
 
 	public class Mesh : Object
 	{
 		public Vector3[] vertices = new Vector3[0], normals = new Vector3[0];
-		public int[] triangles = new int[0];
 	}
 
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
 	}
 
 	public class Renderer : Component
@@ -435,7 +336,7 @@ namespace UnityEngine
 		public bool enabled = true;
 		// Arrays are replaced, never changed in place, so copies made by Instantiate stay apart.
 		Material[] mats = new Material[0];
-		// The per-renderer copies made by material/materials (Unity's instancing on first use).
+		// The per-renderer copies made by material (Unity's instancing on first use).
 		Material[] instances = new Material[0];
 
 		public Material[] sharedMaterials
@@ -448,16 +349,7 @@ namespace UnityEngine
 			get { return mats.Length > 0 ? mats[0] : null; }
 			set { Material[] m = mats.Length > 0 ? (Material[])mats.Clone() : new Material[1]; m[0] = value; mats = m; }
 		}
-		public Material material
-		{
-			get { return Instance(0); }
-			set { sharedMaterial = value; }
-		}
-		public Material[] materials
-		{
-			get { Material[] m = new Material[mats.Length]; for (int i = 0; i < m.Length; i++) m[i] = Instance(i); return m; }
-			set { sharedMaterials = value; }
-		}
+		public Material material { get { return Instance(0); } }
 		Material Instance(int i)
 		{
 			if (i >= mats.Length) return null;
@@ -472,35 +364,14 @@ namespace UnityEngine
 			mats = copy;
 			return inst[i];
 		}
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-		// World bounds of the mesh on this object, or of a unit cube when there is none.
-		public Bounds bounds
-		{
-			get
-			{
-				MeshFilter mf = GetComponent<MeshFilter>();
-				Vector3[] v = mf && mf.sharedMesh ? mf.sharedMesh.vertices : new Vector3[0];
-				if (v.Length == 0)
-				{
-					v = new Vector3[8];
-					for (int i = 0; i < 8; i++) v[i] = new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f);
-				}
-				Bounds b = new Bounds(transform.TransformPoint(v[0]), Vector3.zero);
-				foreach (Vector3 p in v) b.Encapsulate(transform.TransformPoint(p));
-				return b;
-			}
-		}
 	}
 
 	public class MeshRenderer : Renderer { }
 
 	public class TrailRenderer : Renderer
 	{
-		public float time = 5f, startWidth = 1f, endWidth;
-		public bool emitting = true;
-		// Times at which the trail was last cleared (for a host that checks it).
-		public int clearCount { get; private set; }
-		public void Clear() { clearCount++; }
+		public float time = 5f;
+		public void Clear() { }   // no trail is drawn, so there is nothing to clear
 	}
 }
 
@@ -510,7 +381,5 @@ namespace UnityEngine.UI
 	{
 		public string text = "";
 		public Color color = Color.white;
-		public Font font;
-		public int fontSize = 14;
 	}
 }

@@ -9,9 +9,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum Space { World, Self }
-	[Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+	public enum SendMessageOptions { DontRequireReceiver }
 
 	public class Object
 	{
@@ -19,10 +17,8 @@ namespace UnityEngine
 		string m_Name = "";
 		int m_Id = ++nextId;
 		internal bool destroyed;
-		public HideFlags hideFlags;
 
 		public virtual string name { get { return m_Name; } set { m_Name = value; } }
-		public int GetInstanceID() { return m_Id; }
 		public override string ToString() { return IsNull(this) ? "null" : name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed); }
 		public override int GetHashCode() { return m_Id; }
@@ -39,38 +35,27 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Host.ScheduleDestroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Host.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
 			if (IsNull(go)) return;
-			if (go.transform.parent != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects."); return; }
+			if (go.transform.parent != null) return;   // roots only
 			Host.MoveToScene(go, Host.dontDestroyScene);
 		}
 
-		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false, null, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false, null, null); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Clone(original, parent, instantiateInWorldSpace, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, false, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Clone(original, parent, false, position, rotation); }
+		public static Object Instantiate(Object original) { return Cloner.Clone(original, null); }
+		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
 		public static T FindObjectOfType<T>() where T : Object { foreach (Object o in Host.FindLive(typeof(T))) return (T)o; return null; }
-		public static Object FindObjectOfType(Type type) { foreach (Object o in Host.FindLive(type)) return o; return null; }
 		public static T[] FindObjectsOfType<T>() where T : Object { List<T> l = new List<T>(); foreach (Object o in Host.FindLive(typeof(T))) l.Add((T)o); return l.ToArray(); }
-		public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Host.FindLive(type)).ToArray(); }
 	}
 
 	// Asset-like objects made by code (state machine behaviours, settings).
 	public class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-		public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
+		public static T CreateInstance<T>() where T : ScriptableObject { return (T)Activator.CreateInstance(typeof(T), true); }
 	}
 
 	public sealed class GameObject : Object
@@ -84,7 +69,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true) { foreach (Type t in components) AddComponent(t); }
 		internal GameObject(string name, bool inScene)
 		{
 			this.name = name;
@@ -101,8 +85,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy { get { return m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.m_GameObject.activeInHierarchy); } }
-		public bool isStatic { get; set; }
-		public Scene scene { get { return new Scene(sceneData); } }
 		internal SceneData sceneData { get { return m_Transform.root.m_GameObject.m_Scene; } }
 		// In a loaded scene (not a prefab asset), alive and active.
 		internal bool isLive { get { return !destroyed && activeInHierarchy && sceneData != null; } }
@@ -114,15 +96,11 @@ namespace UnityEngine
 			m_ActiveSelf = value;
 			Host.LiveChanged(this, was);
 		}
-		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
 			if (type == typeof(Transform)) return m_Transform;
-			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (req != null && GetComponent(req) == null) AddComponent(req);
 			GameObject prev = Component.s_Owner;
 			Component.s_Owner = this;
 			Component c;
@@ -136,10 +114,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { foreach (Component c in components) if (c is T t) return t; return default(T); }
-		public Component GetComponent(Type type) { foreach (Component c in components) if (type.IsInstanceOfType(c)) return c; return null; }
-		public Component GetComponent(string type) { foreach (Component c in components) if (c.GetType().Name == type) return c; return null; }
-		public T[] GetComponents<T>() { List<T> l = new List<T>(); foreach (Component c in components) if (c is T t) l.Add(t); return l.ToArray(); }
-		public Component[] GetComponents(Type type) { List<Component> l = new List<Component>(); foreach (Component c in components) if (type.IsInstanceOfType(c)) l.Add(c); return l.ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { T[] all = GetComponentsInChildren<T>(includeInactive); return all.Length > 0 ? all[0] : default(T); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -151,30 +125,9 @@ namespace UnityEngine
 			foreach (Transform ch in m_Transform.m_Children) ch.m_GameObject.CollectChildren(l, includeInactive);
 		}
 		public T GetComponentInParent<T>() { for (Transform t = m_Transform; t != null; t = t.m_Parent) { T c = t.m_GameObject.GetComponent<T>(); if (c != null) return c; } return default(T); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { List<T> l = new List<T>(); for (Transform t = m_Transform; t != null; t = t.m_Parent) l.AddRange(t.m_GameObject.GetComponents<T>()); return l.ToArray(); }
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			for (Transform t = m_Transform; t != null; t = t.m_Parent) any |= Messages.Send(t.m_GameObject, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			foreach (Transform t in GetComponentsInChildren<Transform>()) any |= Messages.Send(t.m_GameObject, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
+		public void SendMessage(string methodName, object value = null) { Messages.Send(this, methodName, value); }
+		public void SendMessage(string methodName, SendMessageOptions options) { Messages.Send(this, methodName, null); }
 
 		// Finds an active object by name, or by a path "a/b/c" from a root.
 		public static GameObject Find(string name)
@@ -191,9 +144,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag) { foreach (GameObject go in Host.objects) if (go.isLive && go.tag == tag) return go; return null; }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { List<GameObject> l = new List<GameObject>(); foreach (GameObject go in Host.objects) if (go.isLive && go.tag == tag) l.Add(go); return l.ToArray(); }
 	}
 
 	public class Component : Object
@@ -205,31 +155,17 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject?.transform; } }
 		public override string name { get { return m_GameObject != null ? m_GameObject.name : base.name; } set { if (m_GameObject != null) m_GameObject.name = value; else base.name = value; } }
-		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 		public bool CompareTag(string t) { return m_GameObject.tag == t; }
 
 		// Called on each copy made by Instantiate after its fields were copied and remapped.
-		protected internal virtual void OnCloned(Component original) { }
+		protected internal virtual void OnCloned() { }
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
-		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.SendMessageUpwards(methodName, value, options); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { m_GameObject.SendMessageUpwards(methodName, options); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.BroadcastMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, options); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -256,11 +192,8 @@ namespace UnityEngine
 			set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
 		public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
 		public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
@@ -268,38 +201,12 @@ namespace UnityEngine
 		public Transform GetChild(int index) { return m_Children[index]; }
 		public IEnumerator GetEnumerator() { return new List<Transform>(m_Children).GetEnumerator(); }
 		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (ReferenceEquals(t, p)) return true; return false; }
-		public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
-		public void SetSiblingIndex(int index)
-		{
-			if (m_Parent == null) return;
-			List<Transform> l = m_Parent.m_Children;
-			l.Remove(this);
-			l.Insert(Math.Max(0, Math.Min(index, l.Count)), this);
-		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void DetachChildren() { foreach (Transform c in new List<Transform>(m_Children)) c.SetParent(null, true); }
-
-		// A direct child by name, or a path "a/b" below this transform; inactive ones too.
-		public Transform Find(string n)
-		{
-			Transform t = this;
-			foreach (string part in n.Split('/'))
-			{
-				Transform next = null;
-				foreach (Transform c in t.m_Children) if (c.name == part) { next = c; break; }
-				if (next == null) return null;
-				t = next;
-			}
-			return t;
-		}
-		public Transform FindChild(string n) { return Find(n); }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (ReferenceEquals(p, m_Parent)) return;
-			if (p != null && p.IsChildOf(this)) { Debug.LogError("SetParent: a transform cannot be parented under itself."); return; }
+			if (p != null && p.IsChildOf(this)) return;
 			GameObject go = m_GameObject;
 			bool was = go.isLive;
 			SceneData oldScene = go.sceneData;
@@ -325,50 +232,13 @@ namespace UnityEngine
 			Vector3 v = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, p);
 			return m_Parent == null ? v : m_Parent.TransformPoint(v);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			if (m_Parent != null) p = m_Parent.InverseTransformPoint(p);
 			Vector3 v = Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition);
 			return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
 		}
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
-		public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
-		public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
-
-		public void Translate(Vector3 t, Space relativeTo = Space.Self) { position += relativeTo == Space.Self ? TransformDirection(t) : t; }
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-		{
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
-			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) { Rotate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
-			else rotation = q * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-		{
-			Vector3 d = worldPosition - position;
-			if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
-		}
 	}
 
 	public class Behaviour : Component
@@ -379,14 +249,8 @@ namespace UnityEngine
 			get { return m_Enabled; }
 			set { if (m_Enabled == value) return; m_Enabled = value; OnEnabledChanged(); }
 		}
-		public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; } }
 		internal virtual void OnEnabledChanged() { }
 	}
-
-	public class YieldInstruction { }
-	public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	// A wait polled each frame: the coroutine goes on once keepWaiting is false.
 	public abstract class CustomYieldInstruction : IEnumerator
@@ -394,7 +258,7 @@ namespace UnityEngine
 		public abstract bool keepWaiting { get; }
 		public object Current { get { return null; } }
 		public bool MoveNext() { return keepWaiting; }
-		public virtual void Reset() { }
+		public void Reset() { }
 	}
 	public class WaitForSecondsRealtime : CustomYieldInstruction
 	{
@@ -402,45 +266,18 @@ namespace UnityEngine
 		public WaitForSecondsRealtime(float time) { until = Time.unscaledTime + time; }
 		public override bool keepWaiting { get { return Time.unscaledTime < until; } }
 	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
 
-	// A running coroutine: a stack of enumerators (a yielded IEnumerator runs nested) and what it waits for.
-	public sealed class Coroutine : YieldInstruction
+	// A running coroutine: a stack of enumerators (a yielded IEnumerator runs nested), resumed each frame after Update.
+	public sealed class Coroutine
 	{
 		internal readonly MonoBehaviour owner;
-		internal readonly IEnumerator routine;
-		internal string methodName;
 		internal bool done;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		object wait;
 		int waitFrame;
-		float waitUntil;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; this.routine = routine; stack.Push(routine); }
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
 
-		// Phase 0: after Update; 1: after a fixed step; 2: end of frame.
-		internal bool Ready(int phase)
-		{
-			if (done) return false;
-			if (wait is WaitForFixedUpdate) return phase == 1;
-			if (wait is WaitForEndOfFrame) return phase == 2;
-			if (phase != 0) return false;
-			if (wait is Coroutine c) return c.done;
-			if (wait is AsyncOperation op) return op.isDone;
-			if (wait is WaitForSeconds) return Time.frameCount >= waitFrame && Time.time >= waitUntil;
-			return Time.frameCount >= waitFrame;
-		}
+		internal bool Ready() { return !done && Time.frameCount >= waitFrame; }
 
 		internal void Step()
 		{
@@ -458,16 +295,13 @@ namespace UnityEngine
 					continue;
 				}
 				object y = top.Current;
+				// A polled wait is first checked on the next frame.
 				if (y is IEnumerator e2)
 				{
 					stack.Push(e2);
-					// A polled wait is first checked on the next frame.
 					if (!(y is CustomYieldInstruction)) continue;
-					y = null;
 				}
-				wait = y;
 				waitFrame = Time.frameCount + 1;
-				if (y is WaitForSeconds ws) waitUntil = Time.time + ws.seconds;
 				return;
 			}
 		}
@@ -478,7 +312,6 @@ namespace UnityEngine
 		internal bool awoken, enabledCalled, started;
 		internal List<Coroutine> m_Coroutines = new List<Coroutine>();
 		internal Action[] m_Messages;
-		public bool useGUILayout = true;
 
 		internal override void ResetForClone()
 		{
@@ -521,40 +354,14 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			if (routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
-			if (m_GameObject == null || !m_GameObject.activeInHierarchy)
-			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
-				return null;
-			}
+			if (routine == null || m_GameObject == null || !m_GameObject.activeInHierarchy) return null;
 			Coroutine co = new Coroutine(this, routine);
 			m_Coroutines.Add(co);
 			Host.coroutines.Add(co);
 			co.Step();
 			return co;
 		}
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo mi = Messages.Find(GetType(), methodName, value);
-			if (mi == null || !typeof(IEnumerator).IsAssignableFrom(mi.ReturnType)) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			Coroutine co = StartCoroutine((IEnumerator)mi.Invoke(this, mi.GetParameters().Length == 1 ? new[] { value } : null));
-			if (co != null) co.methodName = methodName;
-			return co;
-		}
-		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in m_Coroutines) if (c.routine == routine) c.done = true; }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopCoroutine(string methodName) { foreach (Coroutine c in m_Coroutines) if (c.methodName == methodName) c.done = true; }
 		public void StopAllCoroutines() { foreach (Coroutine c in m_Coroutines) c.done = true; m_Coroutines.Clear(); }
-
-		public void Invoke(string methodName, float time) { Host.invokes.Add(new Host.InvokeEntry { target = this, method = methodName, at = Time.time + time, rate = -1f }); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.invokes.Add(new Host.InvokeEntry { target = this, method = methodName, at = Time.time + time, rate = repeatRate }); }
-		public void CancelInvoke() { Host.invokes.RemoveAll(i => i.target == this); }
-		public void CancelInvoke(string methodName) { Host.invokes.RemoveAll(i => i.target == this && i.method == methodName); }
-		public bool IsInvoking() { return Host.invokes.Exists(i => i.target == this); }
-		public bool IsInvoking(string methodName) { return Host.invokes.Exists(i => i.target == this && i.method == methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	internal enum Msg { Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy, Count }
@@ -579,7 +386,7 @@ namespace UnityEngine
 			}
 		}
 
-		internal static MethodInfo Find(Type type, string name, object value)
+		static MethodInfo Find(Type type, string name, object value)
 		{
 			MethodInfo none = null;
 			foreach (MethodInfo mi in Lookup(type, name))
@@ -591,30 +398,26 @@ namespace UnityEngine
 			return none;
 		}
 
-		internal static object Call(MonoBehaviour mb, MethodInfo mi, object value)
+		// A method returning IEnumerator runs as a coroutine.
+		static void Call(MonoBehaviour mb, MethodInfo mi, object value)
 		{
 			try
 			{
 				object r = mi.Invoke(mb, mi.GetParameters().Length == 1 ? new[] { value } : null);
 				if (r is IEnumerator e && mb.m_GameObject.activeInHierarchy) mb.StartCoroutine(e);
-				return r;
 			}
-			catch (TargetInvocationException e) { Host.ReportException(e.InnerException ?? e); return null; }
+			catch (TargetInvocationException e) { Host.ReportException(e.InnerException ?? e); }
 		}
 
-		// Calls the method on every script of the object; true when at least one had it.
-		internal static bool Send(GameObject go, string name, object value)
+		// Calls the method on every script of the object.
+		internal static void Send(GameObject go, string name, object value)
 		{
-			bool any = false;
 			foreach (Component c in go.components.ToArray())
 			{
 				if (!(c is MonoBehaviour mb) || mb.destroyed) continue;
 				MethodInfo mi = Find(mb.GetType(), name, value);
-				if (mi == null) continue;
-				any = true;
-				Call(mb, mi, value);
+				if (mi != null) Call(mb, mi, value);
 			}
-			return any;
 		}
 
 		internal static Action[] Bind(MonoBehaviour mb)
@@ -647,7 +450,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
-		internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? pos, Quaternion? rot)
+		internal static Object Clone(Object original, Transform parent)
 		{
 			if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -665,7 +468,7 @@ namespace UnityEngine
 			foreach (KeyValuePair<object, object> kv in new List<KeyValuePair<object, object>>(map))
 				if (kv.Key is Component && !(kv.Key is Transform)) CopyFields(kv.Value, map, 0);
 			foreach (KeyValuePair<object, object> kv in new List<KeyValuePair<object, object>>(map))
-				if (kv.Key is Component oc && !(kv.Key is Transform) && kv.Value is Component cc) cc.OnCloned(oc);
+				if (kv.Key is Component && !(kv.Key is Transform) && kv.Value is Component cc) cc.OnCloned();
 
 			Transform t = root.transform;
 			if (parent != null)
@@ -673,7 +476,6 @@ namespace UnityEngine
 				root.m_Scene = null;
 				t.m_Parent = parent;
 				parent.m_Children.Add(t);
-				if (worldSpace) { t.position = src.transform.position; t.rotation = src.transform.rotation; }
 			}
 			else
 			{
@@ -681,8 +483,6 @@ namespace UnityEngine
 				t.m_LocalPosition = src.transform.position;
 				t.m_LocalRotation = src.transform.rotation;
 			}
-			if (pos.HasValue) t.position = pos.Value;
-			if (rot.HasValue) t.rotation = rot.Value;
 			foreach (object o in map.Values) if (o is Component c && !(o is Transform)) Host.Register(c);
 			Host.LiveChanged(root, false);
 			return (Object)map[original];
@@ -694,8 +494,6 @@ namespace UnityEngine
 			go.m_ActiveSelf = src.m_ActiveSelf;
 			go.layer = src.layer;
 			go.tag = src.tag;
-			go.hideFlags = src.hideFlags;
-			go.isStatic = src.isStatic;
 			Transform st = src.transform, t = go.transform;
 			t.m_LocalPosition = st.m_LocalPosition;
 			t.m_LocalRotation = st.m_LocalRotation;

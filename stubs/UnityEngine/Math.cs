@@ -11,8 +11,6 @@ namespace UnityEngine
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
 		public const float Epsilon = float.Epsilon;
-		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int i) { return Math.Abs(i); }
@@ -21,33 +19,22 @@ namespace UnityEngine
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Tan(float f) { return (float)Math.Tan(f); }
-		public static float Asin(float f) { return (float)Math.Asin(f); }
 		public static float Acos(float f) { return (float)Math.Acos(f); }
-		public static float Atan(float f) { return (float)Math.Atan(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
-		public static float Exp(float f) { return (float)Math.Exp(f); }
-		public static float Log(float f) { return (float)Math.Log(f); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
-		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Round(float f) { return (float)Math.Round(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
-		public static float Min(params float[] v) { float m = v.Length > 0 ? v[0] : 0f; foreach (float f in v) m = Min(m, f); return m; }
 		public static float Max(params float[] v) { float m = v.Length > 0 ? v[0] : 0f; foreach (float f in v) m = Max(m, f); return m; }
-		public static int Min(params int[] v) { int m = v.Length > 0 ? v[0] : 0; foreach (int i in v) m = Min(m, i); return m; }
-		public static int Max(params int[] v) { int m = v.Length > 0 ? v[0] : 0; foreach (int i in v) m = Max(m, i); return m; }
 		public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
 		public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
 		public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-		public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
-		public static float InverseLerp(float a, float b, float v) { return a != b ? Clamp01((v - a) / (b - a)) : 0f; }
 		public static float SmoothStep(float from, float to, float t)
 		{
 			t = Clamp01(t);
@@ -59,13 +46,6 @@ namespace UnityEngine
 			return Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
 		}
 		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
-		public static float PingPong(float t, float length) { return length - Abs(Repeat(t, length * 2f) - length); }
-		public static float DeltaAngle(float current, float target)
-		{
-			float d = Repeat(target - current, 360f);
-			return d > 180f ? d - 360f : d;
-		}
-		public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
 		public static bool Approximately(float a, float b)
 		{
 			return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
@@ -77,40 +57,14 @@ namespace UnityEngine
 		public float x, y;
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
-		public static Vector2 one { get { return new Vector2(1f, 1f); } }
-		public static Vector2 up { get { return new Vector2(0f, 1f); } }
-		public static Vector2 down { get { return new Vector2(0f, -1f); } }
-		public static Vector2 left { get { return new Vector2(-1f, 0f); } }
-		public static Vector2 right { get { return new Vector2(1f, 0f); } }
-		public float this[int i]
-		{
-			get { return i == 0 ? x : i == 1 ? y : throw new IndexOutOfRangeException("Invalid Vector2 index!"); }
-			set { if (i == 0) x = value; else if (i == 1) y = value; else throw new IndexOutOfRangeException("Invalid Vector2 index!"); }
-		}
 		public float sqrMagnitude { get { return x * x + y * y; } }
 		public float magnitude { get { return Mathf.Sqrt(sqrMagnitude); } }
-		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-		public void Normalize() { this = normalized; }
-		public void Set(float x, float y) { this.x = x; this.y = y; }
-		public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
-		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-		public static float Angle(Vector2 a, Vector2 b) { return Vector3.Angle(a, b); }
-		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-		public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
-		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
-		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
-		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-		public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
 		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
-		public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 1e-10f; }
-		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
 		public override bool Equals(object o) { return o is Vector2 v && x.Equals(v.x) && y.Equals(v.y); }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
-		public override string ToString() { return "(" + F1(x) + ", " + F1(y) + ")"; }
-		internal static string F1(float f) { return (f + 0f).ToString("F1", CultureInfo.InvariantCulture); }
 	}
 
 	public struct Vector3
@@ -121,7 +75,6 @@ namespace UnityEngine
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
 		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
-		public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
 		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
 		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
 		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
@@ -135,21 +88,16 @@ namespace UnityEngine
 		public float magnitude { get { return Mathf.Sqrt(sqrMagnitude); } }
 		public Vector3 normalized { get { return Normalize(this); } }
 		public void Normalize() { this = Normalize(this); }
-		public void Set(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public static Vector3 Normalize(Vector3 v) { float m = v.magnitude; return m > 1e-5f ? v / m : zero; }
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b)
 		{
 			return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 		}
-		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
-		public static float Magnitude(Vector3 v) { return v.magnitude; }
 		public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
 		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z)); }
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z)); }
-		public static Vector3 ClampMagnitude(Vector3 v, float max) { return v.sqrMagnitude > max * max ? v.normalized * max : v; }
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
 		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
 		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDelta)
@@ -158,23 +106,12 @@ namespace UnityEngine
 			float m = d.magnitude;
 			return m <= maxDelta || m == 0f ? target : current + d / m * maxDelta;
 		}
-		public static Vector3 Project(Vector3 v, Vector3 onNormal)
-		{
-			float s = Dot(onNormal, onNormal);
-			return s < Mathf.Epsilon ? zero : onNormal * (Dot(v, onNormal) / s);
-		}
-		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 planeNormal) { return v - Project(v, planeNormal); }
-		public static Vector3 Reflect(Vector3 dir, Vector3 normal) { return dir - 2f * Dot(normal, dir) * normal; }
 		// Angle in degrees (0..180) between two vectors; 0 when either is (near) zero.
 		public static float Angle(Vector3 from, Vector3 to)
 		{
 			float den = (float)Math.Sqrt((double)from.sqrMagnitude * to.sqrMagnitude);
 			if (den < 1e-15f) return 0f;
 			return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / den, -1f, 1f)) * Mathf.Rad2Deg;
-		}
-		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-		{
-			return Angle(from, to) * Mathf.Sign(Dot(axis, Cross(from, to)));
 		}
 		// Axis to turn a towards b; any perpendicular one when they are (anti)parallel.
 		static Vector3 TurnAxis(Vector3 a, Vector3 b)
@@ -196,43 +133,23 @@ namespace UnityEngine
 			if (angle <= maxRadiansDelta) return td * m;
 			return Quaternion.AngleAxis(maxRadiansDelta * Mathf.Rad2Deg, TurnAxis(cd, td)) * cd * m;
 		}
-		public static Vector3 Slerp(Vector3 a, Vector3 b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-		public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
-		{
-			float am = a.magnitude, bm = b.magnitude;
-			if (am < 1e-5f || bm < 1e-5f) return LerpUnclamped(a, b, t);
-			Vector3 ad = a / am;
-			float angle = Angle(a, b);
-			return Quaternion.AngleAxis(angle * t, TurnAxis(ad, b / bm)) * ad * Mathf.LerpUnclamped(am, bm, t);
-		}
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
 		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
 		public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
 		public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
-		// Approximate equality, as in Unity.
-		public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 1e-10f; }
-		public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z); }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
-		public override string ToString() { return "(" + Vector2.F1(x) + ", " + Vector2.F1(y) + ", " + Vector2.F1(z) + ")"; }
-		public string ToString(string format)
-		{
-			return "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) + ", " + z.ToString(format, CultureInfo.InvariantCulture) + ")";
-		}
+		public override string ToString() { return "(" + F1(x) + ", " + F1(y) + ", " + F1(z) + ")"; }
+		static string F1(float f) { return (f + 0f).ToString("F1", CultureInfo.InvariantCulture); }
 	}
 
 	public struct Vector4
 	{
 		public float x, y, z, w;
 		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-		public static Vector4 zero { get { return new Vector4(); } }
-		public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0f); }
 		public static implicit operator Vector3(Vector4 v) { return new Vector3(v.x, v.y, v.z); }
-		public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }
-		public static Vector4 operator *(Vector4 a, float d) { return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d); }
-		public override string ToString() { return "(" + Vector2.F1(x) + ", " + Vector2.F1(y) + ", " + Vector2.F1(z) + ", " + Vector2.F1(w) + ")"; }
 	}
 
 	public struct Quaternion
@@ -256,11 +173,8 @@ namespace UnityEngine
 			Vector3 t = 2f * Vector3.Cross(u, v);
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
-		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w); }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
-		public override string ToString() { return "(" + Vector2.F1(x) + ", " + Vector2.F1(y) + ", " + Vector2.F1(z) + ", " + Vector2.F1(w) + ")"; }
 
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 		public static Quaternion Inverse(Quaternion q)
@@ -273,8 +187,6 @@ namespace UnityEngine
 			float m = Mathf.Sqrt(Dot(q, q));
 			return m < Mathf.Epsilon ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
 		}
-		public void Normalize() { this = Normalize(this); }
-		public Quaternion normalized { get { return Normalize(this); } }
 		public static Quaternion AngleAxis(float angle, Vector3 axis)
 		{
 			axis = axis.normalized;
@@ -282,43 +194,12 @@ namespace UnityEngine
 			float h = angle * Mathf.Deg2Rad * 0.5f, s = Mathf.Sin(h);
 			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, Mathf.Cos(h));
 		}
-		public void ToAngleAxis(out float angle, out Vector3 axis)
-		{
-			Quaternion q = Normalize(this);
-			if (q.w < 0f) q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-			angle = 2f * Mathf.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
-			float s = Mathf.Sqrt(1f - q.w * q.w);
-			axis = s < 1e-6f ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s);
-		}
 		// Unity order: rotate about z, then x, then y.
 		public static Quaternion Euler(float x, float y, float z)
 		{
 			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
 		}
 		public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				float m12 = 2f * (y * z - w * x);
-				float ex, ey, ez;
-				if (Mathf.Abs(m12) < 0.99999f)
-				{
-					ex = Mathf.Asin(-m12);
-					ey = Mathf.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y));
-					ez = Mathf.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
-				}
-				else
-				{
-					ex = -Mathf.Sign(m12) * Mathf.PI * 0.5f;
-					ey = Mathf.Atan2(-2f * (x * z - w * y), 1f - 2f * (y * y + z * z));
-					ez = 0f;
-				}
-				return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
-			}
-			set { this = Euler(value); }
-		}
-		static float Wrap(float deg) { deg = Mathf.Repeat(deg, 360f); return deg >= 360f - 1e-4f ? 0f : deg; }
 		// Rotation whose +z faces forward and whose +y is as close to upwards as possible.
 		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
@@ -376,7 +257,6 @@ namespace UnityEngine
 			float d = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f);
 			return d > 0.999999f ? 0f : Mathf.Acos(d) * 2f * Mathf.Rad2Deg;
 		}
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
 		public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
 		{
 			if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
@@ -392,11 +272,6 @@ namespace UnityEngine
 			float wa = Mathf.Sin((1f - t) * th) / s, wb = Mathf.Sin(t * th) / s;
 			return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
 		}
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			return angle == 0f ? to : SlerpUnclamped(from, to, Mathf.Min(1f, maxDegreesDelta / angle));
-		}
 	}
 
 	public struct Color
@@ -405,28 +280,15 @@ namespace UnityEngine
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 		public static Color white { get { return new Color(1f, 1f, 1f); } }
-		public static Color black { get { return new Color(0f, 0f, 0f); } }
 		public static Color red { get { return new Color(1f, 0f, 0f); } }
 		public static Color green { get { return new Color(0f, 1f, 0f); } }
 		public static Color blue { get { return new Color(0f, 0f, 1f); } }
-		public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f); } }
-		public static Color cyan { get { return new Color(0f, 1f, 1f); } }
-		public static Color magenta { get { return new Color(1f, 0f, 1f); } }
-		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
-		public static Color grey { get { return gray; } }
-		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 		public static Color Lerp(Color a, Color b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
 		public static Color LerpUnclamped(Color a, Color b, float t) { return a + (b - a) * t; }
 		public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
 		public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
-		public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
 		public static Color operator *(Color a, float d) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
-		public static Color operator *(float d, Color a) { return a * d; }
-		public static Color operator /(Color a, float d) { return new Color(a.r / d, a.g / d, a.b / d, a.a / d); }
-		public static bool operator ==(Color a, Color b) { Color d = a - b; return d.r * d.r + d.g * d.g + d.b * d.b + d.a * d.a < 1e-10f; }
-		public static bool operator !=(Color a, Color b) { return !(a == b); }
 		public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
-		public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
 		public override bool Equals(object o) { return o is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a); }
 		public override int GetHashCode() { return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1); }
 		public override string ToString()
@@ -439,30 +301,19 @@ namespace UnityEngine
 	{
 		public Vector3 center, extents;
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-		public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
-		public Vector3 min { get { return center - extents; } set { SetMinMax(value, max); } }
-		public Vector3 max { get { return center + extents; } set { SetMinMax(min, value); } }
+		public Vector3 size { get { return extents * 2f; } }
+		public Vector3 min { get { return center - extents; } }
+		public Vector3 max { get { return center + extents; } }
 		public void SetMinMax(Vector3 min, Vector3 max) { extents = (max - min) * 0.5f; center = min + extents; }
 		public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
 		public void Encapsulate(Bounds b) { Encapsulate(b.center - b.extents); Encapsulate(b.center + b.extents); }
-		public void Expand(float amount) { extents += new Vector3(amount, amount, amount) * 0.5f; }
-		public void Expand(Vector3 amount) { extents += amount * 0.5f; }
 		public bool Contains(Vector3 p)
 		{
 			Vector3 lo = min, hi = max;
 			return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
 		}
-		public bool Intersects(Bounds b)
-		{
-			Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
-			return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-		}
-		public Vector3 ClosestPoint(Vector3 p) { return Vector3.Min(Vector3.Max(p, min), max); }
-		public static bool operator ==(Bounds a, Bounds b) { return a.center == b.center && a.extents == b.extents; }
-		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Bounds b && center.Equals(b.center) && extents.Equals(b.extents); }
 		public override int GetHashCode() { return center.GetHashCode() ^ (extents.GetHashCode() << 2); }
-		public override string ToString() { return "Center: " + center + ", Extents: " + extents; }
 	}
 
 	public struct Ray
@@ -470,9 +321,8 @@ namespace UnityEngine
 		Vector3 dir;
 		public Vector3 origin;
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
-		public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
+		public Vector3 direction { get { return dir; } }
 		public Vector3 GetPoint(float distance) { return origin + dir * distance; }
-		public override string ToString() { return "Origin: " + origin + ", Dir: " + dir; }
 	}
 
 	public struct Plane
@@ -480,12 +330,7 @@ namespace UnityEngine
 		Vector3 n;
 		public float distance;
 		public Plane(Vector3 inNormal, Vector3 inPoint) { n = inNormal.normalized; distance = -Vector3.Dot(n, inPoint); }
-		public Plane(Vector3 inNormal, float d) { n = inNormal.normalized; distance = d; }
-		public Plane(Vector3 a, Vector3 b, Vector3 c) : this(Vector3.Cross(b - a, c - a), a) { }
-		public Vector3 normal { get { return n; } set { n = value; } }
-		public float GetDistanceToPoint(Vector3 p) { return Vector3.Dot(n, p) + distance; }
-		public bool GetSide(Vector3 p) { return GetDistanceToPoint(p) > 0f; }
-		public Vector3 ClosestPointOnPlane(Vector3 p) { return p - n * GetDistanceToPoint(p); }
+		public Vector3 normal { get { return n; } }
 		// Distance along the ray to the plane; false when parallel or the plane lies behind the origin.
 		public bool Raycast(Ray ray, out float enter)
 		{
@@ -497,21 +342,10 @@ namespace UnityEngine
 		}
 	}
 
+	// Only passed to Sprite.Create, which keeps no rectangle.
 	public struct Rect
 	{
-		public float x, y, width, height;
-		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-		public float xMin { get { return x; } }
-		public float yMin { get { return y; } }
-		public float xMax { get { return x + width; } }
-		public float yMax { get { return y + height; } }
-		public Vector2 center { get { return new Vector2(x + width * 0.5f, y + height * 0.5f); } }
-		public Vector2 size { get { return new Vector2(width, height); } }
-		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
-		}
+		public Rect(float x, float y, float width, float height) { }
 	}
 
 	// Seedable random numbers over System.Random.
@@ -524,39 +358,6 @@ namespace UnityEngine
 		// min included, max excluded (min when max <= min).
 		public static int Range(int min, int max) { return max > min ? rng.Next(min, max) : min; }
 		public static float Range(float min, float max) { return min + (max - min) * value; }
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					Vector3 v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-					if (v.sqrMagnitude <= 1f) return v;
-				}
-			}
-		}
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					Vector3 v = insideUnitSphere;
-					if (v.sqrMagnitude > 1e-4f) return v.normalized;
-				}
-			}
-		}
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				while (true)
-				{
-					Vector2 v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-					if (v.sqrMagnitude <= 1f) return v;
-				}
-			}
-		}
 		// Uniformly distributed rotation.
 		public static Quaternion rotation
 		{
@@ -567,6 +368,5 @@ namespace UnityEngine
 				return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
 			}
 		}
-		public static Quaternion rotationUniform { get { return rotation; } }
 	}
 }

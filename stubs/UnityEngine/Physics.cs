@@ -1,65 +1,32 @@
 // Part of a stand-in for the Unity engine (UnityEngine): own code written from the game's calls, not Unity's.
 // A minimal physics step: bodies move by their velocity; spheres bounce off boxes and spheres and report
-// collision and trigger messages. Joints and wheels are plain state.
+// collision and trigger messages. Joints are plain state.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { VelocityChange = 2 }
 
 	[System.Flags]
 	public enum RigidbodyConstraints
 	{
-		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
-		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
+		FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
+		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112
 	}
-
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
 
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity, angularVelocity;
-		public bool isKinematic, detectCollisions = true, useGravity = true;
-		public float mass = 1f, drag, angularDrag = 0.05f;
+		public bool isKinematic, useGravity = true;
+		public float mass = 1f, angularDrag = 0.05f;
 		public RigidbodyConstraints constraints;
-		public RigidbodyInterpolation interpolation;
-		bool sleeping;
 
-		public bool freezeRotation
-		{
-			get { return (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
-			set { constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation; }
-		}
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion r) { transform.rotation = r; }
-		public void Sleep() { sleeping = true; velocity = angularVelocity = Vector3.zero; }
-		public void WakeUp() { sleeping = false; }
-		public bool IsSleeping() { return sleeping; }
-
-		// Change of velocity a force gives in one fixed step.
-		Vector3 Delta(Vector3 f, ForceMode mode)
-		{
-			switch (mode)
-			{
-				case ForceMode.Force: return f * (Time.fixedDeltaTime / mass);
-				case ForceMode.Acceleration: return f * Time.fixedDeltaTime;
-				case ForceMode.Impulse: return f / mass;
-				default: return f;
-			}
-		}
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { if (!isKinematic) { velocity += Delta(force, mode); sleeping = false; } }
-		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.rotation * force, mode); }
-		// Torques change the angular velocity as for a unit inertia.
-		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { if (!isKinematic) { angularVelocity += Delta(torque, mode); sleeping = false; } }
-		public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { AddTorque(transform.rotation * torque, mode); }
+		// A velocity change (the only mode there is), as for a unit inertia.
+		public void AddRelativeTorque(Vector3 torque, ForceMode mode) { if (!isKinematic) angularVelocity += transform.rotation * torque; }
 
 		internal void Integrate(float dt)
 		{
-			if (sleeping) return;
 			if (useGravity) velocity += Physics.gravity * dt;
-			velocity *= Mathf.Max(0f, 1f - drag * dt);
 			angularVelocity *= Mathf.Max(0f, 1f - angularDrag * dt);
 			if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) velocity.x = 0f;
 			if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) velocity.y = 0f;
@@ -96,7 +63,6 @@ namespace UnityEngine
 		public Bounds bounds { get { return WorldBounds(); } }
 		internal virtual Bounds WorldBounds() { return new Bounds(transform.TransformPoint(center), Vector3.zero); }
 		internal bool Live { get { return this && enabled && gameObject.activeInHierarchy; } }
-		public Vector3 ClosestPoint(Vector3 p) { return bounds.ClosestPoint(p); }
 	}
 
 	public class BoxCollider : Collider
@@ -135,25 +101,21 @@ namespace UnityEngine
 		}
 	}
 
-	// Plain state: the wheel reports a pose at its centre, turned by steerAngle and by the spin rpm gives.
+	// Plain state: the wheel reports a pose at its centre, turned by steerAngle.
 	public class WheelCollider : Collider
 	{
-		public float motorTorque, brakeTorque, steerAngle, rpm, radius = 0.5f, mass = 20f, suspensionDistance = 0.3f;
-		float spin;
+		public float steerAngle;
 
 		public void GetWorldPose(out Vector3 pos, out Quaternion quat)
 		{
 			pos = transform.TransformPoint(center);
-			quat = transform.rotation * Quaternion.Euler(spin, steerAngle, 0f);
+			quat = transform.rotation * Quaternion.Euler(0f, steerAngle, 0f);
 		}
-		internal void Spin(float dt) { spin = Mathf.Repeat(spin + rpm * 6f * dt, 360f); }
 	}
 
 	public struct ContactPoint
 	{
-		public Vector3 point, normal;
-		public float separation;
-		public Collider thisCollider, otherCollider;
+		public Vector3 normal;
 	}
 
 	public class Collision
@@ -161,22 +123,13 @@ namespace UnityEngine
 		public Collider collider;
 		public Rigidbody rigidbody;
 		public ContactPoint[] contacts;
-		public Vector3 relativeVelocity, impulse;
 		// The object of the other body, or of its collider when it has none.
 		public GameObject gameObject { get { return rigidbody ? rigidbody.gameObject : collider ? collider.gameObject : null; } }
-		public Transform transform { get { GameObject g = gameObject; return g ? g.transform : null; } }
-		public int contactCount { get { return contacts.Length; } }
-		public ContactPoint GetContact(int i) { return contacts[i]; }
 	}
 
 	public struct LayerMask
 	{
-		int mask;
-		public int value { get { return mask; } set { mask = value; } }
-		public static implicit operator int(LayerMask m) { return m.mask; }
-		public static implicit operator LayerMask(int i) { return new LayerMask { mask = i }; }
 		public static int NameToLayer(string name) { return System.Array.IndexOf(Host.layerNames, name); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? Host.layerNames[layer] ?? "" : ""; }
 		public static int GetMask(params string[] names)
 		{
 			int m = 0;
@@ -189,20 +142,17 @@ namespace UnityEngine
 		}
 	}
 
-	public struct JointSpring { public float spring, damper, targetPosition; }
-	public struct JointLimits { public float min, max, bounciness, bounceMinVelocity, contactDistance; }
-	public struct JointMotor { public float targetVelocity, force; public bool freeSpin; }
+	public struct JointSpring { public float spring, damper; }
+	public struct JointLimits { public float min, max; }
 
 	// Plain state. A body held by a joint with a connected body is not moved by the physics step.
 	public class HingeJoint : Component
 	{
 		public Rigidbody connectedBody;
-		public Vector3 anchor, connectedAnchor, axis = Vector3.right;
-		public bool useSpring, useLimits, useMotor, autoConfigureConnectedAnchor = true;
+		public Vector3 axis = Vector3.right;
+		public bool useSpring, useLimits;
 		public JointSpring spring;
 		public JointLimits limits;
-		public JointMotor motor;
-		public float breakForce = Mathf.Infinity, breakTorque = Mathf.Infinity;
 	}
 
 	public static class Physics
@@ -212,21 +162,15 @@ namespace UnityEngine
 		public static float bounceThreshold = 2f;
 		// Distance at which resting spheres still count as touching.
 		const float ContactOffset = 0.001f;
-		static bool[,] ignored = new bool[32, 32];
 		// Touching pairs of the last step: first collider is the sphere tested; value: was a trigger pair.
 		static Dictionary<(Collider, Collider), bool> touching = new Dictionary<(Collider, Collider), bool>();
 
-		public static void IgnoreLayerCollision(int a, int b, bool ignore = true) { ignored[a, b] = ignored[b, a] = ignore; }
-		public static bool GetIgnoreLayerCollision(int a, int b) { return ignored[a, b]; }
-
-		// Forgets layer settings and touching pairs (and the audio listener's state); for the host's reset.
+		// Forgets touching pairs and settings (and the audio listener's state); for the host's reset.
 		internal static void HostReset()
 		{
 			AudioListener.pause = false;
-			AudioListener.volume = 1f;
 			gravity = new Vector3(0f, -9.81f, 0f);
 			bounceThreshold = 2f;
-			ignored = new bool[32, 32];
 			touching.Clear();
 		}
 
@@ -242,7 +186,6 @@ namespace UnityEngine
 				if (joint && joint.connectedBody) { rb.velocity = rb.angularVelocity = Vector3.zero; continue; }
 				rb.Integrate(step);
 			}
-			foreach (WheelCollider w in Object.FindObjectsOfType<WheelCollider>()) w.Spin(step);
 
 			List<Collider> all = new List<Collider>();
 			foreach (Collider c in Object.FindObjectsOfType<Collider>())
@@ -259,14 +202,14 @@ namespace UnityEngine
 				{
 					if (o == s || !s.Live || !o.Live) continue;
 					Rigidbody orb = o.attachedRigidbody;
-					if (orb == srb || ignored[s.gameObject.layer, o.gameObject.layer]) continue;
+					if (orb == srb) continue;
 					bool trigger = s.isTrigger || o.isTrigger;
 					// Contacts need a moving body; a sphere pair of two bodies is handled once.
 					if (!trigger && !Dynamic(srb)) continue;
 					if (o is SphereCollider && orb && (trigger || Dynamic(orb)) && (now.ContainsKey((o, s)) || touching.ContainsKey((o, s)))) continue;
-					Vector3 normal, point;
+					Vector3 normal;
 					float depth;
-					if (!Overlap(s, o, out normal, out point, out depth)) continue;
+					if (!Overlap(s, o, out normal, out depth)) continue;
 					now[(s, o)] = trigger;
 					bool first = !touching.ContainsKey((s, o));
 					if (trigger)
@@ -275,11 +218,10 @@ namespace UnityEngine
 						else SendBoth(s, o, "OnTriggerStay", o, s);
 						continue;
 					}
-					Vector3 vs = srb.velocity, vo = orb ? orb.velocity : Vector3.zero;
 					Resolve(srb, Dynamic(orb) && o is SphereCollider ? orb : null, normal, depth);
 					string msg = first ? "OnCollisionEnter" : "OnCollisionStay";
-					SendTo(s, msg, MakeCollision(s, o, orb, normal, point, depth, vs - vo));
-					SendTo(o, msg, MakeCollision(o, s, srb, -normal, point, depth, vo - vs));
+					SendTo(s, msg, MakeCollision(o, orb, normal));
+					SendTo(o, msg, MakeCollision(s, srb, -normal));
 				}
 			}
 			foreach (var pair in touching)
@@ -289,15 +231,15 @@ namespace UnityEngine
 				if (pair.Value) SendBoth(a, b, "OnTriggerExit", b, a);
 				else
 				{
-					SendTo(a, "OnCollisionExit", MakeCollision(a, b, b.attachedRigidbody, Vector3.zero, Vector3.zero, 0f, Vector3.zero));
-					SendTo(b, "OnCollisionExit", MakeCollision(b, a, a.attachedRigidbody, Vector3.zero, Vector3.zero, 0f, Vector3.zero));
+					SendTo(a, "OnCollisionExit", MakeCollision(b, b.attachedRigidbody, Vector3.zero));
+					SendTo(b, "OnCollisionExit", MakeCollision(a, a.attachedRigidbody, Vector3.zero));
 				}
 			}
 			touching = now;
 		}
 
 		// Sphere against a box or sphere; normal points from o towards the sphere, depth > -ContactOffset when touching.
-		static bool Overlap(SphereCollider s, Collider o, out Vector3 normal, out Vector3 point, out float depth)
+		static bool Overlap(SphereCollider s, Collider o, out Vector3 normal, out float depth)
 		{
 			Vector3 c = s.transform.TransformPoint(s.center);
 			float r = s.WorldRadius;
@@ -307,7 +249,6 @@ namespace UnityEngine
 				float dist = d.magnitude;
 				normal = dist > 1e-6f ? d / dist : Vector3.up;
 				depth = r + os.WorldRadius - dist;
-				point = oc + normal * os.WorldRadius;
 			}
 			else
 			{
@@ -336,11 +277,9 @@ namespace UnityEngine
 					}
 					n = Vector3.zero;
 					n[axis] = local[axis] >= 0f ? 1f : -1f;
-					q[axis] = h[axis] * n[axis];
 					depth = r + best;
 				}
 				normal = rot * n;
-				point = bc + rot * q;
 			}
 			return depth > -ContactOffset;
 		}
@@ -364,10 +303,9 @@ namespace UnityEngine
 			b.velocity += (nb - vb) * n;
 		}
 
-		static Collision MakeCollision(Collider self, Collider other, Rigidbody otherBody, Vector3 normal, Vector3 point, float depth, Vector3 relVel)
+		static Collision MakeCollision(Collider other, Rigidbody otherBody, Vector3 normal)
 		{
-			ContactPoint cp = new ContactPoint { point = point, normal = normal, separation = -depth, thisCollider = self, otherCollider = other };
-			return new Collision { collider = other, rigidbody = otherBody, contacts = new[] { cp }, relativeVelocity = relVel };
+			return new Collision { collider = other, rigidbody = otherBody, contacts = new[] { new ContactPoint { normal = normal } } };
 		}
 
 		static void SendBoth(Collider a, Collider b, string msg, object toA, object toB)
@@ -382,8 +320,8 @@ namespace UnityEngine
 			if (!c) return;
 			GameObject g = c.gameObject;
 			Rigidbody rb = c.attachedRigidbody;
-			g.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
-			if (rb && rb.gameObject != g && rb.gameObject) rb.gameObject.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
+			Messages.Send(g, msg, arg);
+			if (rb && rb.gameObject != g && rb.gameObject) Messages.Send(rb.gameObject, msg, arg);
 		}
 	}
 }

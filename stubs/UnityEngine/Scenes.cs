@@ -1,20 +1,11 @@
 // Stand-in for the Unity engine (UnityEngine): a plain host for the game's scripts, not Unity's code.
-// This file: scenes (SceneManager, Scene, AsyncOperation) and Host, the stand-in's own host-side API
+// This file: scenes (SceneManager, Scene) and Host, the stand-in's own host-side API
 // (not part of Unity) that the example and the tests use to register scenes and run frames.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
-using UnityEngine.Events;
 using UnityEngine.SceneManagement;
-
-namespace UnityEngine.Events
-{
-	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-}
 
 namespace UnityEngine.SceneManagement
 {
@@ -23,11 +14,9 @@ namespace UnityEngine.SceneManagement
 	// One loaded (or loading) scene; the pseudo-scene "DontDestroyOnLoad" is one too.
 	internal sealed class SceneData
 	{
-		static int nextHandle;
 		internal readonly string name;
 		internal readonly int buildIndex;
 		internal readonly Action build;
-		internal readonly int handle = ++nextHandle;
 		internal bool loaded, unloaded;
 		internal SceneData(string name, int buildIndex, Action build) { this.name = name; this.buildIndex = buildIndex; this.build = build; }
 	}
@@ -38,101 +27,45 @@ namespace UnityEngine.SceneManagement
 		internal Scene(SceneData data) { this.data = data; }
 		public string name { get { return data?.name; } }
 		public int buildIndex { get { return data != null ? data.buildIndex : -1; } }
-		public string path { get { return data != null && data.buildIndex >= 0 ? "Assets/Scenes/" + data.name + ".unity" : ""; } }
 		public bool isLoaded { get { return data != null && data.loaded; } }
-		public int handle { get { return data != null ? data.handle : 0; } }
 		public bool IsValid() { return data != null && !data.unloaded; }
-		public GameObject[] GetRootGameObjects()
-		{
-			List<GameObject> l = new List<GameObject>();
-			foreach (GameObject go in Host.objects) if (!go.destroyed && go.transform.parent == null && go.m_Scene == data && data != null) l.Add(go);
-			return l.ToArray();
-		}
-		public int rootCount { get { return GetRootGameObjects().Length; } }
-		public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
-		public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
-		public override bool Equals(object o) { return o is Scene s && s.data == data; }
-		public override int GetHashCode() { return handle; }
 	}
 
 	public static class SceneManager
 	{
-		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-		public static event UnityAction<Scene> sceneUnloaded;
-		public static event UnityAction<Scene, Scene> activeSceneChanged;
-		internal static void ClearEvents() { sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
-		internal static void RaiseLoaded(SceneData s, LoadSceneMode m) { sceneLoaded?.Invoke(new Scene(s), m); }
-		internal static void RaiseUnloaded(SceneData s) { sceneUnloaded?.Invoke(new Scene(s)); }
-		internal static void RaiseActiveChanged(SceneData a, SceneData b) { activeSceneChanged?.Invoke(new Scene(a), new Scene(b)); }
-
 		public static int sceneCount { get { return Host.loadedScenes.Count; } }
 		public static int sceneCountInBuildSettings { get { return Host.buildSceneCount; } }
-		public static Scene GetActiveScene() { return new Scene(Host.activeScene); }
-		public static bool SetActiveScene(Scene scene)
-		{
-			if (!scene.isLoaded || scene.data == Host.dontDestroyScene) return false;
-			SceneData old = Host.activeScene;
-			Host.activeScene = scene.data;
-			if (old != scene.data) RaiseActiveChanged(old, scene.data);
-			return true;
-		}
 		public static Scene GetSceneAt(int index) { return new Scene(Host.loadedScenes[index]); }
 		public static Scene GetSceneByName(string name) { return new Scene(Host.FindScene(s => s.name == name)); }
 		public static Scene GetSceneByBuildIndex(int buildIndex) { return new Scene(Host.FindScene(s => s.buildIndex == buildIndex)); }
 
-		public static void LoadScene(string sceneName) { Host.RequestLoad(sceneName, -1, LoadSceneMode.Single); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { Host.RequestLoad(sceneName, -1, mode); }
+		// Loads happen at the start of the next frame; no caller reads an AsyncOperation, so none is returned.
 		public static void LoadScene(int sceneBuildIndex) { Host.RequestLoad(null, sceneBuildIndex, LoadSceneMode.Single); }
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { Host.RequestLoad(null, sceneBuildIndex, mode); }
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return Host.RequestLoad(sceneName, -1, LoadSceneMode.Single); }
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Host.RequestLoad(sceneName, -1, mode); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return Host.RequestLoad(null, sceneBuildIndex, LoadSceneMode.Single); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return Host.RequestLoad(null, sceneBuildIndex, mode); }
-		public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return Host.RequestUnload(GetSceneByBuildIndex(sceneBuildIndex).data); }
-		public static AsyncOperation UnloadSceneAsync(string sceneName) { return Host.RequestUnload(GetSceneByName(sceneName).data); }
-		public static AsyncOperation UnloadSceneAsync(Scene scene) { return Host.RequestUnload(scene.data); }
-		public static void MoveGameObjectToScene(GameObject go, Scene scene)
-		{
-			if (go != null && go.transform.parent == null && scene.isLoaded) Host.MoveToScene(go, scene.data);
-		}
+		public static void LoadSceneAsync(string sceneName) { Host.RequestLoad(sceneName, -1, LoadSceneMode.Single); }
+		public static void LoadSceneAsync(int sceneBuildIndex) { Host.RequestLoad(null, sceneBuildIndex, LoadSceneMode.Single); }
+		public static void LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { Host.RequestLoad(null, sceneBuildIndex, mode); }
+		public static void UnloadSceneAsync(int sceneBuildIndex) { Host.RequestUnload(GetSceneByBuildIndex(sceneBuildIndex).data); }
 	}
 }
 
 namespace UnityEngine
 {
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get; internal set; }
-		public float progress { get; internal set; }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
-		public event Action<AsyncOperation> completed;
-		internal void Complete() { isDone = true; progress = 1f; completed?.Invoke(this); }
-	}
-
-	/// <summary>
-	/// The stand-in's own host-side API (not part of Unity): what Unity's player does around the scripts.
-	/// Registers scenes built in code, makes prefab assets, runs frames and feeds input; records what the
-	/// game sends out (opened URLs, debug lines, log, Android calls).
-	/// </summary>
+	// What Unity's player does around the scripts: registers scenes built in code, makes prefab assets, runs
+	// frames and feeds input; records what the game sends out (opened URLs, debug lines, Android calls, exceptions).
 	public static class Host
 	{
 		public struct DebugLine
 		{
 			public Vector3 start, end;
-			public Color color;
-			public float duration, time;
-			public override string ToString() { return start + " -> " + end; }
+			public float time;
 		}
-		internal sealed class InvokeEntry { internal MonoBehaviour target; internal string method; internal float at, rate; }
-		sealed class SceneOp { internal AsyncOperation op; internal SceneData scene; internal LoadSceneMode mode; internal bool unload; }
+		sealed class SceneOp { internal SceneData scene; internal LoadSceneMode mode; internal bool unload; }
 		sealed class SceneDef { internal string name; internal int buildIndex; internal Action build; }
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> scripts = new List<MonoBehaviour>();
 		internal static readonly List<Camera> cameras = new List<Camera>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
 		internal static readonly List<SceneData> loadedScenes = new List<SceneData>();
 		static readonly List<SceneDef> sceneDefs = new List<SceneDef>();
 		static readonly List<SceneOp> sceneOps = new List<SceneOp>();
@@ -143,9 +76,9 @@ namespace UnityEngine
 		internal static int buildSceneCount { get { return sceneDefs.Count; } }
 		static string m_DataPath;
 
-		/// <summary>Unscaled seconds of one frame (default 1/60).</summary>
+		// Unscaled seconds of one frame (default 1/60).
 		public static float frameTime = 1f / 60f;
-		/// <summary>Folder for persistentDataPath, temporaryCachePath (dataPath/cache) and PlayerPrefs; default a fresh temp folder.</summary>
+		// Folder for persistentDataPath, temporaryCachePath and PlayerPrefs; default a fresh temp folder.
 		public static string dataPath
 		{
 			get
@@ -157,35 +90,27 @@ namespace UnityEngine
 		}
 		public static readonly List<string> openedURLs = new List<string>();
 		public static readonly List<DebugLine> debugLines = new List<DebugLine>();
-		/// <summary>Debug.Log/LogWarning/LogError/LogException messages while Debug.logger.logEnabled (warnings "Warning: ", errors "Error: ", exceptions "Exception: ").</summary>
-		public static readonly List<string> log = new List<string>();
 		public static readonly List<string> androidCalls = new List<string>();
-		/// <summary>Exceptions thrown by scripts (Unity logs them and goes on).</summary>
+		// Exceptions thrown by scripts (Unity logs them and goes on).
 		public static readonly List<Exception> exceptions = new List<Exception>();
-		/// <summary>When true, an exception thrown by a script propagates out of RunFrame instead.</summary>
-		public static bool throwExceptions;
-		/// <summary>When true, log lines are also written to the console.</summary>
-		public static bool echoLog;
-		public static string[] layerNames = DefaultLayers();
-		public static bool isDebugBuild = true;
-		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static readonly List<string> log = new List<string>();
+		internal static readonly string[] layerNames = DefaultLayers();
 		public static string advertisingId = Guid.NewGuid().ToString();
-		public static bool quitRequested;
 		internal static event Action onReset;
 
 		static string[] DefaultLayers()
 		{
 			string[] l = new string[32];
-			l[0] = "Default"; l[1] = "TransparentFX"; l[2] = "Ignore Raycast"; l[4] = "Water"; l[5] = "UI";
+			l[0] = "Default"; l[5] = "UI";
 			l[8] = "Ball"; l[9] = "Tile"; l[10] = "Pickup"; l[11] = "Seed";
 			return l;
 		}
 
-		/// <summary>Forgets every object, scene, registered scene, time, input and recording; clears game singletons.</summary>
+		// Forgets every object, scene, registered scene, time, input and recording; clears game singletons.
 		public static void Reset()
 		{
 			foreach (GameObject go in objects) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
-			objects.Clear(); scripts.Clear(); cameras.Clear(); coroutines.Clear(); invokes.Clear();
+			objects.Clear(); scripts.Clear(); cameras.Clear(); coroutines.Clear();
 			loadedScenes.Clear(); sceneDefs.Clear(); sceneOps.Clear(); pendingDestroy.Clear();
 			lock (mainThread) mainThread.Clear();
 			dontDestroyScene = new SceneData("DontDestroyOnLoad", -1, null) { loaded = true };
@@ -195,18 +120,10 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			Screen.width = 1080; Screen.height = 1920;
-			openedURLs.Clear(); debugLines.Clear(); log.Clear(); androidCalls.Clear(); exceptions.Clear();
-			throwExceptions = false;
-			layerNames = DefaultLayers();
-			isDebugBuild = true;
-			Debug.logger.logEnabled = true;
-			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			openedURLs.Clear(); debugLines.Clear(); androidCalls.Clear(); exceptions.Clear(); log.Clear();
 			advertisingId = Guid.NewGuid().ToString();
-			quitRequested = false;
-			Application.targetFrameRate = -1;
 			m_DataPath = null;
 			PlayerPrefs.Forget();
-			SceneManager.ClearEvents();
 			Physics.HostReset();
 			ClearSingletons();
 			onReset?.Invoke();
@@ -244,35 +161,33 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Registers a scene by name and build index; build runs when it loads (objects it creates belong to it, and Awake after it returns).</summary>
+		// build runs when the scene loads; objects it creates belong to it and wake after it returns.
 		public static void RegisterScene(string name, int buildIndex, Action build)
 		{
 			sceneDefs.RemoveAll(d => d.name == name || d.buildIndex == buildIndex);
 			sceneDefs.Add(new SceneDef { name = name, buildIndex = buildIndex, build = build });
 		}
 
-		/// <summary>A prefab asset: in no scene, never awakened or updated, not found by Find; Instantiate makes live copies.</summary>
+		// A prefab asset: in no scene, never awakened or updated, not found by Find; Instantiate makes live copies.
 		public static GameObject CreatePrefab(string name) { return new GameObject(name, false); }
 
 		public static void SetMousePosition(Vector3 screenPos) { Input.mousePositionSet = screenPos; }
-		/// <summary>Press or release a mouse button; GetMouseButtonDown/Up report it during the next frame.</summary>
-		public static void SetMouseButton(int button, bool down) { Input.Queue(Input.MouseKey(button), down); }
-		public static void SetKey(KeyCode key, bool down) { Input.Queue(key, down); }
+		// Press or release a mouse button; GetMouseButtonDown/Up report it during the next frame.
+		public static void SetMouseButton(int button, bool down) { Input.Queue(button, down); }
 		public static void SetScreenSize(int width, int height) { Screen.width = width; Screen.height = height; }
-		/// <summary>Sends OnApplicationPause(paused) to every live script.</summary>
+		// Sends OnApplicationPause(paused) to every live script.
 		public static void SendApplicationPause(bool paused) { Messages.SendToAll("OnApplicationPause", paused); }
-		public static void SendApplicationFocus(bool focus) { Messages.SendToAll("OnApplicationFocus", focus); }
 
 		public static void RunFrames(int n) { for (int i = 0; i < n; i++) RunFrame(); }
-		/// <summary>Runs frames of frameTime until the given unscaled seconds have passed.</summary>
+		// Runs frames of frameTime until the given unscaled seconds have passed.
 		public static void RunSeconds(float seconds) { RunFrames((int)Math.Ceiling(seconds / frameTime - 1e-4)); }
 
-		/// <summary>One frame: scene loads, Start, fixed steps (FixedUpdate + physics), Update, coroutines, Invokes, animators, LateUpdate, end-of-frame coroutines, Destroy.</summary>
+		// One frame: scene loads, Start, fixed steps (FixedUpdate + physics), Update, coroutines, animators, LateUpdate, Destroy.
 		public static void RunFrame()
 		{
 			Time.BeginFrame(frameTime);
 			Input.BeginFrame();
-			debugLines.RemoveAll(l => l.time + l.duration < Time.time);
+			debugLines.RemoveAll(l => l.time < Time.time);
 			Action[] posted;
 			lock (mainThread) { posted = mainThread.ToArray(); mainThread.Clear(); }
 			foreach (Action a in posted) Guard(a);
@@ -290,16 +205,13 @@ namespace UnityEngine
 				Time.BeginFixed(fdt);
 				RunPhase(Msg.FixedUpdate);
 				Guard(() => Physics.Simulate(fdt));
-				ResumeCoroutines(1);
 				Time.EndFixed();
 			}
 
 			RunPhase(Msg.Update);
-			ResumeCoroutines(0);
-			RunInvokes();
-			foreach (Animator a in Live<Animator>()) Guard(() => a.HostUpdate(Time.deltaTime));
+			ResumeCoroutines();
+			foreach (Animator a in Live<Animator>()) Guard(a.HostUpdate);
 			RunPhase(Msg.LateUpdate);
-			ResumeCoroutines(2);
 
 			for (int i = 0; i < pendingDestroy.Count; i++)
 			{
@@ -312,7 +224,6 @@ namespace UnityEngine
 			scripts.RemoveAll(s => s.destroyed);
 			cameras.RemoveAll(c => c.destroyed);
 			coroutines.RemoveAll(c => c.done);
-			invokes.RemoveAll(e => Object.IsNull(e.target));
 		}
 
 		static void RunPhase(Msg m)
@@ -325,7 +236,7 @@ namespace UnityEngine
 			}
 		}
 
-		static void ResumeCoroutines(int phase)
+		static void ResumeCoroutines()
 		{
 			int n = coroutines.Count;
 			for (int i = 0; i < n; i++)
@@ -333,20 +244,7 @@ namespace UnityEngine
 				Coroutine c = coroutines[i];
 				if (c.done) continue;
 				if (Object.IsNull(c.owner) || !c.owner.gameObject.activeInHierarchy) { c.done = true; continue; }
-				if (c.Ready(phase)) c.Step();
-			}
-		}
-
-		static void RunInvokes()
-		{
-			foreach (InvokeEntry e in invokes.ToArray())
-			{
-				if (!invokes.Contains(e) || Time.time < e.at) continue;
-				if (Object.IsNull(e.target)) { invokes.Remove(e); continue; }
-				if (e.rate > 0f) e.at += e.rate; else invokes.Remove(e);
-				System.Reflection.MethodInfo mi = Messages.Find(e.target.GetType(), e.method, null);
-				if (mi != null) Messages.Call(e.target, mi, null);
-				else Debug.LogError("Trying to Invoke method: " + e.target.GetType().Name + "." + e.method + " couldn't be called.");
+				if (c.Ready()) c.Step();
 			}
 		}
 
@@ -360,30 +258,26 @@ namespace UnityEngine
 		{
 			if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
 			exceptions.Add(e);
-			Debug.LogException(e);
 			Console.Error.WriteLine("Exception in a script: " + e);
-			if (throwExceptions) ExceptionDispatchInfo.Capture(e).Throw();
 		}
 
 		// Runs an action at the start of the next frame (callbacks the engine makes "later").
 		internal static void Post(Action a) { lock (mainThread) mainThread.Add(a); }
 
-		/// <summary>Live components of type T (enabled when Behaviours) on active objects of loaded scenes.</summary>
+		// Live components of type T (enabled when Behaviours) on active objects of loaded scenes.
 		internal static IEnumerable<T> Live<T>() where T : Component
 		{
 			foreach (Object o in FindLive(typeof(T)))
 				if (!(o is Behaviour b) || b.enabled) yield return (T)o;
 		}
 
-		// Objects (GameObjects or components of that type) on active objects of loaded scenes.
+		// Components of that type on active objects of loaded scenes.
 		internal static IEnumerable<Object> FindLive(Type type)
 		{
-			bool goType = type.IsAssignableFrom(typeof(GameObject));
 			for (int i = 0; i < objects.Count; i++)
 			{
 				GameObject go = objects[i];
 				if (!go.isLive) continue;
-				if (goType) yield return go;
 				for (int k = 0; k < go.components.Count; k++)
 				{
 					Component c = go.components[k];
@@ -456,9 +350,9 @@ namespace UnityEngine
 				Transform p = go.transform.parent;
 				if (p != null) p.m_Children.Remove(go.transform);
 			}
-			else if (obj is Transform) Debug.LogError("Destroying the transform component is not allowed.");
 			else if (obj is Component c)
 			{
+				if (c is Transform) return;   // a transform goes only with its object
 				if (c is MonoBehaviour mb)
 				{
 					mb.Deactivate();
@@ -492,25 +386,16 @@ namespace UnityEngine
 			return null;
 		}
 
-		internal static AsyncOperation RequestLoad(string name, int buildIndex, LoadSceneMode mode)
+		// A scene not registered does not load (Unity logs an error).
+		internal static void RequestLoad(string name, int buildIndex, LoadSceneMode mode)
 		{
 			SceneDef def = sceneDefs.Find(d => name != null ? d.name == name : d.buildIndex == buildIndex);
-			if (def == null)
-			{
-				Debug.LogError("Scene '" + (name ?? buildIndex.ToString()) + "' couldn't be loaded because it has not been added to the build settings.");
-				return null;
-			}
-			SceneOp op = new SceneOp { op = new AsyncOperation(), scene = new SceneData(def.name, def.buildIndex, def.build), mode = mode };
-			sceneOps.Add(op);
-			return op.op;
+			if (def != null) sceneOps.Add(new SceneOp { scene = new SceneData(def.name, def.buildIndex, def.build), mode = mode });
 		}
 
-		internal static AsyncOperation RequestUnload(SceneData scene)
+		internal static void RequestUnload(SceneData scene)
 		{
-			if (scene == null || scene.unloaded || scene == dontDestroyScene) { Debug.LogError("Scene to unload is invalid"); return null; }
-			SceneOp op = new SceneOp { op = new AsyncOperation(), scene = scene, unload = true };
-			sceneOps.Add(op);
-			return op.op;
+			if (scene != null && !scene.unloaded && scene != dontDestroyScene) sceneOps.Add(new SceneOp { scene = scene, unload = true });
 		}
 
 		// Requests made before this frame complete now; those made while loading wait for the next frame.
@@ -518,11 +403,9 @@ namespace UnityEngine
 		{
 			foreach (SceneOp op in sceneOps.ToArray())
 			{
-				if (!op.unload && !op.op.allowSceneActivation) { op.op.progress = 0.9f; continue; }
 				sceneOps.Remove(op);
 				if (op.unload) UnloadScene(op.scene);
 				else LoadScene(op.scene, op.mode);
-				op.op.Complete();
 			}
 		}
 
@@ -531,19 +414,13 @@ namespace UnityEngine
 			if (mode == LoadSceneMode.Single) foreach (SceneData s in loadedScenes.ToArray()) UnloadScene(s);
 			scene.loaded = true;
 			loadedScenes.Add(scene);
-			if (mode == LoadSceneMode.Single || activeScene == null)
-			{
-				SceneData old = activeScene;
-				activeScene = scene;
-				SceneManager.RaiseActiveChanged(old, scene);
-			}
+			if (mode == LoadSceneMode.Single || activeScene == null) activeScene = scene;
 			building = scene;
 			try { scene.build?.Invoke(); }
 			catch (Exception e) { ReportException(e); }
 			finally { building = null; }
 			foreach (GameObject go in objects.ToArray())
 				if (!go.destroyed && go.transform.parent == null && go.m_Scene == scene && go.isLive) ActivateTree(go);
-			SceneManager.RaiseLoaded(scene, mode);
 		}
 
 		static void UnloadScene(SceneData scene)
@@ -555,7 +432,6 @@ namespace UnityEngine
 			scene.unloaded = true;
 			loadedScenes.Remove(scene);
 			if (activeScene == scene) activeScene = loadedScenes.Count > 0 ? loadedScenes[0] : null;
-			SceneManager.RaiseUnloaded(scene);
 		}
 	}
 }
