@@ -416,4 +416,20 @@ public class ComponentTests
 		Assert.Equal(new List<(object, bool)> { ("ctx", true) }, results);
 		Assert.False(web.posting);
 	}
+
+	// In the editor nothing is sent: the callback answers at once from the network's reachability.
+	[Fact]
+	public void WebFakesPostsInTheEditor()
+	{
+		WebBehaviourScript web = null;
+		Load(() => web = Go("Web").AddComponent<WebBehaviourScript>());
+		Host.isEditor = true;
+		var results = new List<bool>();
+		Assert.True(web.Post("http://127.0.0.1:1/score", new WWWForm(), (c, ok) => results.Add(ok)));
+		Host.internetReachability = NetworkReachability.NotReachable;
+		Assert.True(web.Post("http://127.0.0.1:1/score", new WWWForm(), (c, ok) => results.Add(ok)));
+		Assert.Equal(new List<bool> { true, false }, results);
+		Assert.False(web.posting);
+		Assert.Contains(Host.log, l => l.StartsWith("*Fake* Post failed"));
+	}
 }

@@ -96,6 +96,9 @@ namespace UnityEngine
 		public static readonly List<string> log = new List<string>();
 		internal static readonly string[] layerNames = DefaultLayers();
 		public static string advertisingId = Guid.NewGuid().ToString();
+		// A player by default; a test may run the game as in the editor, or with no network.
+		public static bool isEditor;
+		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		internal static event Action onReset;
 
 		static string[] DefaultLayers()
@@ -122,6 +125,8 @@ namespace UnityEngine
 			Screen.width = 1080; Screen.height = 1920;
 			openedURLs.Clear(); debugLines.Clear(); androidCalls.Clear(); exceptions.Clear(); log.Clear();
 			advertisingId = Guid.NewGuid().ToString();
+			isEditor = false;
+			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			m_DataPath = null;
 			PlayerPrefs.Forget();
 			Physics.HostReset();

@@ -137,8 +137,8 @@ namespace UnityEngine
 
 		public static string persistentDataPath { get { return Host.dataPath; } }
 		public static string temporaryCachePath { get { string p = Host.dataPath + "/cache"; Directory.CreateDirectory(p); return p; } }
-		public static bool isEditor { get { return false; } }
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		public static bool isEditor { get { return Host.isEditor; } }
+		public static NetworkReachability internetReachability { get { return Host.internetReachability; } }
 		public static int targetFrameRate { get; set; } = -1;
 
 		public static void OpenURL(string url) { Host.openedURLs.Add(url); }
