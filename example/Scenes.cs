@@ -568,7 +568,7 @@ public static class Scenes
 		gridController.easyEntityTypePerRowMin = new int[] { 1, 0, 1, 0, 0, 0, 0, 0, 0, 0 };
 		gridController.easyEntityTypePerRowMax = new int[] { 1, 1, 6, 2, 2, 2, 1, 1, 1, 1 };
 		gridController.easyEntityTypeWeight = new float[] { 0f, 0.6f, 1f, 0.3f, 0.3f, 0.3f, 0.1f, 0.1f, 0.1f, 0.1f };
-		gridController.easyNumberOfEntitiesPerRowWeights = new float[] { 0f, 0f, 0.3f, 0.4f, 0.2f, 0.1f };
+		gridController.easyNumberOfEntitiesPerRowWeights = new float[] { 0f, 0f, 0.3f, 0.4f, 0.2f, 0.1f, 0f };
 		gridController.easySpawnDirectionWeights = new float[] { 0.4f, 0.4f, 0.2f };
 		gridController.hardEntityTypePerRowMin = new int[] { 1, 0, 1, 0, 0, 0, 0, 0, 0, 0 };
 		gridController.hardEntityTypePerRowMax = new int[] { 1, 1, 6, 3, 3, 3, 2, 2, 2, 1 };
