@@ -18,7 +18,8 @@ public static class Play
 	// Break effects and seeds out last frame.
 	static HashSet<GameObject> live = new HashSet<GameObject>();
 
-	// Start, the tutorial, a game to its end, a continue paid in tokens, play to the end again, the title screen.
+	// Start, the tutorial, a game to its end, a continue (paid in tokens when they cover it, else by
+	// the video), play to the end again, the title screen.
 	public static bool Run()
 	{
 		gc = GameControllerScript.instance;
@@ -33,11 +34,13 @@ public static class Play
 
 		if (!Until(() => gc.continuePanel.GetPanelState() == PanelScript.EState.Open, 600)) return Fail("no continue offered");
 		int price = DramemexConfigControllerScript.instance.TokensForContinue();
-		Console.WriteLine("continue offered: " + tokens + " tokens earned, a continue costs " + price + "; press the token button");
-		gc.continuePanel.OnTokenPress();
+		bool byTokens = gc.continuePanel.tokenButton.activeSelf;
+		Console.WriteLine("continue offered: " + tokens + " tokens earned, a continue costs " + price + "; press the " + (byTokens ? "token" : "video") + " button");
+		if (byTokens) gc.continuePanel.OnTokenPress();
+		else gc.continuePanel.OnVideoPress();
 		Until(() => false, 2);
-		if (gc.GetState() != EGameState.Ingame) return Fail("no continue for tokens");
-		Console.WriteLine("paid " + price + " tokens and continued: tokens left " + SaveDataScript.instance.GetTokens() + ", game " + gc.GetState() + ", grid " + grid.GetState()
+		if (gc.GetState() != EGameState.Ingame) return Fail("no continue");
+		Console.WriteLine((byTokens ? "paid " + price + " tokens" : "watched the video") + " and continued: tokens left " + SaveDataScript.instance.GetTokens() + ", game " + gc.GetState() + ", grid " + grid.GetState()
 			+ ", tiles " + Count(true) + " left after clearing around the paddle");
 		if (!PlayToEnd()) return false;
 

@@ -13,6 +13,9 @@ public static class Game
 	public static AdControllerScript.EAdSystem adSystem = AdControllerScript.EAdSystem.Editor;
 	// Skillz mode written into ConfigCommonScript's inspector field (tests set Exclusive).
 	public static ConfigCommonScript.ESkillzSupport skillzSupport = ConfigCommonScript.ESkillzSupport.None;
+	// Other inspector values of ConfigCommonScript, set after the scene's own (tests: as another scene
+	// file would set them).
+	public static System.Action<ConfigCommonScript> configure;
 
 	// Forgets everything, registers the scenes and loads scene 0, then runs frames until the title
 	// screen's panel is open with the game scene loaded. Returns the frames run, or -1.
@@ -250,6 +253,10 @@ public static class Scenes
 		config.rewardForVideoAd = 20;
 		config.defaultTokensForContinue = 20;
 		config.musicVolume = 0.5f;
+		if (Game.configure != null)
+		{
+			Game.configure(config);
+		}
 	}
 
 	// ---------------------------------------------------------------- scene 1
@@ -269,7 +276,9 @@ public static class Scenes
 		GameObject rootObj = Make("UI Root", null, Vector3.zero);
 		rootObj.layer = LayerMask.NameToLayer("UI");
 		UIRoot uiRoot = rootObj.AddComponent<UIRoot>();
-		uiRoot.manualHeight = 1920;
+		// UIRootContentScalerScript widens the root from a 1080 height: on a 9:16 screen, the panels'
+		// 1080x1920.
+		uiRoot.manualHeight = 1080;
 		uiRoot.manualWidth = 1080;
 		rootObj.AddComponent<UIPanel>();
 		rootObj.AddComponent<UIRootContentScalerScript>();
@@ -279,7 +288,7 @@ public static class Scenes
 		Transform ui = nguiCamera.transform;
 
 		GameControllerScript gc = Make("GameController", null, Vector3.zero).AddComponent<GameControllerScript>();
-		TitlescreenPanelScript title = BuildTitlePanel(ui);
+		TitlescreenPanelScript title = BuildTitlePanel(ui, gc);
 		ContinuePanelScript cont = BuildContinuePanel(ui);
 		ShopPanelScript shop = BuildShopPanel(ui);
 		DramemexGamesPanelScript games = BuildGamesPanel(ui);
@@ -296,7 +305,7 @@ public static class Scenes
 		gc.pausePanel = pause;
 	}
 
-	static TitlescreenPanelScript BuildTitlePanel(Transform ui)
+	static TitlescreenPanelScript BuildTitlePanel(Transform ui, GameControllerScript gc)
 	{
 		TitlescreenPanelScript title = Panel<TitlescreenPanelScript>("TitlescreenPanel", ui);
 		Transform t = title.transform;
@@ -312,6 +321,9 @@ public static class Scenes
 		title.shopButton = Widget<UI2DSprite>("ShopButton", o, new Vector3(0, 200, 0), 200, 200);
 		OnClick(title.shopButton.gameObject.AddComponent<UIButton>(), title, "OnOpenShopPress");
 		title.shopButtonAlert = SpriteWidget("ShopButtonAlert", title.shopButton.transform, new Vector3(80, 80, 0), "UI_alert").gameObject;
+		gc.dramemexButton = Widget<UI2DSprite>("DramemexButton", o, new Vector3(400, 200, 0), 200, 200);
+		gc.dramemexButton.sprite2D = Sprite("UI_button_moregames");
+		OnClick(gc.dramemexButton.gameObject.AddComponent<UIButton>(), gc, "OnDramemexButtonPress");
 		title.startIconBar = Bar<UI2DSprite>("StartIconBar", t, Vector3.zero, UIBarSliderScript.ESide.Fade);
 		title.startGameButton = Button("StartGameButton", title.startIconBar.transform, Vector3.zero, "UI_button_start", title, "StartGame").gameObject;
 		title.christmasBar = Bar("ChristmasBar", t, new Vector3(0, 400, 0), UIBarSliderScript.ESide.Right);
@@ -344,6 +356,22 @@ public static class Scenes
 		UIBarSliderScript bar = Bar("ShopBar", shop.transform, Vector3.zero, UIBarSliderScript.ESide.Right);
 		shop.allBars.Add(bar);
 		shop.openOrder.Add(bar);
+
+		// An entry: the item's button with its image, name, price, and the tick of an owned item.
+		GameObject itemPrefab = Host.CreatePrefab("ShopItem");
+		UIWidget entry = itemPrefab.AddComponent<UIWidget>();
+		entry.width = 1000;
+		entry.height = 220;
+		itemPrefab.AddComponent<UIButton>();
+		Widget<UI2DSprite>("Image", itemPrefab.transform, new Vector3(-350, 0, 0), 200, 200);
+		Label("Name", itemPrefab.transform, Vector3.zero, "");
+		Label("Price", itemPrefab.transform, new Vector3(350, 0, 0), "");
+		SpriteWidget("Tick", itemPrefab.transform, new Vector3(350, 0, 0), "UI_tick");
+		shop.itemPrefab = itemPrefab;
+		shop.itemRoot = Make("ShopItems", bar.transform, new Vector3(0, 600, 0)).transform;
+		shop.itemOffsetY = -250f;
+
+		shop.videoButton = Button("ShopVideoButton", bar.transform, new Vector3(-300, -700, 0), "UI_button_watchvid", shop, "OnVideoPress").gameObject;
 		Button("ExitShopButton", bar.transform, new Vector3(0, -700, 0), "UI_button_back", shop, "OnExitShopPress");
 		return shop;
 	}
@@ -502,7 +530,8 @@ public static class Scenes
 		// The paddle is in the middle with tiles coming from both ends: aim all round.
 		arrow.maxLaunchAngle = 180;
 		arrow.lengthSpeed = 15;
-		arrow.rotSpeed = 10;
+		// Quick enough that a flick's aim is reached before the release, even opposite the arrow.
+		arrow.rotSpeed = 30;
 		arrow.maxArrowLength = 5;
 
 		// Title-screen ant: a spinning root with the ball under it.
@@ -695,9 +724,15 @@ public static class Scenes
 	static void BuildTile(GameObject obj, GridEntityScript.EType type, Material material, float healthMultiplier)
 	{
 		obj.layer = LayerMask.NameToLayer("Tile");
-		Model("TileMesh", obj.transform, material);
+		// The hit pulse TileScript plays: the model swells and settles, the number flashes.
+		ScaleAnimatorScript pulse = Model("TileMesh", obj.transform, material).gameObject.AddComponent<ScaleAnimatorScript>();
+		pulse.durations = new float[] { 0.05f, 0.1f };
+		pulse.scales = new Vector3[] { Vector3.one * 1.2f, Vector3.one };
 		Text text = Make("Text", obj.transform, new Vector3(0, 0.6f, 0)).AddComponent<Text>();
 		text.text = "1";
+		ColourAnimatorScript flash = text.gameObject.AddComponent<ColourAnimatorScript>();
+		flash.durations = new float[] { 0.05f, 0.15f };
+		flash.colours = new Color[] { new Color(1f, 0.9f, 0.2f), Color.white };
 		Box(obj, new Vector3(0.9f, 1f, 0.9f), false);
 		if (type == GridEntityScript.EType.SpinnerTile)
 		{

@@ -114,6 +114,7 @@ public class AdControllerScript : MonoBehaviour {
 	void InitialiseAppLovin(){
 		// Set up SDK
 		AppLovin.SetSdkKey(DramemexConfigControllerScript.instance.GetProductString("applovinkey", "YOUR_APPLOVIN_SDK_KEY"));
+		SuspendAllAdvertising(SaveDataScript.instance.GetNoAds());
 		// Events come back by name to this object, into onAppLovinEventReceived.
 		AppLovin.SetUnityAdListener(name);
 		AppLovin.InitializeSdk();

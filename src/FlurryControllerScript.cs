@@ -1,32 +1,36 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// Analytics event logger: records every event (with its parameter) and logs it in a debug build.
+// Analytics event logger: starts the analytics session with the config's key and hands every event
+// (with its parameter) to it, logging it too in a debug build.
 public class FlurryControllerScript : MonoBehaviour
 {
 	public static FlurryControllerScript instance { get; private set; }
 
-	// Every event logged this session, e.g. "RateApp" or "RewardVideoAd Type=Tokens".
-	public List<string> loggedEvents = new List<string>();
-
 	void Awake()
 	{
 		instance = this;
+		// The player is an Android device (Application.platform); a debug build reports under its own key.
+		ConfigCommonScript config = ConfigCommonScript.instance;
+		FlurryAnalytics.startSession(Debug.isDebugBuild ? config.androidApplicationKeyDebug : config.androidApplicationKey);
 	}
 
 	public void LogEvent(string eventName)
 	{
-		Record(eventName);
+		Log(eventName);
+		FlurryAnalytics.logEvent(eventName);
 	}
 
 	public void LogEventWithParameters(string eventName, string parameterName, string parameterValue)
 	{
-		Record(eventName + " " + parameterName + "=" + parameterValue);
+		Log(eventName + " " + parameterName + "=" + parameterValue);
+		Dictionary<string, string> parameters = new Dictionary<string, string>();
+		parameters.Add(parameterName, parameterValue);
+		FlurryAnalytics.logEvent(eventName, parameters);
 	}
 
-	void Record(string entry)
+	void Log(string entry)
 	{
-		loggedEvents.Add(entry);
 		if (Debug.isDebugBuild)
 		{
 			Debug.Log("Flurry event: " + entry);

@@ -23,6 +23,8 @@ public class GameControllerScript : MonoBehaviour
 	public ShopPanelScript shopPanel;
 	public DramemexGamesPanelScript dramemexGamesPanel;
 	public PanelScript pausePanel;
+	// The title screen's more-games button.
+	public UI2DSprite dramemexButton;
 	// Unscaled seconds of slowed game over before the continue offer or the title screen.
 	public float gameOverDelay = 1.0f;
 
@@ -46,6 +48,20 @@ public class GameControllerScript : MonoBehaviour
 	{
 		SaveDataScript.instance.LoadLevelNumber(0);
 		PushState(EGameState.Title);
+
+		// The more-games button shows only where the config enables it, with the config's image when
+		// one is set.
+		dramemexButton.gameObject.SetActive(ConfigCommonScript.instance.enableDramemexButton);
+		if(ConfigCommonScript.instance.dramemexButtonOverride)
+		{
+			dramemexButton.sprite2D = ConfigCommonScript.instance.dramemexButtonOverride;
+		}
+
+		// Banners come on once a game has been played, or from the start where the config says so.
+		if(ConfigCommonScript.instance.defaultBannerOnFirstPlay)
+		{
+			AdControllerScript.instance.EnableBannerAds(true);
+		}
 
 		if(SaveDataScript.instance.MusicEnabled())
 		{
@@ -253,6 +269,9 @@ public class GameControllerScript : MonoBehaviour
 		// Intro resets the scene and the grid, which clears its board and idles in IntroIdle.
 		gameScene.SetState(GameSceneBaseScript.EState.Intro);
 
+		// Banners come on as a game ends; the ad controller keeps them off for no-ads and where the
+		// config turns them off.
+		AdControllerScript.instance.EnableBannerAds(true);
 		gamesSinceAd++;
 		if(gamesSinceAd >= DramemexConfigControllerScript.instance.AdInterval() && AdControllerScript.instance.DisplayInterstitialAd())
 		{
@@ -290,6 +309,18 @@ public class GameControllerScript : MonoBehaviour
 		{
 			PushState(EGameState.Pause);
 		}
+	}
+
+	// The title's more-games button: the other games, over the title screen.
+	public void OnDramemexButtonPress()
+	{
+		if(titlescreenPanel.GetPanelState() != PanelScript.EState.Open)
+		{
+			return;
+		}
+
+		SFXControllerScript.instance.PlaySound(ESound.Click);
+		PushState(EGameState.MoreGames);
 	}
 
 	// The pause panel's quit: the game ends now, with no continue offered.

@@ -38,6 +38,17 @@ public class AdTests : IDisposable
 		Lose();
 	}
 
+	// A game lost and ended from the continue offer, back to the title screen.
+	static void EndAGame()
+	{
+		LoseAGame();
+		if (IsOpen(Panel()))
+		{
+			Press("EndGameButton");
+		}
+		Assert.True(RunUntil(TitleBack));
+	}
+
 	static void Continued()
 	{
 		Assert.Equal(EGameState.Ingame, GameControllerScript.instance.GetState());
@@ -191,6 +202,47 @@ public class AdTests : IDisposable
 		Assert.True(HZInterstitialAd.IsAvailable());
 		Assert.False(ad.DisplayInterstitialAd());
 		Assert.True(ad.DisplayVideoAd(AdControllerScript.ERewardType.Tokens));
+	}
+
+	// Issue 12: banners come on as the first game ends, or from the start with defaultBannerOnFirstPlay;
+	// not where the config turns them off.
+	[Fact]
+	public void BannersComeOnAsTheFirstGameEnds()
+	{
+		Boot(Sys.Heyzap);
+		Assert.False(HZBannerAd.hostShowing);
+		EndAGame();
+		Host.RunSeconds(1);
+		Assert.True(HZBannerAd.hostLoaded && HZBannerAd.hostShowing);
+
+		Boot(Sys.AppLovinExclusive);
+		Assert.False(AppLovin.hostBannerShowing);
+		EndAGame();
+		Assert.True(AppLovin.hostBannerShowing);
+
+		Boot(Sys.AppLovinExclusive, "\"bannerads\":false");
+		EndAGame();
+		Assert.False(AppLovin.hostBannerShowing);
+
+		Shared.Boot(null, Sys.AppLovinExclusive, null, c => c.defaultBannerOnFirstPlay = true);
+		Assert.True(AppLovin.hostBannerShowing);
+	}
+
+	// Issue 12: no-ads saved (as restore records it) holds after a restart under AppLovin too: no banner
+	// as a game ends and no interstitial (the config's ad interval 1).
+	[Fact]
+	public void SavedNoAdsHoldsAfterARestartWithAppLovin()
+	{
+		string data = BootTests.NewDataPath();
+		Boot(Sys.AppLovinExclusive, null, data);
+		BillingService.hostSetPurchased("com.example.thisgame.noads", true);
+		IAPControllerScript.instance.RestorePurchases();
+
+		Boot(Sys.AppLovinExclusive, "\"adinterval\":1", data);
+		Assert.True(AppLovin.HasPreloadedInterstitial());
+		EndAGame();
+		Assert.False(AppLovin.hostBannerShowing);
+		Assert.Equal(0, AppLovin.hostInterstitial.showCount);
 	}
 
 	// While the video is up the button's cool-down stands still and the end button does nothing.

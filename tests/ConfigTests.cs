@@ -68,8 +68,8 @@ public class ConfigTests
 		panel.scrollView.transform.localPosition = start + new Vector3(0, 300, 0);
 
 		GameControllerScript.instance.PushState(EGameState.MoreGames);
-		Assert.Contains("ClickedDramemexBadge", FlurryControllerScript.instance.loggedEvents);
-		Assert.DoesNotContain("MoreGamesLink", FlurryControllerScript.instance.loggedEvents);
+		Assert.Contains("ClickedDramemexBadge", FlurryAnalytics.hostEvents);
+		Assert.DoesNotContain("MoreGamesLink", FlurryAnalytics.hostEvents);
 		Assert.Empty(Host.openedURLs);
 		Assert.Equal(start, panel.scrollView.transform.localPosition);
 	}
@@ -126,8 +126,8 @@ public class ConfigTests
 
 		GameControllerScript.instance.PushState(EGameState.MoreGames);
 		Assert.Equal(new[] { "market://search?q=pub:Dramemex Ltd" }, Host.openedURLs);
-		Assert.Contains("MoreGamesLink", FlurryControllerScript.instance.loggedEvents);
-		Assert.Contains("ClickedDramemexBadge", FlurryControllerScript.instance.loggedEvents);
+		Assert.Contains("MoreGamesLink", FlurryAnalytics.hostEvents);
+		Assert.Contains("ClickedDramemexBadge", FlurryAnalytics.hostEvents);
 		GameControllerScript.instance.PopState();
 
 		DownloadManagerScript.serverAddress = sample;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Shared;
@@ -198,6 +199,26 @@ public class FlowTests
 		Assert.Equal(EGameState.Title, gc.GetState());
 	}
 
+	// Issue 12: the title's more-games button, with the config's image, opens the other games over the
+	// title and their exit brings it back; a press while the title is not open is ignored. Off in the
+	// config, there is no button.
+	[Fact]
+	public void TitleMoreGamesButtonOpensTheOtherGames()
+	{
+		Boot();
+		Assert.Equal("DramemexButton", gc.dramemexButton.sprite2D.name);
+		Press("DramemexButton");
+		Assert.Equal(EGameState.MoreGames, gc.GetState());
+		Press("DramemexButton");
+		Assert.True(RunUntil(() => IsOpen(gc.dramemexGamesPanel)));
+		Assert.Equal(2, gc.dramemexGamesPanel.scrollView.GetComponentsInChildren<GameItemScript>().Length);
+		Press("ExitButton");
+		Assert.True(RunUntil(TitleBack));
+
+		Boot(configure: c => c.enableDramemexButton = false);
+		Assert.Null(GameObject.Find("DramemexButton"));
+	}
+
 	[Fact]
 	public void StateStackAndPause()
 	{
@@ -290,5 +311,98 @@ public class FlowTests
 		TimeSpan left = (now > christmas ? christmas.AddYears(1) : christmas) - now;
 		Assert.Equal(left.Days < 24, countdown.activeSelf);
 		Assert.StartsWith(left.Days + " days\n", countdown.GetComponentInChildren<UILabel>().text);
+	}
+
+	// A part of a shop entry (pressed by its item's id): "Name", "Price" or "Tick".
+	static GameObject Entry(string itemID, string part)
+	{
+		return gc.shopPanel.itemRoot.Find(itemID).Find(part).gameObject;
+	}
+
+	static void OpenShop()
+	{
+		Press("ShopButton");
+		Assert.True(RunUntil(() => IsOpen(gc.shopPanel)));
+	}
+
+	// Issue 11: tokens picked up buy an item, which the next game starts with; a second owned item is
+	// chosen; the video adds the config's 25 tokens; items, the choice and tokens are kept after a
+	// restart.
+	[Fact]
+	public void TokensBuyAndChooseTheItemOfTheNextGame()
+	{
+		string data = BootTests.NewDataPath();
+		Boot(dataPath: data);
+		gc.AwardTokens(250, "", true);
+		OpenShop();
+		Assert.Equal(new[] { "shopitem1", "shopitem2", "shopitem3", "shopitem4", "shopitem5" }, gc.shopPanel.itemRoot.Cast<Transform>().Select(t => t.name));
+		Assert.Equal("Ladybirds", Entry("shopitem2", "Name").GetComponent<UILabel>().text);
+		Assert.Equal("100", Entry("shopitem2", "Price").GetComponent<UILabel>().text);
+
+		Press("shopitem2");
+		Assert.Equal(150, save.GetTokens());
+		Assert.True(save.GetShopPurchaseItem("shopitem2"));
+		Assert.False(Entry("shopitem2", "Price").activeSelf);
+		Assert.True(Entry("shopitem2", "Tick").activeSelf);
+		Host.RunFrame();
+		Assert.Equal("-100", gc.globalPanelScript.tokensDisplay.changeLabel.text);
+		Press("ShopVideoButton");
+		Assert.Equal(175, save.GetTokens());
+		Press("ExitShopButton");
+		Assert.True(RunUntil(TitleBack));
+		StartGame();
+		Assert.Equal(GameSceneScript.EShopItem.Item2, GameSceneScript.instance.currentItem);
+		Press("PauseButton");
+		Press("QuitButton");
+		Assert.True(RunUntil(TitleBack));
+
+		OpenShop();
+		Press("shopitem1");
+		Assert.Equal("shopitem1", save.GetActiveItem());
+		Press("shopitem2");
+		Assert.Equal("shopitem2", save.GetActiveItem());
+		Assert.Equal(175, save.GetTokens());
+		Host.RunFrame();
+
+		Boot(dataPath: data);
+		Assert.Equal(175, save.GetTokens());
+		Assert.True(save.GetShopPurchaseItem("shopitem2"));
+		Assert.Equal("shopitem2", save.GetActiveItem());
+		Assert.Empty(Host.exceptions);
+	}
+
+	// Issue 11: the default item is owned from the start; an item the tokens do not cover is refused;
+	// presses count only while the shop is open; ticks follow the active item, or every owned item
+	// with tickAllUnlockedItems, as the shop opens; no video ready, no video button.
+	[Fact]
+	public void DefaultItemOwnedAndWhatTokensDoNotCoverRefused()
+	{
+		Boot();
+		gc.AwardTokens(150, "", true);
+		Press("ShopButton");
+		Press("shopitem2");
+		Assert.Equal(150, save.GetTokens());
+		Assert.True(RunUntil(() => IsOpen(gc.shopPanel)));
+		Assert.False(Entry("shopitem1", "Price").activeSelf);
+		Assert.True(Entry("shopitem1", "Tick").activeSelf);
+
+		Press("shopitem3");
+		Assert.Equal(150, save.GetTokens());
+		Assert.False(save.GetShopPurchaseItem("shopitem3"));
+		Assert.Equal("shopitem1", save.GetActiveItem());
+		Assert.True(Entry("shopitem3", "Price").activeSelf);
+
+		Press("shopitem2");
+		Assert.False(Entry("shopitem1", "Tick").activeSelf);
+		ConfigCommonScript.instance.tickAllUnlockedItems = true;
+		Press("ExitShopButton");
+		Assert.True(RunUntil(TitleBack));
+		OpenShop();
+		Assert.True(Entry("shopitem1", "Tick").activeSelf && Entry("shopitem2", "Tick").activeSelf);
+		Assert.False(Entry("shopitem3", "Tick").activeSelf);
+
+		Boot(ads: AdControllerScript.EAdSystem.None);
+		OpenShop();
+		Assert.Null(GameObject.Find("ShopVideoButton"));
 	}
 }

@@ -19,7 +19,7 @@ public class GridTests
 	}
 
 	// Press on the play area, drag by (dx, dy) pixels over 10 frames, hold while the arrow turns, release.
-	static void Swipe(float dx, float dy)
+	static void Swipe(float dx, float dy, int holdFrames = 30)
 	{
 		Vector3 start = new Vector3(540, 800, 0);
 		Host.SetMousePosition(start);
@@ -30,7 +30,7 @@ public class GridTests
 			Host.SetMousePosition(start + new Vector3(dx, dy, 0) * (i / 10f));
 			Host.RunFrame();
 		}
-		Host.RunFrames(30);
+		Host.RunFrames(holdFrames);
 		Host.SetMouseButton(0, false);
 		Host.RunFrames(3);
 	}
@@ -99,6 +99,19 @@ public class GridTests
 			Assert.True(Math.Abs(b.y - 6) < Math.Abs(a.y - 6) || Math.Abs(b.x - 4) < Math.Abs(a.x - 4));
 		}
 		Assert.Empty(Host.exceptions);
+	}
+
+	// Issue 13: a flick released as soon as the drag ends launches along its aim, even straight
+	// opposite the arrow's start (forward).
+	[Fact]
+	public void AQuickFlickLaunchesAlongItsAim()
+	{
+		Boot();
+		Assert.True(Start(GridControllerScript.EState.Launch));
+		Assert.True(RunUntil(() => GameControllerScript.instance.IsGameInteractive(), 2));
+		Swipe(0, 300, 0);
+		Vector3 v = Moving(BallScript.EBall.Ant).Single().rBody.velocity;
+		Assert.True(Vector3.Angle(Vector3.back, new Vector3(v.x, 0, v.z)) < 5, "launched " + v);
 	}
 
 	// An empty board to set up: rows of no entities.

@@ -15,10 +15,12 @@ public static class Shared
 
 	// Boots as the start boots, with this ad system and config server (the sample's folder when null).
 	// The sample's score server is the start's own, not running here: its URL is dropped.
-	public static void Boot(string server = null, AdControllerScript.EAdSystem ads = AdControllerScript.EAdSystem.Editor, string dataPath = null)
+	// configure sets other inspector values of ConfigCommonScript.
+	public static void Boot(string server = null, AdControllerScript.EAdSystem ads = AdControllerScript.EAdSystem.Editor, string dataPath = null, Action<ConfigCommonScript> configure = null)
 	{
 		DownloadManagerScript.serverAddress = server ?? sample;
 		Game.adSystem = ads;
+		Game.configure = configure;
 		try
 		{
 			Assert.True(Game.Boot(dataPath ?? BootTests.NewDataPath()) > 0);
@@ -26,6 +28,7 @@ public static class Shared
 		finally
 		{
 			Game.adSystem = AdControllerScript.EAdSystem.Editor;
+			Game.configure = null;
 		}
 		if (server == null)
 		{

@@ -109,7 +109,7 @@ public class SocialTests
 		Host.RunFrame();
 		Assert.Equal(1234, PlayGameServices.hostLeaderboards[board]);
 		Assert.Equal(1234, Save.GetScore());
-		Assert.Contains("Score Value=1234", FlurryControllerScript.instance.loggedEvents);
+		Assert.Contains("Score Value=1234", FlurryAnalytics.hostEvents);
 		Assert.Contains("\"Score\":1234", Cloud()); // Save wrote the cloud snapshot
 
 		Click(Title.leaderboardButton);
@@ -141,11 +141,23 @@ public class SocialTests
 		Assert.Equal(9000, Save.GetScore());
 	}
 
+	// Issue 13: the analytics session starts with the config's Android key, its debug key in a debug
+	// build (the stand-in's default).
+	[Fact]
+	public void AnalyticsSessionStartsWithTheConfigsAndroidKey()
+	{
+		Boot();
+		Assert.Equal("ANDROIDFLURRYKEYDEBUG", FlurryAnalytics.hostSessionKey);
+		Host.isDebugBuild = false;
+		ConfigCommonScript.instance.gameObject.AddComponent<FlurryControllerScript>();
+		Assert.Equal("ANDROIDFLURRYKEY", FlurryAnalytics.hostSessionKey);
+	}
+
 	[Fact]
 	public void ShareAndLinksOpenThroughTheDevice()
 	{
 		Boot();
-		FlurryControllerScript.instance.loggedEvents.Clear();
+		FlurryAnalytics.hostEvents.Clear();
 		Social.Share(1500);
 		string intent = "android.content.Intent.", store = "https://play.google.com/store/apps/details?id=com.example.thisgame";
 		Assert.Contains(intent + "setAction(\"" + intent + "ACTION_SEND\")", Host.androidCalls);
@@ -175,7 +187,7 @@ public class SocialTests
 		Host.SendApplicationPause(true);
 		Host.RunSeconds(1.1f);
 		Assert.Equal(new[] { app }, Host.openedURLs);
-		Assert.Equal(new[] { "Share", "RateApp", "MoreGamesLink", "FacebookInvite", "FacebookLink", "TwitterLink", "TwitterLink" }, FlurryControllerScript.instance.loggedEvents.FindAll(e => !e.StartsWith("Clicked")));
+		Assert.Equal(new[] { "Share", "RateApp", "MoreGamesLink", "FacebookInvite", "FacebookLink", "TwitterLink", "TwitterLink" }, FlurryAnalytics.hostEvents.FindAll(e => !e.StartsWith("Clicked")));
 	}
 
 	[Fact]

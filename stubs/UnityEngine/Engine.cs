@@ -199,6 +199,7 @@ namespace UnityEngine
 		public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
 		public int childCount { get { return m_Children.Count; } }
 		public Transform GetChild(int index) { return m_Children[index]; }
+		public Transform Find(string childName) { return m_Children.Find(c => c.name == childName); }
 		public IEnumerator GetEnumerator() { return new List<Transform>(m_Children).GetEnumerator(); }
 		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (ReferenceEquals(t, p)) return true; return false; }
 

@@ -96,8 +96,10 @@ namespace UnityEngine
 		public static readonly List<string> log = new List<string>();
 		internal static readonly string[] layerNames = DefaultLayers();
 		public static string advertisingId = Guid.NewGuid().ToString();
-		// A player by default; a test may run the game as in the editor, or with no network.
+		// A player by default, a development build; a test may run the game as in the editor, as a
+		// release build, or with no network.
 		public static bool isEditor;
+		public static bool isDebugBuild = true;
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		internal static event Action onReset;
 
@@ -126,6 +128,7 @@ namespace UnityEngine
 			openedURLs.Clear(); debugLines.Clear(); androidCalls.Clear(); exceptions.Clear(); log.Clear();
 			advertisingId = Guid.NewGuid().ToString();
 			isEditor = false;
+			isDebugBuild = true;
 			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			m_DataPath = null;
 			PlayerPrefs.Forget();

@@ -215,7 +215,7 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static Logger logger { get; } = new Logger();
-		public static bool isDebugBuild { get { return true; } }
+		public static bool isDebugBuild { get { return Host.isDebugBuild; } }
 
 		public static void Log(object message) { if (logger.logEnabled) Host.log.Add(Convert.ToString(message)); }
 		public static void DrawLine(Vector3 start, Vector3 end) { Host.debugLines.Add(new Host.DebugLine { start = start, end = end, time = Time.time }); }
