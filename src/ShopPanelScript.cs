@@ -40,7 +40,6 @@ public class ShopPanelScript : PanelScript
 			item.GetComponent<UIButton>().onClick.Add(new EventDelegate(delegate { OnItemPress(index); }));
 			items.Add(item);
 		}
-		UpdateItems();
 
 		base.Start();
 	}
