@@ -139,15 +139,14 @@ public class AlertPanelScript : MonoBehaviour
 		// fully visible.
 		if(state==EState.On)
 		{
-			// Time is restored before the callback so the callback can change timeScale itself
-			// without being overwritten.
+			// Time is restored and the fade-off set before the callback, so the callback can change
+			// timeScale or open a follow-up alert without being overwritten.
 			Time.timeScale=previousTimeScale;
+			SetState(EState.FadeOff);
 			if(tickCallback!=null)
 			{
 				tickCallback();
 			}
-		
-			SetState(EState.FadeOff);
 		}
 	}
 
@@ -156,12 +155,11 @@ public class AlertPanelScript : MonoBehaviour
 		if(state==EState.On)
 		{
 			Time.timeScale=previousTimeScale;
+			SetState(EState.FadeOff);
 			if(crossCallback!=null)
 			{
 				crossCallback();
 			}
-		
-			SetState(EState.FadeOff);
 		}
 	}  
 

@@ -123,7 +123,7 @@ public class BallScript : MonoBehaviour {
 				break;
 			case EState.Intro:
 				rBody.isKinematic = true;
-				// Only Intro disables the collider, and no state shown turns it back on.
+				// Only Intro disables the collider; leaving Intro turns it back on.
 				sphere.enabled = false;
 				
 				entity.enableDropping = false;
@@ -187,6 +187,11 @@ public class BallScript : MonoBehaviour {
 	void ExitState(EState newState){
 
 		switch (state){
+			case EState.Intro:
+				sphere.enabled = true;
+				sphere.isTrigger = false;
+				gameObject.layer = LayerMask.NameToLayer("Ball");
+				break;
 			case EState.Pickup:
 				entity.enableDropping = false;
 						
@@ -449,9 +454,9 @@ public class BallScript : MonoBehaviour {
 	// Use this to set the local position of the ball
 	public void SetLocalPosition(Vector3 newPosition){
 		transform.localPosition = newPosition;
-		// Works out the world position from the given local point, so the first roll or facing
-		// step does not use a stale displacement.
-		lastPosition = transform.TransformPoint(newPosition);
+		// Takes the world position just set, so the first roll or facing step does not use a stale
+		// displacement.
+		lastPosition = transform.position;
 	}
 
 	// Change the ball type

@@ -112,9 +112,9 @@ public class DebrisScript : MonoBehaviour
 				fromPool.ReleaseObject(gameObject);
 			}
 			
-			// A borrowed child is handed back when its life ends. A child built into the prefab
-			// stays.
-			if(!startedWithChild)
+			// A borrowed child is handed back when its life ends, even on a prefab built with a
+			// child of its own. A child built into the prefab stays.
+			if(!startedWithChild || returnChildTo!=null)
 			{
 				ReturnChild();
 			}

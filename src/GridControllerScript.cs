@@ -192,9 +192,10 @@ public class GridControllerScript : MonoBehaviour
 			launchPosition = paddle.transform.localPosition;
 			launchDir = paddle.transform.forward;
 			launchArrow.gameObject.SetActive(true);
-			// Can be null when the ball pool is empty. Play then creates balls on demand instead.
+			// Can be null when the ball pool is empty. Play then creates balls on demand instead,
+			// and the arrow starts at the launch position.
 			launchBall = CreateAndPositionBall();
-			launchArrow.SetPosition(launchBall.transform.localPosition);
+			launchArrow.SetPosition(launchBall ? launchBall.transform.localPosition : launchPosition);
 			launchArrow.SetArrow(launchDir, 1f, true);
 			break;
 		case EState.Play:
@@ -487,7 +488,7 @@ public class GridControllerScript : MonoBehaviour
 			entityPools[(int)GridEntityScript.EType.MagnetTile],
 			entityPools[(int)GridEntityScript.EType.FanTile],
 		};
-		// Paddle gravity is applied once per pool above, so each ball receives it twice per
+		// Paddle gravity is applied with the first pool only, so each ball receives it once per
 		// FixedUpdate.
 		foreach(ObjectPoolScript pool in pools)
 		{
@@ -504,7 +505,7 @@ public class GridControllerScript : MonoBehaviour
 						pickupSource.ApplyForce(ball.rBody);
 					}
 				}
-				if(paddleSource && ball.state == BallScript.EState.Moving && ball.type == BallScript.EBall.Ant && ball.leftStartZone)
+				if(pool == pools[0] && paddleSource && ball.state == BallScript.EState.Moving && ball.type == BallScript.EBall.Ant && ball.leftStartZone)
 				{
 					paddleSource.ApplyForce(ball.rBody);
 				}
@@ -582,7 +583,8 @@ public class GridControllerScript : MonoBehaviour
 	private void GetHighestTileHealths(int[] minHealthPerType, int[] maxHealthPerType, out int minHealth, out int maxHealth, bool ignoreMultipliers = true)
 	{
 		int index = 0;
-		minHealth = 1;
+		// minHealth starts above any health, so it takes the lowest tile's.
+		minHealth = int.MaxValue;
 		maxHealth = 1;
 		foreach(ObjectPoolScript pool in entityPools)
 		{
@@ -646,8 +648,8 @@ public class GridControllerScript : MonoBehaviour
 			}
 		}
 		freeCells.Shuffle(false);
-		// Requires at least tokensFor100 free cells. With fewer, freeCells[i] is out of range.
-		for(int i = 0; i < tokensFor100; ++i)
+		// With fewer free cells than tokensFor100, every free cell gets a token.
+		for(int i = 0; i < tokensFor100 && i < freeCells.Count; ++i)
 		{
 			CreateEntity(freeCells[i], 1, GridEntityScript.EType.Token);
 		}
@@ -779,8 +781,11 @@ public class GridControllerScript : MonoBehaviour
 			launchArrow.SetArrow(launchDir, arrowMinLength+(swipe.lastSwipeVector.magnitude*arrowLengthMultiplier), false);
 			this.launchDir = launchArrow.GetArrowDirection();
 			launchPosition = paddle.transform.localPosition;
-			launchArrow.SetPosition(launchBall.transform.localPosition);
-			UpdateLaunchBallPosition(launchBall);
+			launchArrow.SetPosition(launchBall ? launchBall.transform.localPosition : launchPosition);
+			if(launchBall)
+			{
+				UpdateLaunchBallPosition(launchBall);
+			}
 			// Releasing the touch or mouse button after a vector swipe fires the balls.
 			if(!Input.GetMouseButton(0))
 			{

@@ -63,14 +63,14 @@ public class GridEntityScript : MonoBehaviour {
 
 	/// <summary>
 	/// The occupied cell is freed only while on the grid, so calling this twice does not clear a
-	/// cell that another entity has since taken.
+	/// cell that another entity has since taken. Mid-hop the held cell is the destination.
 	/// </summary>
 	public void Release()
 	{
 		pool.ReleaseObject(gameObject);
 		if (onGrid)
 		{
-			gridController.cellsOccupied[gridCell.x, gridCell.y] = false;
+			gridController.cellsOccupied[destCell.x, destCell.y] = false;
 		}
 		onGrid = false;
 	}
@@ -109,9 +109,11 @@ public class GridEntityScript : MonoBehaviour {
 
 	public void SetGridCell(IntVector2 cellPos, Vector3 direction)
 	{
+		// The held cell is destCell: a finished hop already freed the cell it left, which another
+		// entity may have taken since.
 		if (onGrid)
 		{
-			gridController.cellsOccupied[gridCell.x, gridCell.y] = false;
+			gridController.cellsOccupied[destCell.x, destCell.y] = false;
 		}
 
 		gridCell = cellPos;
@@ -142,7 +144,8 @@ public class GridEntityScript : MonoBehaviour {
 	/// </summary>
 	public void MoveToDestination(IntVector2 target, float delay)
 	{
-		if (!enableDropping)
+		// An entity already on the target stays.
+		if (!enableDropping || target.Equals(gridCell))
 		{
 			return;
 		}

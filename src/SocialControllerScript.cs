@@ -650,7 +650,10 @@ public class SocialControllerScript : MonoBehaviour
 
 		// The unlock is sent now if signed in. Otherwise it waits in the queue until the next
 		// successful sign-in.
-		UpdateAchievements();
+		if(authenticated)
+		{
+			UpdateAchievements();
+		}
 	}
 
 	//////////////////////////////////////////////////////////////////
@@ -756,8 +759,7 @@ public class SocialControllerScript : MonoBehaviour
     ///////////////////////////////////////////////////////////////////
     public void OpenRateApp()
     {
-        // The share link is what gets opened here, not the rate link field.
-        Application.OpenURL(androidShareLink);
+        Application.OpenURL(androidRateLink);
 		FlurryControllerScript.instance.LogEvent("RateApp");
     }
 

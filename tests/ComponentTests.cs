@@ -53,8 +53,13 @@ public class ComponentTests
 		Assert.Equal((1, 0, 0.5f), (crosses, ticks, Time.timeScale));
 		Host.RunSeconds(0.3f);
 		Assert.False(alert.gameObject.activeSelf);
-		alert.Alert("T", "D", null, () => { }, null, null);   // a null callback hides its button
+		alert.Alert("T", "D", null, () => alert.Alert("Next", "D", () => { }, null, null, null), null, null);   // a null callback hides its button
 		Assert.Equal((false, true), (alert.tickButton.activeSelf, alert.crossButton.activeSelf));
+		// Issue 17: a press whose callback opens a follow-up alert leaves the follow-up shown and time frozen.
+		Host.RunSeconds(0.3f);
+		alert.crossButton.SendMessage("OnClick");
+		Host.RunSeconds(0.5f);
+		Assert.Equal((AlertPanelScript.EState.On, "Next", 0f), (alert.state, alert.title.text, Time.timeScale));
 		Assert.Empty(Host.exceptions);
 	}
 
@@ -236,8 +241,13 @@ public class ComponentTests
 	{
 		ObjectPoolScript pool = null;
 		GameObject holder = null, model = null;
+		DebrisScript built = null;
 		Load(() =>
 		{
+			GameObject withChild = Go("WithChild");
+			Go("Shard", withChild);
+			built = withChild.AddComponent<DebrisScript>();
+			(built.lifeTime, built.lifeTimeVariance) = (1f, 0f);
 			GameObject prefab = Host.CreatePrefab("Debris");
 			prefab.AddComponent<Rigidbody>();
 			var d = prefab.AddComponent<DebrisScript>();
@@ -260,6 +270,12 @@ public class ComponentTests
 		Assert.Equal((holder.transform, 1), (model.transform.parent, returned));
 		Near(new Vector3(1f, 2f, 0f), model.transform.localPosition);
 		Near(Vector3.one * 2f, model.transform.localScale);
+
+		// Issue 17: a debris built with a child of its own hands a borrowed one back at the end of its life too.
+		built.Reset();
+		built.SetChild(model, holder, () => returned++);
+		Host.RunSeconds(1.1f);
+		Assert.Equal((holder.transform, 2), (model.transform.parent, returned));
 	}
 
 	[Fact]

@@ -243,6 +243,70 @@ public class GridTests
 		Assert.True(RunUntil(() => GameSceneScript.instance.IsGameOver(), 2));
 	}
 
+	// Issue 17: hops keep the occupancy map in step. An entity stepping into the cell another
+	// left, and landing first, keeps it held; one released mid-hop frees the cell it was going
+	// to, not the one it left; one already on the paddle's cell stays.
+	[Fact]
+	public void HopsKeepTheCellsTheyLeaveAndTakeHeld()
+	{
+		BootEmptyRows();
+		GridEntityScript behind = Create(GridEntityScript.EType.NormalTile, 1, 9).GetComponent<GridEntityScript>();
+		GridEntityScript near = Create(GridEntityScript.EType.NormalTile, 1, 8).GetComponent<GridEntityScript>();
+		Assert.True(RunUntil(() => grid.GetState() == GridControllerScript.EState.Launch, 5));
+		IntVector2 paddle = new IntVector2(4, 6);
+		near.MoveToDestination(paddle, 0.1f);   // (2,8) to (2,7), landing after the one behind
+		behind.MoveToDestination(paddle, 0f);   // (1,8) into (2,8)
+		Host.RunSeconds(1f);
+		Assert.Equal((new IntVector2(2, 7), new IntVector2(2, 8)), (near.gridCell, behind.gridCell));
+		Assert.True(grid.cellsOccupied[2, 8] && grid.cellsOccupied[2, 7]);
+
+		near.MoveToDestination(paddle, 0f);     // (2,7) to (3,7)
+		behind.MoveToDestination(paddle, 0f);   // (2,8) into (2,7)
+		near.Release();
+		Host.RunSeconds(1f);
+		Assert.Equal(new IntVector2(2, 7), behind.gridCell);
+		Assert.True(grid.cellsOccupied[2, 7]);
+		Assert.False(grid.cellsOccupied[3, 7]);
+
+		GridEntityScript onPaddle = Create(GridEntityScript.EType.NormalTile, 4, 6).GetComponent<GridEntityScript>();
+		Host.RunSeconds(1f);
+		onPaddle.MoveToDestination(paddle, 0f);
+		Host.RunSeconds(1f);
+		Assert.Equal(paddle, onPaddle.gridCell);
+		Assert.False(grid.cellsOccupied[4, 5]);
+	}
+
+	// Issue 17: with every ball of the pool handed out the launch still comes, with no ball on the
+	// paddle; once balls are free again, the swipe launches one.
+	[Fact]
+	public void LaunchesWithTheBallPoolEmpty()
+	{
+		BootEmptyRows();
+		ObjectPoolScript pool = grid.entityPools[(int)GridEntityScript.EType.Ball];
+		List<GameObject> taken = new List<GameObject>();
+		for (GameObject ball; (ball = pool.GetFreeObject(false)) != null; ) taken.Add(ball);
+		Assert.True(RunUntil(() => grid.GetState() == GridControllerScript.EState.Launch, 5));
+		Assert.True(RunUntil(() => GameControllerScript.instance.IsGameInteractive(), 2));
+		taken.ForEach(pool.ReleaseObject);
+		Swipe(0, 300);
+		Assert.Single(Moving(BallScript.EBall.Ant));
+		Assert.Empty(Host.exceptions);
+	}
+
+	// Issue 17: a row of health 100 puts a token in every free cell when there are fewer free cells
+	// than tokensFor100 (here as many as the token pool holds).
+	[Fact]
+	public void TokensFor100FillTheFreeCellsWhenTooFew()
+	{
+		Boot();
+		grid.easyNumberOfEntitiesPerRowWeights = new float[] { 1f };
+		grid.startTileHealth = 100;
+		grid.tokensFor100 = 100;   // 92 cells lie outside the paddle's 5x5
+		grid.Reset();
+		Assert.True(Start(GridControllerScript.EState.Launch));
+		Assert.Equal(grid.entityPools[(int)GridEntityScript.EType.Token].size, Active(GridEntityScript.EType.Token).Count);
+	}
+
 	// A breaking seed bomb sends eight seeds out 45 degrees apart; each lives seedLife.
 	[Fact]
 	public void SeedBombBurstsIntoEightSeeds()

@@ -168,7 +168,7 @@ public class SocialTests
 		Social.OpenDramemexGames();
 		Assert.True(FacebookControllerScript.instance.IsInitialised());
 		Title.OnFacebookInvite(); // its button shows in Skillz mode only
-		Assert.Equal(new[] { store, "market://search?q=pub:Dramemex Ltd", "https://fb.me/100000000000003" }, Host.openedURLs);
+		Assert.Equal(new[] { "market://details?id=com.example.thisgame", "market://search?q=pub:Dramemex Ltd", "https://fb.me/100000000000003" }, Host.openedURLs);
 		Host.openedURLs.Clear();
 
 		// More games panel: Facebook, and Twitter's app link then its web link when the app did not pause.
