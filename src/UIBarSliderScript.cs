@@ -130,6 +130,13 @@ public class UIBarSliderScript : MonoBehaviour
             return;
         }
 
+        // A slide still running would end in its own state, so it is stopped before any change.
+        UITweener tween = GetComponent<UITweener>();
+        if (tween)
+        {
+            tween.enabled = false;
+        }
+
         switch (newState)
         {
             case EState.Offscreen:

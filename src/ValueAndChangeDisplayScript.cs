@@ -62,12 +62,6 @@ public class ValueAndChangeDisplayScript : MonoBehaviour
 
             if (instantChangeDisplay)
             {
-                // A slide still running would end in its own state, so it is stopped first.
-                UITweener tween = changeObject.GetComponent<UITweener>();
-                if (tween)
-                {
-                    tween.enabled = false;
-                }
                 changeObject.SetState(UIBarSliderScript.EState.Onscreen);
             }
             else
