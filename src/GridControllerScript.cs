@@ -402,14 +402,14 @@ public class GridControllerScript : MonoBehaviour
 		}
 		// The capacity is the total pool size, an upper bound on how many entities can be active.
 		List<GridEntityScript> allEntities = new List<GridEntityScript>(numEntities);
-		int numEntitiesDebug = 0;
+		int numActiveEntities = 0;
 		foreach(ObjectPoolScript pool in entityPools)
 		{
 			pool.GetAllActiveObjectsList().ForEach((GameObject item) =>
 			{
 				allEntities.Add(item.GetComponent<GridEntityScript>());
 			});
-			numEntitiesDebug += pool.GetAllActiveObjectsList().Count;
+			numActiveEntities += pool.GetAllActiveObjectsList().Count;
 		}
 		allEntities.ForEach((GridEntityScript item) =>
 		{
@@ -426,7 +426,7 @@ public class GridControllerScript : MonoBehaviour
 		// within dropTime. Example: dropTime 0.5 with 10 active entities gives a 0.05 second
 		// stagger. With no active entities this divides by zero, but the ForEach below then never
 		// runs.
-		float stagger = dropTime / numEntitiesDebug;
+		float stagger = dropTime / numActiveEntities;
 		allEntities.ForEach((GridEntityScript item) =>
 		{
 			item.MoveToDestination(paddlePosition, delay);
@@ -680,7 +680,7 @@ public class GridControllerScript : MonoBehaviour
 
 	private bool CheckForGameOver()
 	{
-		bool view = false;
+		bool gameOver = false;
 		foreach(ObjectPoolScript pool in entityPools)
 		{
 			List<GameObject> pooledObjects = pool.GetAllActiveObjectsList();
@@ -700,13 +700,13 @@ public class GridControllerScript : MonoBehaviour
 							{
 								tile.AttackPlayer();
 							}
-							view = true;
+							gameOver = true;
 						}
 					}
 				}
 			}
 		}
-		return view;
+		return gameOver;
 	}
 
 	private bool ClearBoardEntity()

@@ -37,11 +37,11 @@ public class UIRootContentScalerScript : MonoBehaviour
     public void SetNGUIWidth ()
     {
         float aspect = (float)Screen.width / (float)Screen.height;
-        int newWidth = GetComponent<UIRoot>().manualWidth;
+        int oldWidth = GetComponent<UIRoot>().manualWidth;
         GetComponent<UIRoot>().manualWidth = Mathf.FloorToInt(GetComponent<UIRoot>().manualHeight * aspect * (16.0f / 9.0f));
 
         // The root is rescaled only when the width actually changed.
-        if (GetComponent<UIRoot>().manualWidth != newWidth)
+        if (GetComponent<UIRoot>().manualWidth != oldWidth)
         {
             GetComponent<UIRoot>().UpdateScale();
         }
