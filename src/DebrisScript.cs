@@ -143,9 +143,9 @@ public class DebrisScript : MonoBehaviour
 	/// Borrows an object for the effect, remembering its parent and local transform so ReturnChild
 	/// can restore them exactly.
 	/// </summary>
-	public void SetChild(GameObject newChild, GameObject previousParent, DebrisFinishedCallback finsihedCallbackIn)
+	public void SetChild(GameObject newChild, GameObject previousParent, DebrisFinishedCallback finishedCallbackIn)
 	{
-		finishCallback=finsihedCallbackIn;
+		finishCallback=finishedCallbackIn;
 		returnChildTo=previousParent;
 		returnChildLocalPosition=newChild.transform.localPosition;
 		returnChildLocalRotation=newChild.transform.localRotation;

@@ -152,7 +152,7 @@ public class GridControllerScript : MonoBehaviour
 	{
 		if(state == EState.Play)
 		{
-			ProccessGravitySources();
+			ProcessGravitySources();
 		}
 	}
 
@@ -479,7 +479,7 @@ public class GridControllerScript : MonoBehaviour
 		introBallRoot.gameObject.SetActive(false);
 	}
 
-	private void ProccessGravitySources()
+	private void ProcessGravitySources()
 	{
 		GravitySourceScript paddleSource = paddle.GetComponent<GravitySourceScript>();
 		List<GameObject> balls = entityPools[(int)GridEntityScript.EType.Ball].GetAllActiveObjectsList();
@@ -713,10 +713,10 @@ public class GridControllerScript : MonoBehaviour
 	{
 		foreach(ObjectPoolScript pool in entityPools)
 		{
-			List<GameObject> pooledEnitities = pool.GetAllActiveObjectsList();
-			for(int i = 0; i < pooledEnitities.Count; ++i)
+			List<GameObject> pooledEntities = pool.GetAllActiveObjectsList();
+			for(int i = 0; i < pooledEntities.Count; ++i)
 			{
-				GameObject obj = pooledEnitities[i];
+				GameObject obj = pooledEntities[i];
 				GridEntityScript tg = obj.GetComponent<GridEntityScript>();
 				TileScript tile = obj.GetComponent<TileScript>();
 				if(tile)

@@ -96,7 +96,7 @@ public class GridEntityScript : MonoBehaviour {
 		movement.localPosition = pos + dir;
 		movement.MoveTo(pos, true, MovementScript.EMode.Time, 0.5f);
 		movement.AddArcToMove(Vector3.up * 4, MovementScript.EArcMode.Pow, 2);
-		movement.AddFinishedCallback(MoveFinsihed);
+		movement.AddFinishedCallback(MoveFinished);
 		SendMessage("MoveStart", SendMessageOptions.DontRequireReceiver);
 
 		transform.localRotation = Quaternion.LookRotation(direction);
@@ -202,7 +202,7 @@ public class GridEntityScript : MonoBehaviour {
 			{
 				movement.RotateTo(Quaternion.LookRotation(dir, Vector3.up), true, MovementScript.EMode.Time, gridController.dropTime * 0.5f, delay);
 			}
-			movement.AddFinishedCallback(MoveFinsihed);
+			movement.AddFinishedCallback(MoveFinished);
 			SendMessage("MoveStart", SendMessageOptions.DontRequireReceiver);
 		}
 		
@@ -212,7 +212,7 @@ public class GridEntityScript : MonoBehaviour {
 	/// The hop is over, so destCell becomes gridCell. If the entity did not move, it keeps its
 	/// current facing, because LookRotation of a zero vector is not valid.
 	/// </summary>
-	public void MoveFinsihed()
+	public void MoveFinished()
 	{
 		IntVector2 dif = destCell - gridCell;
 

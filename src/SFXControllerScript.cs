@@ -128,7 +128,7 @@ public class SFXControllerScript : MonoBehaviour
 		}
 	}
 
-	public void PlaySound( AudioClip[] soundClipArray, float volumeScale = 1.0f, bool exlusive = false, bool interrupt = false )
+	public void PlaySound( AudioClip[] soundClipArray, float volumeScale = 1.0f, bool exclusive = false, bool interrupt = false )
 	{
 		if( SFXEnabled() == false || soundClipArray == null || soundClipArray.Length <= 0 )
 		{
@@ -136,7 +136,7 @@ public class SFXControllerScript : MonoBehaviour
 		}
 
 		// Picks one clip at random; the upper bound is excluded.
-		PlaySound( soundClipArray[RandomExt.Range( 0, soundClipArray.Length )], volumeScale, exlusive, interrupt );
+		PlaySound( soundClipArray[RandomExt.Range( 0, soundClipArray.Length )], volumeScale, exclusive, interrupt );
 	}
 
 	public bool SFXEnabled()
