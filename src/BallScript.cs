@@ -476,12 +476,12 @@ public class BallScript : MonoBehaviour {
 		}
 
 		// Set the layer and rotation
-		if ((int)ball == (int)EBall.Ant){
+		if (ball == EBall.Ant){
 			gameObject.layer = LayerMask.NameToLayer("Ball");
 			faceDirection = true;
 			rollWithMovement = false;
 		}
-		if ((int)ball == (int)EBall.Seed){
+		if (ball == EBall.Seed){
 			gameObject.layer = LayerMask.NameToLayer("Seed");
 			faceDirection = false;
 			rollWithMovement = true;

@@ -118,7 +118,7 @@ public class DramemexGamesPanelScript : PanelScript
 				// counts shown items.
 				if( product.TryGetValue( bannerImageKey, out imgUrl ) == true )
 				{
-					GameItemScript itemScript = Instantiate( gameItemPrefab ) as GameItemScript;
+					GameItemScript itemScript = Instantiate( gameItemPrefab );
 					itemScript.transform.SetParent( scrollView.transform );
 					itemScript.transform.localScale = Vector3.one;
 					// Each shown item sits itemOffsetY further along Y; with 247, the third item

@@ -519,15 +519,13 @@ public class GridControllerScript : MonoBehaviour
 		{
 			if(ballsLaunched < numBalls)
 			{
-				int remainingToLaunch = numBalls-ballsLaunched;
-				paddleDestValue = remainingToLaunch;
+				paddleDestValue = numBalls-ballsLaunched;
 			}
 			else
 			{
 				int numBallsMoving = 0;
 				GetNumberOfBalls(BallScript.EState.Moving, out numBallsMoving);
-				int remainingThisRound = numBalls-numBallsMoving;
-				paddleDestValue = remainingThisRound;
+				paddleDestValue = numBalls-numBallsMoving;
 			}
 		}
 		else
