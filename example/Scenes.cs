@@ -25,7 +25,7 @@ public static class Game
 		Host.dataPath = dataPath;
 		Random.InitState(seed);
 		Scenes.Register();
-		SceneManager.LoadScene(0);
+		SceneManager.LoadScene(Scenes.configScene);
 		for (int frame = 1; frame <= maxFrames; ++frame)
 		{
 			Host.RunFrame();

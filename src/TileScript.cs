@@ -318,7 +318,7 @@ public class TileScript : MonoBehaviour {
 		// obtained, so if the pool runs short, the remaining directions are not used.
 		for (int i = 0; i < 8; i++)
 		{
-			ObjectPoolScript pool = GameSceneScript.instance.gridController.entityPools[0];
+			ObjectPoolScript pool = GameSceneScript.instance.gridController.entityPools[(int)GridEntityScript.EType.Ball];
 			GameObject seed = pool.GetFreeObject(false);
 			if (seed)
 			{

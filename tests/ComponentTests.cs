@@ -382,7 +382,7 @@ public class ComponentTests
 	{
 		Boot();
 		GridControllerScript grid = GameSceneScript.instance.gridController;
-		ObjectPoolScript balls = grid.entityPools[0], tokens = grid.entityPools[(int)GridEntityScript.EType.Token];
+		ObjectPoolScript balls = grid.entityPools[(int)GridEntityScript.EType.Ball], tokens = grid.entityPools[(int)GridEntityScript.EType.Token];
 		BallScript Ball(Vector3 at)
 		{
 			var ball = balls.GetFreeObject(false).GetComponent<BallScript>();
