@@ -204,7 +204,7 @@ public class AdTests : IDisposable
 		Assert.True(ad.DisplayVideoAd(AdControllerScript.ERewardType.Tokens));
 	}
 
-	// Issue 12: banners come on as the first game ends, or from the start with defaultBannerOnFirstPlay;
+	// Banners come on as the first game ends, or from the start with defaultBannerOnFirstPlay;
 	// not where the config turns them off.
 	[Fact]
 	public void BannersComeOnAsTheFirstGameEnds()
@@ -228,7 +228,7 @@ public class AdTests : IDisposable
 		Assert.True(AppLovin.hostBannerShowing);
 	}
 
-	// Issue 12: no-ads saved (as restore records it) holds after a restart under AppLovin too: no banner
+	// No-ads saved (as restore records it) holds after a restart under AppLovin too: no banner
 	// as a game ends and no interstitial (the config's ad interval 1).
 	[Fact]
 	public void SavedNoAdsHoldsAfterARestartWithAppLovin()

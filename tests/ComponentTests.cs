@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Shared;
 using Bar = UIBarSliderScript;
-using S = UIBarSliderScript.EState;
+using BarState = UIBarSliderScript.EState;
 
 // Effects, UI widgets and sound components, placed as a scene places them and run frame by frame.
 public class ComponentTests
@@ -55,7 +55,7 @@ public class ComponentTests
 		Assert.False(alert.gameObject.activeSelf);
 		alert.Alert("T", "D", null, () => alert.Alert("Next", "D", () => { }, null, null, null), null, null);   // a null callback hides its button
 		Assert.Equal((false, true), (alert.tickButton.activeSelf, alert.crossButton.activeSelf));
-		// Issue 17: a press whose callback opens a follow-up alert leaves the follow-up shown and time frozen.
+		// A press whose callback opens a follow-up alert leaves the follow-up shown and time frozen.
 		Host.RunSeconds(0.3f);
 		alert.crossButton.SendMessage("OnClick");
 		Host.RunSeconds(0.5f);
@@ -81,24 +81,24 @@ public class ComponentTests
 			(left, fade) = (Slider("Left", 10f, Bar.ESide.Left), Slider("Fade", 0f, Bar.ESide.Fade));
 		});
 		var fadeSprite = fade.GetComponent<UISprite>();
-		Assert.Equal((S.Offscreen, 0f), (left.GetState(), fadeSprite.alpha));
+		Assert.Equal((BarState.Offscreen, 0f), (left.GetState(), fadeSprite.alpha));
 		Near(new Vector3(-990f, 20f, 0f), left.transform.localPosition);
 		Time.timeScale = 0f;
-		left.SetState(S.MovingOnscreen);
-		fade.SetState(S.MovingOnscreen);
+		left.SetState(BarState.MovingOnscreen);
+		fade.SetState(BarState.MovingOnscreen);
 		Host.RunFrames(8);
 		Assert.InRange(left.transform.localPosition.x, -900f, -100f);
 		Host.RunSeconds(0.2f);
-		Assert.Equal((S.Onscreen, S.Onscreen, 1f), (left.GetState(), fade.GetState(), fadeSprite.alpha));
+		Assert.Equal((BarState.Onscreen, BarState.Onscreen, 1f), (left.GetState(), fade.GetState(), fadeSprite.alpha));
 		Near(new Vector3(10f, 20f, 0f), left.transform.localPosition);
 		// A move on while on screen is refused; a smaller parent moves the off-screen spot.
-		left.SetState(S.MovingOnscreen);
-		Assert.Equal(S.Onscreen, left.GetState());
+		left.SetState(BarState.MovingOnscreen);
+		Assert.Equal(BarState.Onscreen, left.GetState());
 		area.width = 800;
 		Host.RunFrame();
-		left.SetState(S.MovingOffscreen);
+		left.SetState(BarState.MovingOffscreen);
 		Host.RunSeconds(0.3f);
-		Assert.Equal(S.Offscreen, left.GetState());
+		Assert.Equal(BarState.Offscreen, left.GetState());
 		Near(new Vector3(-790f, 20f, 0f), left.transform.localPosition);
 	}
 
@@ -111,13 +111,13 @@ public class ComponentTests
 		display.SetValue(10);   // the silent start; the panel then follows the saved count
 		Host.RunFrame();
 		Time.timeScale = 0.25f;   // slowed play does not stretch the popup's time
-		Assert.Equal(("10", S.Offscreen), (display.valueLabel.text, display.changeObject.GetState()));
+		Assert.Equal(("10", BarState.Offscreen), (display.valueLabel.text, display.changeObject.GetState()));
 		GameControllerScript.instance.AwardTokens(-3, "SPENT", false);
 		Assert.Equal("7 -3 SPENT", display.valueLabel.text + " " + display.changeLabel.text + " " + display.changeInfoLabel.text);
-		S After(float seconds) { Host.RunSeconds(seconds); return display.changeObject.GetState(); }
-		Assert.Equal((S.Onscreen, S.Onscreen, S.Offscreen), (After(0.3f), After(0.9f), After(0.5f)));
+		BarState After(float seconds) { Host.RunSeconds(seconds); return display.changeObject.GetState(); }
+		Assert.Equal((BarState.Onscreen, BarState.Onscreen, BarState.Offscreen), (After(0.3f), After(0.9f), After(0.5f)));
 		GameControllerScript.instance.AwardTokens(1, "", true);
-		Assert.Equal(("+1", S.Onscreen), (display.changeLabel.text, display.changeObject.GetState()));
+		Assert.Equal(("+1", BarState.Onscreen), (display.changeLabel.text, display.changeObject.GetState()));
 		Assert.Empty(Host.exceptions);
 	}
 
@@ -271,7 +271,7 @@ public class ComponentTests
 		Near(new Vector3(1f, 2f, 0f), model.transform.localPosition);
 		Near(Vector3.one * 2f, model.transform.localScale);
 
-		// Issue 17: a debris built with a child of its own hands a borrowed one back at the end of its life too.
+		// A debris built with a child of its own hands a borrowed one back at the end of its life too.
 		built.Reset();
 		built.SetChild(model, holder, () => returned++);
 		Host.RunSeconds(1.1f);

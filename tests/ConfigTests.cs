@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static Shared;
 
-// Issue 5: the remote config, its downloads and the more-games panel, with the sample config of
+// The remote config, its downloads and the more-games panel, with the sample config of
 // src/Config served from this machine.
 public class ConfigTests
 {

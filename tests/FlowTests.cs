@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Shared;
 
-// Issue 4: the game flow through the objects example/Scenes.cs builds, pressed as their buttons are.
+// The game flow through the objects example/Scenes.cs builds, pressed as their buttons are.
 public class FlowTests
 {
 	static GameControllerScript gc { get { return GameControllerScript.instance; } }
@@ -199,7 +199,7 @@ public class FlowTests
 		Assert.Equal(EGameState.Title, gc.GetState());
 	}
 
-	// Issue 12: the title's more-games button, with the config's image, opens the other games over the
+	// The title's more-games button, with the config's image, opens the other games over the
 	// title and their exit brings it back; a press while the title is not open is ignored. Off in the
 	// config, there is no button.
 	[Fact]
@@ -325,7 +325,7 @@ public class FlowTests
 		Assert.True(RunUntil(() => IsOpen(gc.shopPanel)));
 	}
 
-	// Issue 11: tokens picked up buy an item, which the next game starts with; a second owned item is
+	// Tokens picked up buy an item, which the next game starts with; a second owned item is
 	// chosen; the video adds the config's 25 tokens; items, the choice and tokens are kept after a
 	// restart.
 	[Fact]
@@ -371,7 +371,7 @@ public class FlowTests
 		Assert.Empty(Host.exceptions);
 	}
 
-	// Issue 11: the default item is owned from the start; an item the tokens do not cover is refused;
+	// The default item is owned from the start; an item the tokens do not cover is refused;
 	// presses count only while the shop is open; ticks follow the active item, or every owned item
 	// with tickAllUnlockedItems, as the shop opens; no video ready, no video button.
 	[Fact]

@@ -101,7 +101,7 @@ public class GridTests
 		Assert.Empty(Host.exceptions);
 	}
 
-	// Issue 13: a flick released as soon as the drag ends launches along its aim, even straight
+	// A flick released as soon as the drag ends launches along its aim, even straight
 	// opposite the arrow's start (forward).
 	[Fact]
 	public void AQuickFlickLaunchesAlongItsAim()
@@ -243,7 +243,7 @@ public class GridTests
 		Assert.True(RunUntil(() => GameSceneScript.instance.IsGameOver(), 2));
 	}
 
-	// Issue 17: hops keep the occupancy map in step. An entity stepping into the cell another
+	// Hops keep the occupancy map in step. An entity stepping into the cell another
 	// left, and landing first, keeps it held; one released mid-hop frees the cell it was going
 	// to, not the one it left; one already on the paddle's cell stays.
 	[Fact]
@@ -276,7 +276,7 @@ public class GridTests
 		Assert.False(grid.cellsOccupied[4, 5]);
 	}
 
-	// Issue 17: with every ball of the pool handed out the launch still comes, with no ball on the
+	// With every ball of the pool handed out the launch still comes, with no ball on the
 	// paddle; once balls are free again, the swipe launches one.
 	[Fact]
 	public void LaunchesWithTheBallPoolEmpty()
@@ -293,7 +293,7 @@ public class GridTests
 		Assert.Empty(Host.exceptions);
 	}
 
-	// Issue 17: a row of health 100 puts a token in every free cell when there are fewer free cells
+	// A row of health 100 puts a token in every free cell when there are fewer free cells
 	// than tokensFor100 (here as many as the token pool holds).
 	[Fact]
 	public void TokensFor100FillTheFreeCellsWhenTooFew()

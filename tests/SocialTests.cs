@@ -10,7 +10,7 @@ using Xunit;
 using static Shared;
 using Ach = SocialControllerScript.EAchievement;
 
-// Issue 6: Google Play, cloud save, score posting, links and services, driven through the start's objects.
+// Google Play, cloud save, score posting, links and services, driven through the start's objects.
 public class SocialTests
 {
 	const string board = "CgkIleaderboard", snapshot = "cloudsyncdata";
@@ -141,7 +141,7 @@ public class SocialTests
 		Assert.Equal(9000, Save.GetScore());
 	}
 
-	// Issue 13: the analytics session starts with the config's Android key, its debug key in a debug
+	// The analytics session starts with the config's Android key, its debug key in a debug
 	// build (the stand-in's default).
 	[Fact]
 	public void AnalyticsSessionStartsWithTheConfigsAndroidKey()
