@@ -172,7 +172,6 @@ public class BallScript : MonoBehaviour {
 						destruction.Play();
 						destruction.fromPool = GameSceneScript.instance.gridController.destructionEffectPool;
 					}
-					// Release can run every frame after seedLife until the state changes.
 					entity.Release();
 					
 				}

@@ -1,7 +1,7 @@
 using UnityEngine;
 
-// Base of a game scene: the state the game controller drives (Start) and reads (End), and the
-// hooks each game fills in.
+// Base of a game scene: the state the game controller drives (Start, Intro) and reads (Normal),
+// and the hooks each game fills in.
 public abstract class GameSceneBaseScript : MonoBehaviour
 {
 	public enum EState

@@ -101,8 +101,6 @@ public class SocialControllerScript : MonoBehaviour
         // auto-login if enabled
         if(SaveDataScript.instance.AutoSignInGooglePlay())
         {
-			// Silent sign-in only happens after the player has signed in once through the button,
-			// since that is where the auto sign-in flag is set.
 			Prime31.PlayGameServices.attemptSilentAuthentication();
         }
 	}
